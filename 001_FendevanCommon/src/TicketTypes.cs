@@ -1,0 +1,51 @@
+using System.Xml.Serialization;
+
+namespace Fendevan.Common.EventTicket
+{
+    public class Scenario
+    {
+
+
+        private string mError_Id=string.Empty;
+        [XmlAttribute("Error_Id")]
+        public string Error_Id
+        {
+            get { return mError_Id; }
+            set {
+                if (value != null)
+                {
+                    mError_Id = value;
+                }
+                else
+                {
+                    mError_Id = string.Empty;
+                }
+            }
+        }
+
+
+        private string mError_Message=string.Empty;
+        [XmlAttribute("Error_Message")]
+        public string Error_Message
+        {
+            get { return mError_Message; }
+            set
+            {
+                if (value != null)
+                {
+                    mError_Message = value;
+                }
+                else
+                {
+                    mError_Message = string.Empty;
+                }
+            }
+        }
+
+
+
+
+     
+    }
+
+}

@@ -1,0 +1,8 @@
+namespace Fendevan.RKCC.Kernel
+{
+    public enum EncodingControler 
+	{
+		KeyServerModule,
+		EncoderModule,
+	}
+}

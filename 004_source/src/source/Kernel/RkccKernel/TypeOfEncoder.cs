@@ -1,0 +1,10 @@
+namespace Fendevan.RKCC.Kernel
+{
+    public enum TypeOfEncoder
+    {
+        encOmron,
+		encDigitalConcept,
+		encNewEncoder,
+		encDE5240
+    }
+}

@@ -1,0 +1,9 @@
+namespace Fendevan.RKCC.Kernel
+{
+    public enum VisionInterface
+	{
+		None = 0,
+		DllInterface,
+		TCPInterface,
+	}
+}

@@ -1,0 +1,7 @@
+namespace Fendevan.RKCE.Kernel
+{
+    public enum TypeOfAntenna
+    {
+        antProActive = 0x000,
+    }
+}
