@@ -43,7 +43,19 @@ namespace Fendevan.Common
 		ctBadgeSaflok,
 		ctBadgeAtlas,
 		ctDenyFontaine,
-		ctRFID
+		ctRFID,
+		siso,
+		so,
+		oisis,
+		isos,
+		os,
+		this_is,
+		i,
+		iso,
+		osis,
+		this_is_this,
+		soso,
+		atlas
 	}
 
     [XmlType("ServerCardType")]

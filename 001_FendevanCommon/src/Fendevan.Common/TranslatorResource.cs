@@ -277,10 +277,13 @@ namespace Fendevan.Common
                 {
                     // with invariant
                     bTranslated = GetTranslatedValue(l_resPage, culInfoTrans[++i], CodeDict, ref CodeReturn);
-                    if (!bTranslated)
-                    {
+                }
+
+            } // if (!bError)
+            if (!bTranslated && CodeDict != null && CodeDict.Length != 0)
+            {
                         // try on the default fendevan res dll in culture specific or invariant
-                        ++i;
+                        i = 2;
                         bError = ValidateResPage(sDLLTrans[i], sLocationTrans[i], ref l_resPage);
                         if (!bError)
                         {
@@ -290,10 +293,7 @@ namespace Fendevan.Common
                                 bTranslated = GetTranslatedValue(l_resPage, culInfoTrans[++i], CodeDict, ref CodeReturn);
                             }
                         }
-                    }
-                }
-
-            } // if (!bError)
+            }
             if (bError)
                 CodeReturn = CodeDict;
             return CodeReturn;

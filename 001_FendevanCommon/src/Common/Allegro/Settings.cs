@@ -62,7 +62,7 @@ namespace Fendevan.Allegro
         /// <summary>
         /// Sets mode of file/structure to write screens to
         /// </summary>
-        [XmlAttribute(DataType = "string", AttributeName = "StorageMode", Form = System.Xml.Schema.XmlSchemaForm.Unqualified), Description("The way in which the captures will be stored on disk")]
+        [XmlAttribute(AttributeName = "StorageMode", Form = System.Xml.Schema.XmlSchemaForm.Unqualified), Description("The way in which the captures will be stored on disk")]
         public enStorageMode StorageMode
         {
             get { return m_esmStorageMode; }

@@ -134,6 +134,14 @@ namespace Fendevan.Common
 		}
 
 		/// <summary>
+		/// The type names known by GetTypeFiled
+		/// </summary>
+		internal static ICollection TypeNames
+		{
+			get { return m_Types.Keys; }
+		}
+
+		/// <summary>
 		/// The property name is separated from its path
 		/// NB: for internal use only
 		/// </summary>
@@ -490,7 +498,7 @@ namespace Fendevan.Common
 			try
 			{
 				pTable.Clear();
-				int[] Idxs = new int[pTableInfo.MaxLevel];
+				int[] Idxs = new int[Math.Max(pTableInfo.MaxLevel, 1)];
 				int step = Idxs.Length - 1;	
 				Idxs[step] = 0;	
 				bool NoPropAvailable = false;
@@ -561,6 +569,7 @@ namespace Fendevan.Common
 						COLS = new bool[pTable.Columns.Count];
 					}
 					Idxs[step]++;
+					if(pTableInfo.MaxLevel == 0) break;
 					//simple iteration (of course it must be mod (50000))
 				}while(!NoPropAvailable || Idxs[step] > 50000);
 			}
@@ -619,7 +628,7 @@ namespace Fendevan.Common
 					Type tmptyFld = null;
 					if(objVar == null) tmptyFld = GetTypeFiled(bnd.FieldType);
 					else tmptyFld = objVar.GetType();
-					if(objVar == null) tmptyFld = typeof(object);
+					if(tmptyFld == null) tmptyFld = typeof(object);
 
 					tmpdt.Rows.Add(new object[]{ " ", bnd.Readonly, bnd.Mandatory, objVar, tmpstr, tmptyFld, bnd.FieldName, bnd.FieldMaxValue});
 				}

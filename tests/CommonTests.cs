@@ -1,0 +1,155 @@
+using System;
+using System.Data;
+using System.IO;
+using Fendevan.Allegro;
+using Fendevan.Common;
+using Fendevan.Common.EventTicket;
+using Xunit;
+
+namespace Fendevan.Tests
+{
+	/// <summary>
+	/// Jobs of Fendevan.Common (part 001)
+	/// </summary>
+	public class CommonTests
+	{
+		private static string NewFolder()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "fendevan_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			return dir;
+		}
+
+		private static object RoundTrip(object obj, string dir)
+		{
+			ErrorHolder err = new ErrorHolder();
+			string file = Path.Combine(dir, obj.GetType().Name + ".xml");
+			Assert.True(SerializableObject.SerializeObjectXML(obj, file, true, ref err), err.ToString());
+			object back = SerializableObject.LoadObjectXML(obj.GetType(), file, ref err);
+			Assert.NotNull(back);
+			return back;
+		}
+
+		[Fact]
+		public void SettingsRoundTripThroughXml()
+		{
+			string dir = NewFolder();
+			CaptureMode capture = new CaptureMode();
+			capture.StorageMode = enStorageMode.HTML_PLUS_INDIVIDUAL_FILES;
+			Assert.Equal(enStorageMode.HTML_PLUS_INDIVIDUAL_FILES, ((CaptureMode)RoundTrip(capture, dir)).StorageMode);
+
+			KeyboardInfo keyboards = new KeyboardInfo();
+			keyboards.KeyboardsDetails = new KeybDetail[] { new KeybDetail() };
+			keyboards.KeyboardsDetails[0].Prefix = "fr";
+			KeyboardInfo keybBack = (KeyboardInfo)RoundTrip(keyboards, dir);
+			Assert.Equal("fr", keybBack.KeyboardsDetails[0].Prefix);
+			Assert.Equal("Q", keybBack.KeyboardsDetails[0].Keys[0].PrimaryKey);
+
+			EventTicket ticket = new EventTicket();
+			ticket.Body.KioskTransaction.RoomNumber = "101";
+			ticket.Body.KioskTransaction.Print.Error_Message = "paper out";
+			EventTicket ticketBack = (EventTicket)RoundTrip(ticket, dir);
+			Assert.Equal("101", ticketBack.Body.KioskTransaction.RoomNumber);
+			Assert.Equal("paper out", ticketBack.Body.KioskTransaction.Print.Error_Message);
+		}
+
+		[Fact]
+		public void TraceFileWrittenByASTracesAndErrorHolder()
+		{
+			string dir = NewFolder() + Path.DirectorySeparatorChar;
+			ASTraces trace = new ASTraces();
+			trace.Path = dir;
+			trace.Prefixe = "UNIT";
+			ErrorHolder.RegisterTrace(trace);
+			try
+			{
+				trace.Write("Job", "card written");
+				new ErrorHolder("UNIT").FillWithError("encoder missing");
+			}
+			finally
+			{
+				ErrorHolder.UnRegisterTrace("UNIT");
+			}
+			string text = File.ReadAllText(dir + "UNIT" + DateTime.Now.ToString("yyyyMMdd") + ".LOG");
+			Assert.Contains("card written", text);
+			Assert.Contains("ERROR", text);
+			Assert.Contains("encoder missing", text);
+		}
+
+		[Fact]
+		public void TranslationFromResourceAssembly()
+		{
+			// without ClientScenarioRes.dll the default resource assembly answers
+			Assert.Equal("Please wait...", TranslatorResource.Translate("FendevanResources.dll", "FendevanResources.Resource_EncoderOmron", "WAIT", "en"));
+			Assert.Equal("Writing the card, please wait...", TranslatorResource.TranslateCurrentLang("FendevanResources.dll", "FendevanResources.Resource_EncoderOmron", "WAIT_WRITING"));
+			Assert.Contains("UNABLE_TO_READ", TranslatorResource.GetAllInternalKeys("FendevanResources.dll", "FendevanResources.Resource_EncoderOmron"));
+		}
+
+		[Fact]
+		public void CardNumberProtectionRoundTrip()
+		{
+			string number = "4111111111111234";
+			string crypted = Utils.HandleCCNumber(new SecurityEncript("20240115"), eCCLogType.Crypted, number);
+			Assert.NotEqual(number, crypted);
+			Assert.Equal(number, new SecurityEncript("20240115").DecryptString(crypted));
+			Assert.Equal("XXXXXXXXXXXX1234", Utils.HandleCCNumber(new SecurityEncript(), eCCLogType.Partial, number));
+		}
+
+		[Fact]
+		public void RegistryBoundValueWrittenAndReadBack()
+		{
+			RegKeyField field = new RegKeyField();
+			field.RootName = "HKEY_CURRENT_USER";
+			field.KeyName = @"Software\Fendevan\Tests";
+			field.ValueName = "KioskName";
+			string name = "KIOSK" + Guid.NewGuid().ToString("N");
+			Assert.True(RegInfosBase.SetValueToRegs(field, name));
+			Assert.Equal(name, RegInfosBase.GetValueFromRegs(field));
+		}
+
+		public class Guest
+		{
+			private string m_Name = "Smith";
+			private string m_Company = null;
+			public string Name { get { return m_Name; } set { m_Name = value; } }
+			public string Company { get { return m_Company; } set { m_Company = value; } }
+		}
+
+		private static RegCardBind Bind(string fieldName, string path)
+		{
+			RegCardBind bind = new RegCardBind();
+			bind.DynamicFieldType = DynamicFieldType.PROPHIERARCHYFIELD;
+			bind.FieldName = fieldName;
+			((PropHierarchyField)bind.Item).PropHierarchy = path;
+			return bind;
+		}
+
+		[Fact]
+		public void RegistrationCardTableFilledFromObject()
+		{
+			RegCardConfigTable config = new RegCardConfigTable();
+			config.FieldsList = new RegCardBind[] { Bind("Name", "base.Name"), Bind("Company", "base.Company") };
+			DataTable table = UtilsFunctions.CreateFillDataTableRegCard(config, new Guest());
+			Assert.Equal(2, table.Rows.Count);
+			DataRow name = table.Select("fldFieldName = 'Name'")[0];
+			Assert.Equal("Smith", name["fldValues"]);
+			// a null value keeps the declared field type
+			Assert.Equal(typeof(string), table.Select("fldFieldName = 'Company'")[0]["fldType"]);
+		}
+
+		[Fact]
+		public void RegistrationCardTableWithoutArrayLevelGetsOneRow()
+		{
+			DynamicTable info = new DynamicTable();
+			DynamicField field = new DynamicField(info);
+			field.DynamicFieldType = DynamicFieldType.PROPHIERARCHYFIELD;
+			field.FieldName = "fldValues";
+			((PropHierarchyField)field.Item).PropHierarchy = "base.Name";
+			info.FieldsList = new DynamicField[] { field };
+			DataTable table = UtilsFunctions.CreateDataTable(info);
+			UtilsFunctions.FillRegCardTableWithData(info, ref table, new Guest());
+			Assert.Equal(1, table.Rows.Count);
+			Assert.Equal("Smith", table.Rows[0]["fldValues"]);
+		}
+	}
+}
