@@ -183,7 +183,7 @@ namespace Fendevan.Communication
             m_Log.VersionCreateur = "1.0.0";
             m_Log.Path = pTracesCfg.LogFolder;
             m_Log.Prefixe = "COMM";
-            m_Log.TypeLogFile = ASTraces.WORKFILE.DAILY;
+            m_Log.TypeLogFile = ASTraces.WORKFILE.TYPE_LOG;
             m_Log.OrigineFichier = pTracesCfg.KioskName;
             m_Log.CreateurFichier = "Fendevan.Communication.dll";
         }
@@ -431,7 +431,7 @@ namespace Fendevan.Communication
                                 k++;
                             }
 
-                            Array.Copy(Data[EndStructure].cnBuffer, 0, Buffer, iBufferPos, EndByte + 1);
+                            Array.Copy(Data[EndStructure].cnBuffer, StartByte, Buffer, iBufferPos, EndByte - StartByte + 1);
 
                             int CharsRemoved = 0;
 

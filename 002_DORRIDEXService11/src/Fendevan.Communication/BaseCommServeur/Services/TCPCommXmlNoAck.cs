@@ -179,7 +179,7 @@ namespace Fendevan.Communication
                 m_Log.VersionCreateur = "-";
                 m_Log.Path = pTracesCfg.LogFolder;
                 m_Log.Prefixe = "COMM";
-                m_Log.TypeLogFile = Fendevan.Common.ASTraces.WORKFILE.PREFIXE_JJMM;
+                m_Log.TypeLogFile = Fendevan.Common.ASTraces.WORKFILE.TYPE_LOG;
                 m_Log.OrigineFichier = pTracesCfg.KioskName;
                 m_Log.CreateurFichier = "Fendevan.Communication.dll";
             }
