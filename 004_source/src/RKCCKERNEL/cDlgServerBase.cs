@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using Fendevan.Common;
 using Fendevan.Common.Editors;
-using Fendevan.Rkc4Services;
 
 namespace Fendevan.RKCC.Kernel
 {
@@ -689,7 +688,7 @@ namespace Fendevan.RKCC.Kernel
         /// </summary>
         public ConfigLoyaltyBritishAirwaysEcServer()
         {
-            m_CardType = OmronCardType.CardCombined;
+            m_CardType = OmronCardType.ctLoyaltyCardSolvator;
             DecodeString = "3015993305350203";
 
         }

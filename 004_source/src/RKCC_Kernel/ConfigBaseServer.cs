@@ -7,7 +7,6 @@ using System.Drawing.Design;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using System.Windows.Forms;
-using Fendevan.Common.Controls;
 
 
 namespace Fendevan.RKCC.Kernel

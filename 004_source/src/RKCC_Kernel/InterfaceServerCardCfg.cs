@@ -29,7 +29,7 @@ namespace Fendevan.RKCC.Kernel
 			m_EncoderIsControledBy		= EncodingControler.EncoderModule;
 			m_EncoderLibrary			= new EncoderAccessLibrary();
 			m_OmronSettings				= new ConfigOmronKernel() ;
-			m_AntennaIsControledBy		= Fendevan.RKCE.Kernel.AntennaControler.EncoderZeroBoardModule;
+			m_AntennaIsControledBy		= Fendevan.RKCE.Kernel.AntennaControler.EncoderModule;
 			m_AntennaLibrary			= new Fendevan.RKCE.Kernel.AntennaAccessLibrary();
 			m_AntennaSettings			= new Fendevan.RKCA.Kernel.ConfigProActiveKernel() ;
 		}
@@ -180,7 +180,7 @@ namespace Fendevan.RKCC.Kernel
 					m_AntennaType = value;
 					switch ( m_AntennaType )
 					{
-						case Fendevan.RKCE.Kernel.TypeOfAntenna.antProactive :
+						case Fendevan.RKCE.Kernel.TypeOfAntenna.antProActive :
 						{
 							if ( ! ( m_AntennaSettings is Fendevan.RKCA.Kernel.ConfigProActiveKernel) ) { m_AntennaSettings = new Fendevan.RKCA.Kernel.ConfigProActiveKernel();
 							}
@@ -232,7 +232,7 @@ namespace Fendevan.RKCC.Kernel
 			eh.FillWithError("Unable to find Loyalty Settings : "+pName);
 			ServerSettingsLoyalty ret = new ServerSettingsLoyalty();
 			ret.ServerConfig = new ConfigISOServer();
-			ret.ServerType = ServerCardType.NoServer;
+			ret.ServerType = ServerCardType.svrIso;
 			return ret;
 		}
 

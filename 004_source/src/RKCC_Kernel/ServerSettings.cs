@@ -23,8 +23,8 @@ namespace Fendevan.RKCC.Kernel
 		public ServerSettings()
 		{
 			m_ServerConfig =					new ConfigISOServer();
-			m_ServerType =						ServerCardType.NoServer;
-			m_CardType  =						OmronCardType.ActiveHighISO;
+			m_ServerType =						ServerCardType.svrIso;
+			m_CardType  =						OmronCardType.ctCardIso3;
 			m_isSimulated =						false;
 			m_ExternalName						= "";
 			m_ExtraTrackReadOne =				m_ExtraTrackReadTwo = ISOType.ctNone;
@@ -33,7 +33,7 @@ namespace Fendevan.RKCC.Kernel
 		{
 			// patch binary keypac with Omron cards type.
 
-			if ( m_ServerType == ServerCardType.LoyaltyVelveno  && m_ServerConfig is ConfigLoyaltyBritishAirwaysEcServer)
+			if ( m_ServerType == ServerCardType.svrLoyaltyVelveno  && m_ServerConfig is ConfigLoyaltyBritishAirwaysEcServer)
 			{
 				((ConfigLoyaltyBritishAirwaysEcServer)m_ServerConfig).CardType = m_CardType;
 			}
@@ -95,7 +95,7 @@ namespace Fendevan.RKCC.Kernel
 					m_ServerType = value;
 					switch (m_ServerType)
 					{
-						case ServerCardType.IBERhotec:
+						case ServerCardType.svrInhova:
 						{
 							if ( !( m_ServerConfig is ConfigInhovaServer ) ) 
 							{	
@@ -103,8 +103,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.ItalianCards :
-						case ServerCardType.Oniti :
+						case ServerCardType.svrOnity :
 						{
 							if ( !( m_ServerConfig is ConfigOnityServer ) ) 
 							{	
@@ -112,7 +111,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.VisionLine :
+						case ServerCardType.svrVingCard :
 						{
 							if ( !( m_ServerConfig is ConfigVingCardServer ) ) 
 							{	
@@ -120,7 +119,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.VisionLineRFID :
+						case ServerCardType.svrVingCardRFID :
 						{
 							if ( !( m_ServerConfig is ConfigVingCardRFID ) ) 
 							{	
@@ -128,7 +127,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.Saflok :
+						case ServerCardType.svrSaflok :
 						{
 							if ( !( m_ServerConfig is ConfigSaflokServer ) ) 
 							{	
@@ -136,7 +135,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.ATPACLawCards :
+						case ServerCardType.svrAtlas :
 						{
 							if ( !( m_ServerConfig is ConfigAtlasServer ) ) 
 							{	
@@ -144,7 +143,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.LoyaltySolvator :
+						case ServerCardType.svrLoyaltySolvator :
 						{
 							if ( !( m_ServerConfig is Fendevan.RKCC.Kernel.ConfigLoyaltySolvatorServer ) ) 
 							{	
@@ -152,7 +151,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.LoyaltyAClub :
+						case ServerCardType.svrLoyaltyAClub :
 						{
 							if ( !( m_ServerConfig is ConfigLoyaltyAClubServer ) ) 
 							{	
@@ -160,7 +159,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.LoyaltyPullman :
+						case ServerCardType.svrLoyaltyPullman :
 						{
 							if ( !( m_ServerConfig is ConfigLoyaltyPullmanServer ) ) 
 							{	
@@ -168,7 +167,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.LoyaltyVelveno :
+						case ServerCardType.svrLoyaltyVelveno :
 						{
 							if ( !( m_ServerConfig is ConfigLoyaltyVelvenoServer ) ) 
 							{	
@@ -176,7 +175,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;							
 						}
-						case ServerCardType.LoyaltyAlnonor :
+						case ServerCardType.svrLoyaltyAlnonor :
 						{
 							if ( !( m_ServerConfig is Fendevan.RKCC.Kernel.ConfigLoyaltyAlnonorServer ) ) 
 							{	
@@ -184,7 +183,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.LoyaltyBritishAirwaysEc :
+						case ServerCardType.svrLoyaltyBritishAirwaysEc :
 						{
 							if ( !( m_ServerConfig is ConfigLoyaltyBritishAirwaysEcServer ) ) 
 							{	
@@ -192,7 +191,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.LoyaltyDenyFontaine :
+						case ServerCardType.svrDenyFontaine :
 						{
 							if ( !( m_ServerConfig is ConfigDenyFontaineServer ) ) 
 							{	
@@ -200,7 +199,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.LoyaltyMesserschmitt :
+						case ServerCardType.svrMesserschmittRfid :
 						{
 							if ( !( m_ServerConfig is ConfigMesserschmitt ) ) 
 							{	
@@ -208,7 +207,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.Omnitec :
+						case ServerCardType.svrOmnitec :
 						{
 							if ( !( m_ServerConfig is ConfigOmnitec ) ) 
 							{	
@@ -216,7 +215,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.Inhova :
+						case ServerCardType.svrInhovaRfid :
 						{
 							if ( !( m_ServerConfig is ConfigInhovaRfid ) ) 
 							{	
@@ -224,7 +223,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.Salto :
+						case ServerCardType.svrSalto :
 						{
 							if ( !( m_ServerConfig is ConfigSalto ) ) 
 							{	
@@ -232,7 +231,7 @@ namespace Fendevan.RKCC.Kernel
 							}
 							break;
 						}
-						case ServerCardType.NoServer :default:
+						case ServerCardType.svrIso :default:
 						{
 							if ( !(m_ServerConfig is ConfigISOServer) ) 
 							{	

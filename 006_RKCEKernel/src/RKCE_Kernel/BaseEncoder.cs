@@ -401,10 +401,10 @@ namespace Fendevan.RKCE.Kernel
                 else if (antennaResult.Content is string)
                 {
                     m_pLogFile.Write(string.Empty, "Received info from the antenna: " + antennaResult.Content.ToString());
-                    if (m_ActiveOperation == ActiveOperationEncoder.ReadCard)
+                    if (m_ActiveOperation == ActiveOperationEncoder.ReadCard || m_ActiveOperation == ActiveOperationEncoder.SwallowCard)
                     {
                         info = new OmrResultInfoTrack[1];
-                        info[0] = new OmrResultInfoTrack(OmronCardType.PROX);
+                        info[0] = new OmrResultInfoTrack(OmronCardType.ctRFID);
                         info[0].Result = antennaResult.Content.ToString();
                         info[0].FailOnProcess = false;
                         data = info;

@@ -209,7 +209,7 @@ namespace Fendevan.RKCC.Test_RKCC
 		[STAThread]
 		static void Main() 
 		{
-			Application.Run(new TestEncoderModule());
+			Application.Run(new FormTestServerCard());
 		}
 
 		private void SetupRoomKeyAccessLibrary()
@@ -314,43 +314,15 @@ namespace Fendevan.RKCC.Test_RKCC
 
 		public string[] ScanObjectsLib(string libName , string pBaseName)
 		{
-			Assembly    pAssemblyLib = null;
-			Type[]      tTypeArray;
-			Hashtable	tTableNameImple = new Hashtable();
-
 			try
 			{
-				pAssemblyLib	= Assembly.LoadFrom(libName);											// Load assembly
-				tTypeArray		= pAssemblyLib.GetTypes();												// Get all types in the assembly
+				return Fendevan.Common.Editors.ClassOnModuleBaseConverter.ScanObjectsLib(libName, pBaseName);
 			}
 			catch (Exception msg)
 			{
 				MessageBox.Show(msg.Message);
 				return new string[0];
 			}
-   
-			if ((tTypeArray != null) && (tTypeArray.Length > 0) ) 
-			{
-				foreach(Type tTypeArrayObject in tTypeArray)
-				{
-					if ( (tTypeArrayObject.IsClass == false) || tTypeArrayObject.BaseType == null )
-					{
-						continue;
-					}
-					// baseType find DBobject
-					if (tTypeArrayObject.BaseType.ToString() == pBaseName)
-					{
-						string pClassInfo = tTypeArrayObject.Namespace +"."+ tTypeArrayObject.Name;
-						tTableNameImple.Remove(pClassInfo);																//suppression si existe pour maj    update
-						tTableNameImple.Add(pClassInfo,pClassInfo);														//ajout objet
-					}
-				}
-			}
-   
-			string [] sItemInfo = new string[tTableNameImple.Count];
-			if (tTableNameImple.Count > 0)
-				tTableNameImple.Values.CopyTo(sItemInfo,0);
-			return(sItemInfo);
 		}
 
 		private void cbxAssemblyName_SelectedIndexChanged(object sender, System.EventArgs e)

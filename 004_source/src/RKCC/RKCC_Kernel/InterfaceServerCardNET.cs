@@ -7,7 +7,7 @@ using System.Threading;
 using Fendevan.Common;
 using Fendevan.RKCC.Kernel;
 using Fendevan.RKCE.Kernel;
-using Fendevan.RKCA.Kernel;
+using ConfigBaseAntenna = Fendevan.RKCA.Kernel.ConfigBaseAntenna;
 
 namespace Fendevan.RKCC.Kernel
 {
@@ -508,7 +508,7 @@ namespace Fendevan.RKCC.Kernel
          pLog.VersionCreateur = "1.1.0";
          pLog.Path = pathFolder;
          pLog.Prefixe = PREFIX_STRSVR;
-         pLog.TypeLogFile = ASTraces.WORKFILE.FILENAMEDAY;
+         pLog.TypeLogFile = ASTraces.WORKFILE.TYPE_LOG;
          pLog.OrigineFichier = NAME_SVR;
          pLog.CreateurFichier = NAME_SVR;
 
@@ -557,7 +557,7 @@ namespace Fendevan.RKCC.Kernel
          this.m_Log.Write("RKCC_Kernel", "Calling ForwardEjectTotal()...");
 
          if (m_Config.EncoderIsControledBy == EncodingControler.KeyServerModule)
-            this.m_ActiveOperation = ActiveOperationEncoder.ForwardEjectComplete;
+            this.m_ActiveOperation = ActiveOperationEncoder.ForwardEjectTotal;
 
          return m_Encoder.ForwardEjectTotal();
       }
@@ -571,7 +571,7 @@ namespace Fendevan.RKCC.Kernel
          this.m_Log.Write("RKCC_Kernel", "Calling ForwardEject()...");
 
          if (m_Config.EncoderIsControledBy == EncodingControler.KeyServerModule)
-            this.m_ActiveOperation = ActiveOperationEncoder.ForwardEjectPartial;         
+            this.m_ActiveOperation = ActiveOperationEncoder.ForwardEject;         
 
          return m_Encoder.ForwardEject();
       }
@@ -696,14 +696,14 @@ namespace Fendevan.RKCC.Kernel
          if (pSettings.ExtraTrackReadOne != ISOType.ctNone)
          {
             if (pSettings.ExtraTrackReadTwo != ISOType.ctNone)
-               res = new OptionReadParams(pSettings.CardType, pSettings.ExtraTrackReadOne, pSettings.ExtraTrackReadTwo, pAutoEject);
+               res = new OptionReadParams(pSettings.CardType, (OmronCardType)pSettings.ExtraTrackReadOne, (OmronCardType)pSettings.ExtraTrackReadTwo, pAutoEject);
             else
-               res = new OptionReadParams(pSettings.CardType, pSettings.ExtraTrackReadOne, pAutoEject);
+               res = new OptionReadParams(pSettings.CardType, (OmronCardType)pSettings.ExtraTrackReadOne, pAutoEject);
          }
          else
          {
             if (pSettings.ExtraTrackReadTwo != ISOType.ctNone)
-               res = new OptionReadParams(pSettings.CardType, pSettings.ExtraTrackReadTwo, pAutoEject);
+               res = new OptionReadParams(pSettings.CardType, (OmronCardType)pSettings.ExtraTrackReadTwo, pAutoEject);
             else
                res = new OptionReadParams(pSettings.CardType, pAutoEject);
          }
@@ -775,7 +775,7 @@ namespace Fendevan.RKCC.Kernel
              case EncodingControler.KeyServerModule:
                 {
                     m_InfoToWrite = pInfoResa;
-                    this.m_ActiveOperation = ActiveOperationEncoder.Duplicate;
+                    this.m_ActiveOperation = ActiveOperationEncoder.DuplicateCard;
 
                     m_Log.Write("", "Operation Duplicate, KeyServer controls the encoder, sending GetCardFromStacker");
                     return m_Encoder.GetCardFromStacker();
@@ -827,8 +827,8 @@ namespace Fendevan.RKCC.Kernel
             }
 
             OmronCardType[] extras = new OmronCardType[2];
-            extras[0] = settings.ExtraTrackReadOne;
-            extras[1] = settings.ExtraTrackReadTwo;
+            extras[0] = (OmronCardType)settings.ExtraTrackReadOne;
+            extras[1] = (OmronCardType)settings.ExtraTrackReadTwo;
 
             return extras;
          }
@@ -1006,7 +1006,7 @@ namespace Fendevan.RKCC.Kernel
                if (m_InfoEncode == null || settings == null || settings.CardType == OmronCardType.ctNone)
                {
                   this.m_Log.WriteException("", "Invalid internal operation m_InfoEncode = null");
-                  FireEndRead(new EventArgsDataReady("Invalid internal operation m_InfoEncode = null"));
+                  FireEndWrite(new EventArgsDataReady("Invalid internal operation m_InfoEncode = null"));
                   break;
                }
 
@@ -1029,7 +1029,7 @@ namespace Fendevan.RKCC.Kernel
                   else
                   {
                      optWrite.SecondOptionWrite.Index = 1;
-                     optWrite.SecondOptionWrite.InfoTrack = settings.ExtraTrackReadOne;
+                     optWrite.SecondOptionWrite.InfoTrack = (OmronCardType)settings.ExtraTrackReadOne;
                      optWrite.SecondOptionWrite.TrackToWrite = m_InfoEncode.SuplementaryFirstISO.StrToWrite;
                   }
                }
@@ -1046,7 +1046,7 @@ namespace Fendevan.RKCC.Kernel
                   else
                   {
                      optWrite.LastOptionWrite.Index = 2;
-                     optWrite.LastOptionWrite.InfoTrack = settings.ExtraTrackReadTwo;
+                     optWrite.LastOptionWrite.InfoTrack = (OmronCardType)settings.ExtraTrackReadTwo;
                      optWrite.LastOptionWrite.TrackToWrite = m_InfoEncode.SuplementarySecondISO.StrToWrite;
                   }
                }
@@ -1126,7 +1126,7 @@ namespace Fendevan.RKCC.Kernel
                      else
                      {
                         optDuplicate.SecondOptionWrite.Index = 1;
-                        optDuplicate.SecondOptionWrite.InfoTrack = settings.ExtraTrackReadOne;
+                        optDuplicate.SecondOptionWrite.InfoTrack = (OmronCardType)settings.ExtraTrackReadOne;
                         optDuplicate.SecondOptionWrite.TrackToWrite = m_InfoEncode.SuplementaryFirstISO.StrToWrite;
                      }
                   }
@@ -1143,7 +1143,7 @@ namespace Fendevan.RKCC.Kernel
                      else
                      {
                         optDuplicate.LastOptionWrite.Index = 2;
-                        optDuplicate.LastOptionWrite.InfoTrack = settings.ExtraTrackReadTwo;
+                        optDuplicate.LastOptionWrite.InfoTrack = (OmronCardType)settings.ExtraTrackReadTwo;
                         optDuplicate.LastOptionWrite.TrackToWrite = m_InfoEncode.SuplementarySecondISO.StrToWrite;
                      }
                   }
@@ -1179,9 +1179,9 @@ namespace Fendevan.RKCC.Kernel
                      if (!item.FailOnProcess && item.Index == 0)
                         clientKeys.MainTrackISO = item.Result;
                      else if (!item.FailOnProcess && item.Index == 1)
-                        clientKeys.SuplementaryFirstISO = new TrackInfoISO(item.InfoTrack, item.Result);
+                        clientKeys.SuplementaryFirstISO = new TrackInfoISO((ISOType)item.InfoTrack, item.Result);
                      else if (!item.FailOnProcess && item.Index == 2)
-                        clientKeys.SuplementarySecondISO = new TrackInfoISO(item.InfoTrack, item.Result);
+                        clientKeys.SuplementarySecondISO = new TrackInfoISO((ISOType)item.InfoTrack, item.Result);
                   }
                }
 
@@ -1290,12 +1290,12 @@ namespace Fendevan.RKCC.Kernel
                this.m_Log.Write("m_Encoder_OnResultData", "Current operation: " + m_ActiveOperation);
 
                if (m_ActiveOperation == ActiveOperationEncoder.WriteCard
-                  || m_ActiveOperation == ActiveOperationEncoder.Duplicate)
+                  || m_ActiveOperation == ActiveOperationEncoder.DuplicateCard)
                {
                   if (e.Content is Exception)
                   {
                      CallType ct = CallType.Write;
-                     if (m_ActiveOperation == ActiveOperationEncoder.Duplicate)
+                     if (m_ActiveOperation == ActiveOperationEncoder.DuplicateCard)
                         ct = CallType.Duplicate;
 
                      SignalResult(ct, e);
@@ -1305,9 +1305,9 @@ namespace Fendevan.RKCC.Kernel
                {
                   FireEndRead(new EventArgsDataReady(e.Content, CallType.Read));
                }
-               else if (e.Operation == ActiveOperationEncoder.ForwardEjectPartial
+               else if (e.Operation == ActiveOperationEncoder.ForwardEject
                   || e.Operation == ActiveOperationEncoder.BackwardEject
-                  || e.Operation == ActiveOperationEncoder.ForwardEjectComplete)
+                  || e.Operation == ActiveOperationEncoder.ForwardEjectTotal)
                {
                   FireCardIsOut(new EventArgsDataReady(e.Content, CallType.None));
                }
@@ -1320,7 +1320,7 @@ namespace Fendevan.RKCC.Kernel
 
             case EncodingControler.EncoderModule:
             {
-               if (e.Operation == ActiveOperationEncoder.SwallowCard)
+               if (e.Operation == ActiveOperationEncoder.ReadCard || e.Operation == ActiveOperationEncoder.SwallowCard)
                {
                   if (e.Content is Exception)
                   {
@@ -1358,14 +1358,14 @@ namespace Fendevan.RKCC.Kernel
                {
                   SignalResult(CallType.Write, e);
                }
-               else if (e.Operation == ActiveOperationEncoder.Duplicate)
+               else if (e.Operation == ActiveOperationEncoder.DuplicateCard)
                {
                   SignalResult(CallType.Duplicate, e);
                }
-               else if (e.Operation == ActiveOperationEncoder.WriteCardFromStacker)
+               else if (e.Operation == ActiveOperationEncoder.GetCardFromStacker)
                {
                   CallType ct = CallType.Write;
-                  if (m_ActiveOperation == ActiveOperationEncoder.Duplicate)
+                  if (m_ActiveOperation == ActiveOperationEncoder.DuplicateCard)
                      ct = CallType.Duplicate;
 
                   SignalResult(ct, e);
@@ -1396,7 +1396,7 @@ namespace Fendevan.RKCC.Kernel
          }
          else if (e.Content is string)
          {
-            FireEndWrite(new EventArgsDataReady(e.Content.ToString(), ct)); 
+            FireEndWriteOrDuplicate(ct, new EventArgsDataReady(e.Content.ToString(), ct)); 
          } 
          else if (e.Content is OmrResultInfoTrack[])
          {
@@ -1408,7 +1408,7 @@ namespace Fendevan.RKCC.Kernel
                   if (item.FailOnProcess)
                   {
                      this.m_Log.WriteError("OnResultData", "Failed on track " + item.InfoTrack);
-                     FireEndWrite(new EventArgsDataReady("Unable to process the request!"));
+                     FireEndWriteOrDuplicate(ct, new EventArgsDataReady("Unable to process the request!"));
 
                      return;
                   }
@@ -1416,23 +1416,31 @@ namespace Fendevan.RKCC.Kernel
             }
 
             this.m_Log.Write("OnResultData", "All ok so Send OK");
-            FireEndWrite(new EventArgsDataReady("OK", ct));
+            FireEndWriteOrDuplicate(ct, new EventArgsDataReady("OK", ct));
          }
          else if (e.Content != null)
          {
             this.m_Log.WriteError("OnResultData", "Invalid data received " + e.Content);
-            FireEndWrite(new EventArgsDataReady("Invalid data received " + e.Content.ToString())); 
+            FireEndWriteOrDuplicate(ct, new EventArgsDataReady("Invalid data received " + e.Content.ToString())); 
          }
          else
          {
             this.m_Log.WriteError("OnResultData", "Invalid data received e.Content is null");
-            FireEndWrite(new EventArgsDataReady("Invalid data received e.Content is null")); 
+            FireEndWriteOrDuplicate(ct, new EventArgsDataReady("Invalid data received e.Content is null")); 
          }
 
          if (m_AutoEject)
          {
             m_Encoder.ForwardEject();
          }
+      }
+
+      private void FireEndWriteOrDuplicate(CallType ct, EventArgsDataReady e)
+      {
+         if (ct == CallType.Duplicate)
+            FireEndDuplicate(e);
+         else
+            FireEndWrite(e);
       }
 
       /// <summary>
@@ -1512,7 +1520,7 @@ namespace Fendevan.RKCC.Kernel
                      break;
                   }
 
-                  case ActiveOperationEncoder.Duplicate:
+                  case ActiveOperationEncoder.DuplicateCard:
                   {
                      // Duplicate
                      m_Log.Write("", "Calling DuplicateCard method on key server");

@@ -55,7 +55,7 @@ namespace Fendevan.RKCE.DE5240
             m_pLogFile = new ASTraces();
             m_pLogFile.VersionCreateur = "1.1.0";
             m_pLogFile.Path = m_Config.PathTrace;
-            m_pLogFile.TypeLogFile = ASTraces.WORKFILE.APPEND_LOG_FILE;
+            m_pLogFile.TypeLogFile = ASTraces.WORKFILE.TYPE_LOG;
             m_pLogFile.Prefixe = "ENC";
             m_pLogFile.OrigineFichier = "Fendevan.RKCE.DE5340.dll";
             m_pLogFile.CreateurFichier = "DE5240 Encoder Kernel";
@@ -279,7 +279,7 @@ namespace Fendevan.RKCE.DE5240
                 }
                 if (!string.IsNullOrEmpty(resultData))
                 {
-                    if (m_ActiveOperation == ActiveOperationEncoder.GetCpResVers)
+                    if (m_ActiveOperation == ActiveOperationEncoder.GetVersion)
                     {
                         // for version command, response is terminated by a carriage return (ASCII 0x0D)
                         if (resultData.IndexOf("\r\n", 0) >= 0)
@@ -330,7 +330,7 @@ namespace Fendevan.RKCE.DE5240
             {
                 if (response != null && response.Length > 1)
                 {
-                    if (m_ActiveOperation == ActiveOperationEncoder.GetCpResVers)
+                    if (m_ActiveOperation == ActiveOperationEncoder.GetVersion)
                     {
                         m_pLogFile.Write("", "Response received: " + response, m_ResponseLogColor);
                         m_EncoderVersion = response;
@@ -644,7 +644,7 @@ namespace Fendevan.RKCE.DE5240
                 bool cardIsInInterimPosition = false;
                 string errorText = string.Empty;
                 base.FireMessageEvent(new EventArgsMessage(GetTranslatedText("WAIT_WRITING")));
-                base.FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.StopCardImage));
+                base.FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.Process));
 
                 // Wait a moment before checking in case a card is inside... (just been eject like in auto-write operation)
                 System.Threading.Thread.Sleep(500);
@@ -763,7 +763,7 @@ namespace Fendevan.RKCE.DE5240
                     }
                     else
                     {
-                        m_ActiveOperation = ActiveOperationEncoder.SwallowCardAndReadyToSwallowCard;
+                        m_ActiveOperation = ActiveOperationEncoder.SwallowCard;
                         if (this.m_BreakReadIsActivated)
                         {
                             errorText = breakReadText;
@@ -784,7 +784,7 @@ namespace Fendevan.RKCE.DE5240
                             base.FireMessageEvent(new EventArgsMessage(txtMessage));
 
                             // Notify start of the card & turn the encoder LED on
-                            base.FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.StartCardImage));
+                            base.FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.Insert));
                             //CatalogCode: TSM511. Reason for writing
                             m_pLogFile.Write("", "Turning encoder LED on");
                             SetLight(true, false);
@@ -867,7 +867,7 @@ namespace Fendevan.RKCE.DE5240
                         SendCloseShutterCommand();
                     }
                     this.Busy = false;
-                    base.FireResultDataEvent(new EventArgsResultData(new Exception(errorText), ActiveOperationEncoder.SwallowCardAndReadyToSwallowCard));
+                    base.FireResultDataEvent(new EventArgsResultData(new Exception(errorText), ActiveOperationEncoder.SwallowCard));
                 }
             }
             catch (Exception ex)
@@ -879,7 +879,7 @@ namespace Fendevan.RKCE.DE5240
                 m_pLogFile.WriteWarning("", "Sending CloseShutter command");
                 SendCloseShutterCommand();
                 this.Busy = false;
-                base.FireResultDataEvent(new EventArgsResultData(ex, ActiveOperationEncoder.SwallowCardAndReadyToSwallowCard));
+                base.FireResultDataEvent(new EventArgsResultData(ex, ActiveOperationEncoder.SwallowCard));
             }
             finally
             {
@@ -901,14 +901,14 @@ namespace Fendevan.RKCE.DE5240
             try
             {
                 m_pLogFile.WriteStart("AsyncForwardEject");
-                this.m_ActiveOperation = ActiveOperationEncoder.ForwardEjectCard;
+                this.m_ActiveOperation = ActiveOperationEncoder.ForwardEject;
                 bool cardForwardEjected = false;
                 bool cardForwardEjectCalled = false;
                 string errorText = null;
 
                 BeginTimerFunction(m_FunctionTimeOut, true);
                 base.FireMessageEvent(new EventArgsMessage(""));
-                base.FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.StopCardImage));
+                base.FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.Process));
 
                 // Get current status
                 //CatalogCode: TSM523. Reason for writing
@@ -959,7 +959,7 @@ namespace Fendevan.RKCE.DE5240
                         base.FireMessageEvent(new EventArgsMessage(GetTranslatedText("GET_FC")));
 
                     // Notify end of the card
-                    base.FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.EndCardImage));
+                    base.FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.Eject));
                     //CatalogCode: TSM528. Reason for writing
                     m_pLogFile.Write("", "Turning encoder LED on");
 
@@ -1085,12 +1085,12 @@ namespace Fendevan.RKCE.DE5240
             try
             {
                 m_pLogFile.WriteStart("AsyncBackwardEject");
-                m_ActiveOperation = ActiveOperationEncoder.SwallowCard;
+                m_ActiveOperation = ActiveOperationEncoder.BackwardEject;
                 bool cardBackwardEjected = false;
                 string errorText = null;
 
                 base.FireMessageEvent(new EventArgsMessage(""));
-                base.FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.StopCardImage));
+                base.FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.Process));
 
                 // Get current status
                 //CatalogCode: TSM541. Reason for writing
@@ -1156,7 +1156,7 @@ namespace Fendevan.RKCE.DE5240
             try
             {
                 m_pLogFile.WriteStart("AsyncStartUnstackEjectSequence");
-                this.m_ActiveOperation = ActiveOperationEncoder.UnstackAndEjectSequence;
+                this.m_ActiveOperation = ActiveOperationEncoder.UnstackEjectSequence;
                 this.m_StopUnstackEjectSequence = false;
 
                 //CatalogCode: TSM546. Reason for writing
@@ -1356,13 +1356,13 @@ namespace Fendevan.RKCE.DE5240
 
         private void HandleReturnOnSwallowCardOperation()
         {
-            if (this.AntennaIsControledBy == AntennaControler.Microscope)
+            if (this.AntennaIsControledBy == AntennaControler.EncoderModule)
             {
                 m_pLogFile.WriteHIGHLIGHT("", "Card is in position.");
                 this.Busy = false;
                 base.FireCardInPositionEvent(new EventArgs());
             }
-            else if (this.AntennaIsControledBy == AntennaControler.Kernel)
+            else if (this.AntennaIsControledBy == AntennaControler.AntennaModule)
             {
                 m_ActiveOperation = m_GeneralActiveOperation;
                 m_pLogFile.Write("", "Starting antenna read of the card.");
@@ -1376,13 +1376,13 @@ namespace Fendevan.RKCE.DE5240
         }
         private void HandleReturnOnGetCardFromStackerOperation()
         {
-            if (this.AntennaIsControledBy == AntennaControler.Microscope)
+            if (this.AntennaIsControledBy == AntennaControler.EncoderModule)
             {
                 m_pLogFile.WriteHIGHLIGHT("", "Card is in position.");
                 this.Busy = false;
                 base.FireCardInPositionEvent(new EventArgs());
             }
-            else if (this.AntennaIsControledBy == AntennaControler.Kernel)
+            else if (this.AntennaIsControledBy == AntennaControler.AntennaModule)
             {
                 m_ActiveOperation = m_GeneralActiveOperation;
                 m_pLogFile.Write("", "Starting antenna write on the card.");
@@ -1422,7 +1422,7 @@ namespace Fendevan.RKCE.DE5240
                 try
                 {
                     // TimeOut, active operation
-                    m_ActiveOperation = ActiveOperationEncoder.GetCpResVers;
+                    m_ActiveOperation = ActiveOperationEncoder.GetVersion;
                     this.Busy = true;
 
                     commandExecuted = SendCommand("!V", true);
@@ -1459,7 +1459,7 @@ namespace Fendevan.RKCE.DE5240
                 try
                 {
                     // TimeOut, active operation
-                    m_ActiveOperation = ActiveOperationEncoder.LightOn;
+                    m_ActiveOperation = ActiveOperationEncoder.LightON;
                     this.Busy = true;
 
                     commandExecuted = SetLight(true, true);
@@ -1496,7 +1496,7 @@ namespace Fendevan.RKCE.DE5240
                 try
                 {
                     // TimeOut, active operation
-                    m_ActiveOperation = ActiveOperationEncoder.LightOff;
+                    m_ActiveOperation = ActiveOperationEncoder.LightOFF;
                     this.Busy = true;
 
                     commandExecuted = SetLight(false, true);
@@ -1545,6 +1545,7 @@ namespace Fendevan.RKCE.DE5240
                     {
                         //CatalogCode: TSM579. Reason for error
                         m_pLogFile.WriteException("", ex);
+                        commandExecuted = false;
                     }
                     finally
                     {
@@ -1579,6 +1580,7 @@ namespace Fendevan.RKCE.DE5240
                     {
                         //CatalogCode: TSM532. Reason for error
                         m_pLogFile.WriteException("", ex);
+                        commandExecuted = false;
                     }
                     finally
                     {
@@ -1650,16 +1652,16 @@ namespace Fendevan.RKCE.DE5240
 
             try
             {
-                if (this.Busy && (m_ActiveOperation == ActiveOperationEncoder.SwallowCard || m_ActiveOperation == ActiveOperationEncoder.SwallowCardAndReadyToSwallowCard || m_ActiveOperation == ActiveOperationEncoder.Read))
+                if (this.Busy && (m_ActiveOperation == ActiveOperationEncoder.SwallowCard || m_GeneralActiveOperation == ActiveOperationEncoder.ReadCard))
                 {
                     m_BreakReadIsActivated = true;
                     m_pLogFile.Write("", "m_BreakReadIsActivated = true");
 
-                    if (m_ActiveOperation == ActiveOperationEncoder.SwallowCardAndReadyToSwallowCard)
+                    if (m_ActiveOperation == ActiveOperationEncoder.SwallowCard)
                     {
                         m_pLogFile.Write("", "Cancel waiting for card insertion...");
                         string messageToSend = "X"; 
-                        lock (m_Port)
+                        lock (this)
                         {
                             if (m_Port != null && m_Port.IsOpen)
                             {
@@ -1692,6 +1694,7 @@ namespace Fendevan.RKCE.DE5240
             if (commandExecuted)
             {
                 this.Busy = true;
+                this.m_GeneralActiveOperation = ActiveOperationEncoder.SwallowCard;
                 base.SwallowCard();
 
                 // Be sure break read is not activated...
@@ -1761,7 +1764,7 @@ namespace Fendevan.RKCE.DE5240
             if (commandExecuted)
             {
                 this.Busy = true;
-                this.m_GeneralActiveOperation = ActiveOperationEncoder.Read;
+                this.m_GeneralActiveOperation = ActiveOperationEncoder.ReadCard;
                 base.SwallowCard();
 
                 // Be sure break read is not activated...
@@ -1786,7 +1789,7 @@ namespace Fendevan.RKCE.DE5240
             if (commandExecuted)
             {
                 this.Busy = true;
-                this.m_GeneralActiveOperation = ActiveOperationEncoder.Write;
+                this.m_GeneralActiveOperation = ActiveOperationEncoder.WriteCard;
 
                 // Get track to write...
                 this.m_TextToWrite = null;
@@ -1833,7 +1836,7 @@ namespace Fendevan.RKCE.DE5240
             if (commandExecuted)
             {
                 this.Busy = true;
-                this.m_GeneralActiveOperation = ActiveOperationEncoder.Duplicate;
+                this.m_GeneralActiveOperation = ActiveOperationEncoder.DuplicateCard;
 
                 // Get track to write...
                 this.m_TextToWrite = null;

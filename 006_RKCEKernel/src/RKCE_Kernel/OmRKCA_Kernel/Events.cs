@@ -1,7 +1,5 @@
 using System;
 using Fendevan.Common;
-using Fendevan.Common.DeviceInfo;
-using Fendevan.RKCA.ReadObjects;
 
 namespace Fendevan.RKCE.Kernel
 {

@@ -38,7 +38,7 @@ namespace Fendevan.RKCE.Omron
 		{
 			if(pConfig == null) pConfig = new ConfigOmronKernel();
             m_Config = pConfig;
-            m_ActiveOperation = ActiveOperationEncoder.none;
+            m_ActiveOperation = ActiveOperationEncoder.None;
 			m_DataReadySignal = new AutoResetEvent(false);
 			m_EvtTimer = new AutoResetEvent(false);
 			m_disposed = false;
@@ -50,7 +50,7 @@ namespace Fendevan.RKCE.Omron
 			m_pLogFile = new ASTraces();
 			m_pLogFile.VersionCreateur = "1.1.0";
 			m_pLogFile.Path = pConfig.PathTrace;
-			m_pLogFile.TypeLogFile = (ASTraces.WORKFILE)((int)ASTraces.WORKFILE.SPLITTED_LEVEL_2);
+			m_pLogFile.TypeLogFile = (ASTraces.WORKFILE)((int)ASTraces.WORKFILE.TYPE_LOG);
             m_pLogFile.Prefixe = "OMR";
             m_pLogFile.OrigineFichier = "Fendevan.Devices.EncoderOMR.dll";
             m_pLogFile.CreateurFichier = "Omron Encoder Kernel";
@@ -131,7 +131,7 @@ namespace Fendevan.RKCE.Omron
 							FireMessageEvent(new EventArgsMessage(GetTranslatedText("GET_KEY")));
 						else
 							FireMessageEvent(new EventArgsMessage(GetTranslatedText("GET_FC")));
-						FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.ed_notcard));
+						FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.Eject));
 						TestTimeOutWait(3000);
 					}
 
@@ -209,11 +209,13 @@ namespace Fendevan.RKCE.Omron
             switch (pType)
             {
                 case OmronCardType.siso:
+                case OmronCardType.ctCardIso1:
                     vCommand = READ_TRACK1;
                     m_pLogFile.Write("Read card CMD", "CardType = " + pType.ToString() + " Cmd = " + vCommand);
                     vDataIn = SendCommandAndGetStatus(vTimeOutCall, vCommand, out vDataReceived);
                     break;
                 case OmronCardType.so:
+                case OmronCardType.ctCardIso2:
                 case OmronCardType.oisis:
                 case OmronCardType.soso:
                     vCommand = READ_TRACK2;
@@ -221,6 +223,7 @@ namespace Fendevan.RKCE.Omron
                     vDataIn = SendCommandAndGetStatus(vTimeOutCall, vCommand, out vDataReceived);
                     break;
                 case OmronCardType.os:
+                case OmronCardType.ctCardIso3:
                 case OmronCardType.i:
                 case OmronCardType.iso:
                 case OmronCardType.isos:
@@ -245,16 +248,19 @@ namespace Fendevan.RKCE.Omron
             switch (pType)
             {
                 case OmronCardType.siso:
+                case OmronCardType.ctCardIso1:
                     m_pLogFile.Write("", "SendWriteCardCommand !E1" + ValToEncode);
                     vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!E1" + ValToEncode, out vDataReceived);
                     break;
                 case OmronCardType.so:
+                case OmronCardType.ctCardIso2:
                 case OmronCardType.oisis:
                 case OmronCardType.soso:
                     m_pLogFile.Write("", "SendWriteCardCommand !E2" + ValToEncode);
                     vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!E2" + ValToEncode, out vDataReceived);
                     break;
                 case OmronCardType.os:
+                case OmronCardType.ctCardIso3:
                 case OmronCardType.i:
                 case OmronCardType.iso:
                 case OmronCardType.isos:
@@ -722,7 +728,7 @@ namespace Fendevan.RKCE.Omron
 						{
 							m_pLogFile.Write("", "Card was removed");
 							FireResultDataEvent(new EventArgsResultData("OK", this.m_ActiveOperation));
-							FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.ed_notcard));
+							FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.Eject));
 						}
 						else  // otherwise the card is already in the encoder
 						{
@@ -748,7 +754,7 @@ namespace Fendevan.RKCE.Omron
 			finally
 			{
 				CloseCommunication();
-				m_ActiveOperation = ActiveOperationEncoder.none;
+				m_ActiveOperation = ActiveOperationEncoder.None;
 				Busy = false;
 				m_pLogFile.WriteStop("AsyncForwardEjectTotal");
 			}
@@ -801,7 +807,7 @@ namespace Fendevan.RKCE.Omron
 			finally
 			{
 				CloseCommunication();
-				m_ActiveOperation = ActiveOperationEncoder.none;
+				m_ActiveOperation = ActiveOperationEncoder.None;
 				Busy = false;
 				m_pLogFile.WriteStop("AsyncBackwardEject");
 			}
@@ -848,7 +854,7 @@ namespace Fendevan.RKCE.Omron
 			}
 			finally
 			{
-				m_ActiveOperation = ActiveOperationEncoder.none;
+				m_ActiveOperation = ActiveOperationEncoder.None;
 				Busy = false;
 				m_pLogFile.WriteStop("InternalBackwardEject");
 			}
@@ -906,7 +912,7 @@ namespace Fendevan.RKCE.Omron
 						if (vOldTemp != vTemp)
 						{
 							this.FireMessageEvent(new EventArgsMessage(GetTranslatedText("INSERT_KEY")));
-							FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.ed_cleaning));
+							FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.Insert));
 							vOldTemp = vTemp; // to loop only on modification
 						}
 						blSuccefullCleaning=false;
@@ -936,7 +942,7 @@ namespace Fendevan.RKCE.Omron
 			{
 				CloseCommunication();
 				this.EndTimerWatchCall();
-				m_ActiveOperation = ActiveOperationEncoder.none;
+				m_ActiveOperation = ActiveOperationEncoder.None;
 				Busy = false;
 				m_pLogFile.WriteStop("AsyncClearOmron");
 			}
@@ -998,7 +1004,7 @@ namespace Fendevan.RKCE.Omron
 				CloseCommunication();
 				m_pLogFile.Write("", "Resetting timers...");
 				this.EndTimerWatchCall();
-				this.m_ActiveOperation = ActiveOperationEncoder.none;
+				this.m_ActiveOperation = ActiveOperationEncoder.None;
 				this.Busy = false;
 				m_pLogFile.Write("", "Ending function...");
 				m_pLogFile.WriteStop("AsyncForwardEject");
@@ -1043,10 +1049,10 @@ namespace Fendevan.RKCE.Omron
 						m_pLogFile.Write("", "Card was inserted or was already inside. Start reading...");
 						//Execute the 3 read commands...
 						FireMessageEvent(new EventArgsMessage(GetTranslatedText("WAIT_READING")));
-						FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.ed_reading));
+						FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.Process));
 						
 						// Read main option request if requested
-						if(pOption.MainOptionRead != OmronCardType.unknown)
+						if(pOption.MainOptionRead != OmronCardType.ctNone)
 						{
 							vTemp = SendEmulationCommand(m_CallTimeOut, pOption.MainOptionRead);
 							vTemp = SendReadCardCommand(10*m_CallTimeOut, pOption.MainOptionRead);
@@ -1074,13 +1080,13 @@ namespace Fendevan.RKCE.Omron
 						// Read second option request if requested
 						if(IsCardIn(vTemp) || IsCardOnExit(vTemp))
 						{
-							if(pOption.SecondOptionRead != OmronCardType.unknown)
+							if(pOption.SecondOptionRead != OmronCardType.ctNone)
 							{
 								vTemp = SendEmulationCommand(m_CallTimeOut, pOption.SecondOptionRead);
 								vTemp = SendReadCardCommand(10*m_CallTimeOut, pOption.SecondOptionRead);
 								ProcessStatus(vTemp, true);
 								arResInfos[1].Result = m_DataReceived;
-								if(vTemp == 0 || arResInfos[1].Result == null || arResInfos[1].Result.Length == 0) // if some wrong response
+								if(vTemp == '0' || arResInfos[1].Result == null || arResInfos[1].Result.Length == 0) // if some wrong response
 								{
 									if(arResInfos[1].Result == null)
 										m_pLogFile.WriteError("Read Result", "DataReceived is null value");
@@ -1103,7 +1109,7 @@ namespace Fendevan.RKCE.Omron
 						// Read third option request if requested
 						if(IsCardIn(vTemp) || IsCardOnExit(vTemp))
 						{
-							if(pOption.LastOptionRead != OmronCardType.unknown)
+							if(pOption.LastOptionRead != OmronCardType.ctNone)
 							{
 								vTemp = SendEmulationCommand(m_CallTimeOut, pOption.LastOptionRead);
 								vTemp = SendReadCardCommand(10*m_CallTimeOut, pOption.LastOptionRead);
@@ -1177,7 +1183,7 @@ namespace Fendevan.RKCE.Omron
 							else 
 								FireMessageEvent(new EventArgsMessage(GetTranslatedText("INSERT_FC")));
 
-							FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.ed_cleaning));
+							FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.Insert));
 							if(IsCardIn(vTemp))
 							{
 								m_pLogFile.Write("", "Card already inside.");
@@ -1221,7 +1227,7 @@ namespace Fendevan.RKCE.Omron
 			{
 				CloseCommunication();
 				EndTimerWatchCall();
-				m_ActiveOperation = ActiveOperationEncoder.none;
+				m_ActiveOperation = ActiveOperationEncoder.None;
 				Busy = false;
 				m_pLogFile.WriteStop("AsyncReadCard");
 			}
@@ -1289,10 +1295,10 @@ namespace Fendevan.RKCE.Omron
 							break;
 						}
 						this.FireMessageEvent(new EventArgsMessage(GetTranslatedText("WAIT_WRITING")));
-						FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.ed_writing));
+						FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.Process));
 						// To Write
 						// Write main option request if requested
-						if(pOption.MainOptionWrite.InfoTrack != OmronCardType.unknown)
+						if(pOption.MainOptionWrite.InfoTrack != OmronCardType.ctNone)
 						{
 							this.m_pLogFile.Write("Write card CMD", "CardType: " + pOption.MainOptionWrite.InfoTrack);
 							do // Write card the first time in the achivments, the second time in the encoding channel, and check response
@@ -1320,7 +1326,7 @@ namespace Fendevan.RKCE.Omron
 										if(iCountTry >= iMaxCountTry)
 										{
 											 InternalBackwardEject();
-											this.m_ActiveOperation = ActiveOperationEncoder.encoderWrite;
+											this.m_ActiveOperation = ActiveOperationEncoder.WriteCard;
 											break; // comment mind : we break because if the retry dont work, we dont want to go to other cards too.
 										}
 										else // Retry (very important part)
@@ -1359,7 +1365,7 @@ namespace Fendevan.RKCE.Omron
 							while (iCountTry < iMaxCountTry);
 						}
 						// Write second option request if requested ( no condition to track it fail ))
-						if(pOption.SecondOptionWrite.InfoTrack != OmronCardType.unknown)
+						if(pOption.SecondOptionWrite.InfoTrack != OmronCardType.ctNone)
 						{
 							this.m_pLogFile.Write("Write card CMD", "CardType: " + pOption.SecondOptionWrite.InfoTrack);
 							vTemp = SendEmulationCommand(m_CallTimeOut, pOption.SecondOptionWrite.InfoTrack);
@@ -1392,7 +1398,7 @@ namespace Fendevan.RKCE.Omron
 							}
 						}
 						// Write third option request if requested
-						if(pOption.LastOptionWrite.InfoTrack != OmronCardType.unknown)
+						if(pOption.LastOptionWrite.InfoTrack != OmronCardType.ctNone)
 						{
 							this.m_pLogFile.Write("Write card CMD", "CardType: " + pOption.LastOptionWrite.InfoTrack);
 							vTemp = SendEmulationCommand(m_CallTimeOut, pOption.LastOptionWrite.InfoTrack);
@@ -1440,7 +1446,7 @@ namespace Fendevan.RKCE.Omron
 							this.TestTimeOutWait(3000);
 							this.FireResultDataEvent(new EventArgsResultData(new Exception("[EC_OMRXX]- write key card process failed / unable to write key card"), this.m_ActiveOperation));
 							vTemp = SendCommandAndGetStatus(this.m_CallTimeOut, "!S", out vDataReceived);
-							if(this.IsCardOnExit(vTemp) || vTemp == 0)
+							if(this.IsCardOnExit(vTemp) || vTemp == '0')
 							{
 								m_pLogFile.Write("BackwardEject CMD", "!XR");
 								vTemp=this.SendCommandAndGetStatus(3*m_CallTimeOut, "!XR", out vDataReceived);
@@ -1475,7 +1481,7 @@ namespace Fendevan.RKCE.Omron
 
 				if(!blError)
 				{
-					m_ActiveOperation = ActiveOperationEncoder.encoderWrite;
+					m_ActiveOperation = ActiveOperationEncoder.WriteCard;
 					this.FireResultDataEvent(new EventArgsResultData(arResInfos, this.m_ActiveOperation));
 				}
 				else
@@ -1501,7 +1507,7 @@ namespace Fendevan.RKCE.Omron
 			{
 				this.CloseCommunication();
 				this.EndTimerWatchCall();
-				this.m_ActiveOperation = ActiveOperationEncoder.none;
+				this.m_ActiveOperation = ActiveOperationEncoder.None;
 				this.Busy = false;
 				this.m_pLogFile.WriteStop("AsyncWriteCard");
 			}
@@ -1554,7 +1560,7 @@ namespace Fendevan.RKCE.Omron
 					if(!blBusy)
 					{
 						CloseCommunication();
-						this.m_ActiveOperation = ActiveOperationEncoder.none;
+						this.m_ActiveOperation = ActiveOperationEncoder.None;
 						Busy = false;
 					}
 					m_pLogFile.WriteStop("IsCardInside");
@@ -1609,7 +1615,7 @@ namespace Fendevan.RKCE.Omron
                     if (!blBusy)
                     {
                         CloseCommunication();
-                        this.m_ActiveOperation = ActiveOperationEncoder.none;
+                        this.m_ActiveOperation = ActiveOperationEncoder.None;
                         Busy = false;
                     }
                     m_pLogFile.WriteStop("IsCardInsideOrOnExit");
@@ -1622,7 +1628,7 @@ namespace Fendevan.RKCE.Omron
 			bool blBusy = false;
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.onlineYellowLight;
+			m_ActiveOperation = ActiveOperationEncoder.LightON;
 			bool vDataReceived = false;
 
 			try
@@ -1659,7 +1665,7 @@ namespace Fendevan.RKCE.Omron
 				if(!blBusy)
 				{
 					CloseCommunication();
-					m_ActiveOperation = ActiveOperationEncoder.none;
+					m_ActiveOperation = ActiveOperationEncoder.None;
 					Busy = false;
 				}
 			}
@@ -1670,7 +1676,7 @@ namespace Fendevan.RKCE.Omron
 			bool blBusy = false;
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.onlineValidationLight;
+			m_ActiveOperation = ActiveOperationEncoder.LightOFF;
 			bool vDataReceived = false;
 
 			try
@@ -1706,7 +1712,7 @@ namespace Fendevan.RKCE.Omron
 				if(!blBusy)
 				{
 					CloseCommunication();
-					m_ActiveOperation = ActiveOperationEncoder.none;
+					m_ActiveOperation = ActiveOperationEncoder.None;
 					Busy = false;
 				}
 			}
@@ -1726,7 +1732,7 @@ namespace Fendevan.RKCE.Omron
 			}
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.encoderForward;
+			m_ActiveOperation = ActiveOperationEncoder.ForwardEject;
 
 			try
 			{
@@ -1769,7 +1775,7 @@ namespace Fendevan.RKCE.Omron
 		{
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.encoderForwardTotal;
+			m_ActiveOperation = ActiveOperationEncoder.ForwardEjectTotal;
 			m_pLogFile.WriteStart("ForwardEjectTotal");
 
 			try
@@ -1813,7 +1819,7 @@ namespace Fendevan.RKCE.Omron
 		{
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.encoderBackward;
+			m_ActiveOperation = ActiveOperationEncoder.BackwardEject;
 			m_pLogFile.WriteStart("BackwardEject");
 
 			try
@@ -1856,7 +1862,7 @@ namespace Fendevan.RKCE.Omron
 		{
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.encoderCleaning;
+			m_ActiveOperation = ActiveOperationEncoder.ClearOmron;
 			m_pLogFile.WriteStart("ClearOmron");
 
 			try
@@ -1903,7 +1909,7 @@ namespace Fendevan.RKCE.Omron
 			bool blBusy = false;
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.encoderVersion;
+			m_ActiveOperation = ActiveOperationEncoder.GetVersion;
 			m_pLogFile.WriteStart("GetVersion");
 			bool vDataReceived = false;
 
@@ -1936,7 +1942,7 @@ namespace Fendevan.RKCE.Omron
 				if(!blBusy)
 				{
 					CloseCommunication();
-					m_ActiveOperation = ActiveOperationEncoder.none;
+					m_ActiveOperation = ActiveOperationEncoder.None;
 					Busy = false;
 				}
 				m_pLogFile.WriteStop("GetVersion");
@@ -1975,7 +1981,7 @@ namespace Fendevan.RKCE.Omron
 			OptionReadParams pOption = options as OptionReadParams;
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.encoderRead;
+			m_ActiveOperation = ActiveOperationEncoder.ReadCard;
 			m_pLogFile.WriteStart("ReadCard");
 
 			try
@@ -2037,7 +2043,7 @@ namespace Fendevan.RKCE.Omron
 
 				Busy = true;
 				// To Read
-                this.m_ActiveOperation = ActiveOperationEncoder.encoderRead;
+                this.m_ActiveOperation = ActiveOperationEncoder.ReadCard;
 				if(m_Config.OmronInSimulation)
 				{
 					m_pLogFile.Write("", "Simulation is active");
@@ -2060,7 +2066,7 @@ namespace Fendevan.RKCE.Omron
 					Busy = false;
 					return true;
 				}
-				else if(pOption.MainOptionRead == OmronCardType.unknown && pOption.SecondOptionRead == OmronCardType.unknown  && pOption.LastOptionRead == OmronCardType.unknown)
+				else if(pOption.MainOptionRead == OmronCardType.ctNone && pOption.SecondOptionRead == OmronCardType.ctNone  && pOption.LastOptionRead == OmronCardType.ctNone)
 				{
 					m_pLogFile.WriteError("", "Invalid track request.");
 					base.FireResultDataEvent(new EventArgsResultData(new Exception("Invalid track request"), this.m_ActiveOperation));
@@ -2099,7 +2105,7 @@ namespace Fendevan.RKCE.Omron
 			OptionWriteParams pOption = options as OptionWriteParams;
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.encoderWrite;
+			m_ActiveOperation = ActiveOperationEncoder.WriteCard;
 			m_pLogFile.WriteStart("WriteCard");
 
 			try
@@ -2133,8 +2139,8 @@ namespace Fendevan.RKCE.Omron
 					return true;
 				}
 				else 
-					if((pOption.MainOptionWrite.InfoTrack == OmronCardType.unknown && pOption.SecondOptionWrite.InfoTrack == OmronCardType.unknown  && pOption.LastOptionWrite.InfoTrack == OmronCardType.unknown)
-					|| pOption.CountWrite == 0 || ((pOption.MainOptionWrite.TrackToWrite.Length == 0 && pOption.MainOptionWrite.InfoTrack != OmronCardType.unknown) || (pOption.SecondOptionWrite.TrackToWrite.Length == 0  && pOption.SecondOptionWrite.InfoTrack != OmronCardType.unknown) || (pOption.LastOptionWrite.TrackToWrite.Length == 0 && pOption.LastOptionWrite.InfoTrack != OmronCardType.unknown)))
+					if((pOption.MainOptionWrite.InfoTrack == OmronCardType.ctNone && pOption.SecondOptionWrite.InfoTrack == OmronCardType.ctNone  && pOption.LastOptionWrite.InfoTrack == OmronCardType.ctNone)
+					|| pOption.CountWrite == 0 || ((pOption.MainOptionWrite.TrackToWrite.Length == 0 && pOption.MainOptionWrite.InfoTrack != OmronCardType.ctNone) || (pOption.SecondOptionWrite.TrackToWrite.Length == 0  && pOption.SecondOptionWrite.InfoTrack != OmronCardType.ctNone) || (pOption.LastOptionWrite.TrackToWrite.Length == 0 && pOption.LastOptionWrite.InfoTrack != OmronCardType.ctNone)))
 				{
 					m_pLogFile.WriteError("", "Invalid track request.");
 					base.FireResultDataEvent(new EventArgsResultData(new Exception("Invalid track request"), this.m_ActiveOperation));
@@ -2232,10 +2238,10 @@ namespace Fendevan.RKCE.Omron
 						
 						
 						this.FireMessageEvent(new EventArgsMessage(GetTranslatedText("WAIT_WRITING")));
-						FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.ed_writing));
+						FireImageEvent(new ImageEventArgsDevice(ImageModeDevice.Process));
 						// To Write
 						// Write main option request if requested
-						if(pOption.MainOptionWrite.InfoTrack != OmronCardType.unknown)
+						if(pOption.MainOptionWrite.InfoTrack != OmronCardType.ctNone)
 						{
 							this.m_pLogFile.Write("Write card CMD", "CardType: " + pOption.MainOptionWrite.InfoTrack);
 							do // Write card the first time in the achivments, the second time in the encoding channel, and check response
@@ -2297,7 +2303,7 @@ namespace Fendevan.RKCE.Omron
 							while (iCountTry < iMaxCountTry);
 						}
 						// Write second option request if requested ( no condition to track it fail ))
-						if(pOption.SecondOptionWrite.InfoTrack != OmronCardType.unknown)
+						if(pOption.SecondOptionWrite.InfoTrack != OmronCardType.ctNone)
 						{
 							this.m_pLogFile.Write("Write card CMD", "CardType: " + pOption.SecondOptionWrite.InfoTrack);
 							vTemp = SendEmulationCommand(m_CallTimeOut, pOption.SecondOptionWrite.InfoTrack);
@@ -2330,7 +2336,7 @@ namespace Fendevan.RKCE.Omron
 							}
 						}
 						// Write third option request if requested
-						if(pOption.LastOptionWrite.InfoTrack != OmronCardType.unknown)
+						if(pOption.LastOptionWrite.InfoTrack != OmronCardType.ctNone)
 						{
 							this.m_pLogFile.Write("Write card CMD", "CardType: " + pOption.LastOptionWrite.InfoTrack);
 							vTemp = SendEmulationCommand(m_CallTimeOut, pOption.LastOptionWrite.InfoTrack);
@@ -2378,7 +2384,7 @@ namespace Fendevan.RKCE.Omron
 							this.TestTimeOutWait(3000);
 							this.FireResultDataEvent(new EventArgsResultData(new Exception("Unable to process the request!"),this.m_ActiveOperation));
                             vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
-							if(IsCardOnExit(vTemp) || vTemp == 0) // comment:ceci est facultatif -- permits to unschurk the keycard
+							if(IsCardOnExit(vTemp) || vTemp == '0') // comment:ceci est facultatif -- permits to unschurk the keycard
 							{
 								m_pLogFile.Write("BackwardEject CMD", "!XR");
                                 vTemp = this.SendCommandAndGetStatus(3 * m_CallTimeOut, "!XR", out vDataReceived);
@@ -2411,7 +2417,7 @@ namespace Fendevan.RKCE.Omron
 
 				if(!blError)
 				{
-					m_ActiveOperation = ActiveOperationEncoder.encoderDuplicate;
+					m_ActiveOperation = ActiveOperationEncoder.DuplicateCard;
 					this.FireResultDataEvent(new EventArgsResultData(arResInfos, this.m_ActiveOperation));
 				}
 				else
@@ -2436,7 +2442,7 @@ namespace Fendevan.RKCE.Omron
 			{
 				this.CloseCommunication();
 				this.EndTimerWatchCall();
-				this.m_ActiveOperation = ActiveOperationEncoder.none;
+				this.m_ActiveOperation = ActiveOperationEncoder.None;
 				this.Busy = false;
 				this.m_pLogFile.WriteStop("AsyncDuplicateCard");
 			}
@@ -2447,7 +2453,7 @@ namespace Fendevan.RKCE.Omron
 			OptionDuplicateParams pOption = options as OptionDuplicateParams;
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.encoderDuplicate;
+			m_ActiveOperation = ActiveOperationEncoder.DuplicateCard;
 			m_pLogFile.WriteStart("DuplicateCard");
 
 			try
@@ -2481,12 +2487,12 @@ namespace Fendevan.RKCE.Omron
 					return true;
 				}
 				else 
-					if((pOption.MainOptionWrite.InfoTrack == OmronCardType.unknown
-					&& pOption.SecondOptionWrite.InfoTrack == OmronCardType.unknown
-					&& pOption.LastOptionWrite.InfoTrack == OmronCardType.unknown)
-					|| pOption.CountWrite == 0 || ((pOption.MainOptionWrite.TrackToWrite.Length == 0 && pOption.MainOptionWrite.InfoTrack != OmronCardType.unknown)
-					|| (pOption.SecondOptionWrite.TrackToWrite.Length == 0  && pOption.SecondOptionWrite.InfoTrack != OmronCardType.unknown)
-					|| (pOption.LastOptionWrite.TrackToWrite.Length == 0 && pOption.LastOptionWrite.InfoTrack != OmronCardType.unknown)))
+					if((pOption.MainOptionWrite.InfoTrack == OmronCardType.ctNone
+					&& pOption.SecondOptionWrite.InfoTrack == OmronCardType.ctNone
+					&& pOption.LastOptionWrite.InfoTrack == OmronCardType.ctNone)
+					|| pOption.CountWrite == 0 || ((pOption.MainOptionWrite.TrackToWrite.Length == 0 && pOption.MainOptionWrite.InfoTrack != OmronCardType.ctNone)
+					|| (pOption.SecondOptionWrite.TrackToWrite.Length == 0  && pOption.SecondOptionWrite.InfoTrack != OmronCardType.ctNone)
+					|| (pOption.LastOptionWrite.TrackToWrite.Length == 0 && pOption.LastOptionWrite.InfoTrack != OmronCardType.ctNone)))
 				{
 					m_pLogFile.WriteError("", "Invalid track request.");
 					base.FireResultDataEvent(new EventArgsResultData(new Exception("Invalid track request"), this.m_ActiveOperation));

@@ -820,6 +820,34 @@ namespace Fendevan.RKCC.Test_RKCC
         }
 		#endregion
 
+		private void btnLoadFileConfig_Click(object sender, System.EventArgs e)
+		{
+			OpenFileDialog dlgOpenFile = new OpenFileDialog();
+			dlgOpenFile.Title = "Open Server File Config";
+			dlgOpenFile.Filter = "XML files (*.xml)|*.xml|All files (*.*)|*.*";
+			dlgOpenFile.FilterIndex = 1;
+			dlgOpenFile.FileName = "RKCC*.xml";
+			dlgOpenFile.RestoreDirectory = true;
+			if (dlgOpenFile.ShowDialog() == DialogResult.OK)
+			{
+				ErrorHolder pError = new ErrorHolder();
+				m_InterfaceServerCardCfg = (InterfaceServerCardCfg)SerializableObject.LoadObjectXML(typeof(InterfaceServerCardCfg), dlgOpenFile.FileName, ref pError);
+				if (m_InterfaceServerCardCfg != null)
+				{
+					m_OmronCfg = (ConfigBaseEncoder)m_InterfaceServerCardCfg.EncoderSettingsUsed;
+					m_PropGrd.SelectedObject = m_OmronCfg;
+
+					lblEncoderTypeValue.Text = m_InterfaceServerCardCfg.EncoderType.ToString();
+					lblEncoderControledByValue.Text = m_InterfaceServerCardCfg.EncoderIsControledBy.ToString();
+					lblEncoderControledBy.Visible = lblEncoderControledByValue.Visible = lblEncoderType.Visible = lblEncoderTypeValue.Visible = true;
+
+					btnLoadFileConfig.Visible = false;
+					btnRunModule.Visible = true;
+				}
+				else MessageBox.Show("Error : " + pError.ErrorMessage, "Invalid File Content!", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
+		}
+
 		private void btnCreateFileConfig_Click(object sender, System.EventArgs e)
 		{
 			m_OmronCfg			= new Fendevan.RKCE.Kernel.ConfigOmronKernel();
@@ -852,9 +880,9 @@ namespace Fendevan.RKCC.Test_RKCC
 				ChangeStateControlsOnTestTab(true);
                 m_TabControl.SelectedIndex              = 1;
 
-				ChangeStateLeftButtons(true, m_InterfaceServerCardCfg.EncoderIsControledBy == EncodingControler.BYENCODER);
+				ChangeStateLeftButtons(true, m_InterfaceServerCardCfg.EncoderIsControledBy == EncodingControler.KeyServerModule);
 
-                if (m_InterfaceServerCardCfg.EncoderIsControledBy == EncodingControler.BYSERVER)
+                if (m_InterfaceServerCardCfg.EncoderIsControledBy == EncodingControler.EncoderModule)
                     rbReadCard_Click(null, null);
 			}
 			else
@@ -1091,7 +1119,7 @@ namespace Fendevan.RKCC.Test_RKCC
 
 		private void ChangeStateControlsOnTestTab(bool state)
 		{
-			if (!state || m_InterfaceServerCardCfg.EncoderIsControledBy == EncodingControler.BYSERVER)
+			if (!state || m_InterfaceServerCardCfg.EncoderIsControledBy == EncodingControler.EncoderModule)
 			{
                 foreach (Control control in tbpTest.Controls)
                     control.Enabled = state;

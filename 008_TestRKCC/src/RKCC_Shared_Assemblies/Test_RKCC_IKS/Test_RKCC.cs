@@ -675,6 +675,7 @@ namespace Fendevan.RKCC.Test_RKCC
 
 		private void btnCreateFileConfig_Click(object sender, System.EventArgs e)
 		{
+			m_InterfaceServerCardCfg = new InterfaceServerCardCfg();
 			m_ServerSettings = new ServerSettings();
 
 			this.m_PropGrd.SelectedObject = m_ServerSettings;
@@ -725,7 +726,7 @@ namespace Fendevan.RKCC.Test_RKCC
 				logger.VersionCreateur = "1.1.0";
 				logger.Path = @"C:\Fendevan\logfiles\";
 				logger.Prefixe = "KEY";
-				logger.TypeLogFile = ASTraces.WORKFILE.PROD;
+				logger.TypeLogFile = ASTraces.WORKFILE.TYPE_LOG;
 				logger.OrigineFichier = "InterfServCard";
 				logger.CreateurFichier = "InterfServCard";
 
@@ -755,7 +756,7 @@ namespace Fendevan.RKCC.Test_RKCC
 				this.m_PropGrd.Enabled = false;
 
 				this.m_TabControl.SelectedIndex = 1;
-				ChangeStateLeftButtons(true, m_InterfaceServerCardCfg.EncoderIsControledBy == EncodingControler.WorkstationCard);
+				ChangeStateLeftButtons(true, m_InterfaceServerCardCfg.EncoderIsControledBy == EncodingControler.KeyServerModule);
 				this.radioButton2.Checked = true;
 			}
 			else
@@ -776,7 +777,7 @@ namespace Fendevan.RKCC.Test_RKCC
 				//Response from AsyncEncodeString, AsyncDuplicateString or GetVersion method
 				switch (e.CallingMode)
 				{
-					case CallType.Encode:
+					case CallType.Write:
 						//AsyncEncodeString
 						AddLineToLog("Encode Track : " + e.Item.ToString());
 						break;
@@ -800,7 +801,7 @@ namespace Fendevan.RKCC.Test_RKCC
 			{
 				InfoClientKeyBase info;
 				//Response from AsyncDecodeString
-				if (e.CallingMode == CallType.Decode)
+				if (e.CallingMode == CallType.Read)
 				{
 					info = (InfoClientKeyBase)e.Item;
 					AddLineToLog("Response : InfoClientKeyBase");
@@ -865,7 +866,7 @@ namespace Fendevan.RKCC.Test_RKCC
 					this.lblTransactionId.Enabled =
 					this.txtTansactionId.Enabled = radioButton4.Checked;
 
-                if (m_InterfaceServerCardCfg.EncoderIsControledBy == EncodingControler.KeyServer)
+                if (m_InterfaceServerCardCfg.EncoderIsControledBy == EncodingControler.EncoderModule)
                 {
                     this.btnAsyncEncodeString.Enabled = radioButton1.Checked;
                     this.btnAsyncDecodeString.Enabled = radioButton2.Checked;

@@ -48,7 +48,7 @@ namespace Fendevan.RKCE.Kernel
 		public OmrResultInfoTrack(OmronCardType InfoTrack)
 		{
 			m_InfoTrack = InfoTrack;
-			if (InfoTrack != OmronCardType.None)
+			if (InfoTrack != OmronCardType.ctNone)
 				m_Result = "FAIL"; // default
 			else
 				m_Result = "";
@@ -150,7 +150,7 @@ namespace Fendevan.RKCE.Kernel
 		/// </summary>
 		public OmrInfoWriteTrack()
 		{
-			m_InfoTrack = OmronCardType.None;
+			m_InfoTrack = OmronCardType.ctNone;
 			m_TrackToWrite = "";
 			m_Index = 0;
 		}
@@ -514,8 +514,8 @@ namespace Fendevan.RKCE.Kernel
 		public OptionReadParams(OmronCardType pMainOptionRead, bool pAutoEject)
 		{
 			m_MainOptionRead = pMainOptionRead;
-			m_SecondOptionRead = OmronCardType.None;
-			m_LastOptionRead = OmronCardType.None;
+			m_SecondOptionRead = OmronCardType.ctNone;
+			m_LastOptionRead = OmronCardType.ctNone;
 			m_AutoEject = pAutoEject;
 		}
 
@@ -530,11 +530,11 @@ namespace Fendevan.RKCE.Kernel
 			m_MainOptionRead = pMainOptionRead;
 
 			if (pSecondOptionRead == pMainOptionRead)
-				m_SecondOptionRead = OmronCardType.None;
+				m_SecondOptionRead = OmronCardType.ctNone;
 			else
 				m_SecondOptionRead = pSecondOptionRead;
 
-			m_LastOptionRead = OmronCardType.None;
+			m_LastOptionRead = OmronCardType.ctNone;
 			m_AutoEject = pAutoEject;
 		}
 
@@ -550,12 +550,12 @@ namespace Fendevan.RKCE.Kernel
 			m_MainOptionRead = pMainOptionRead;
 
 			if (pSecondOptionRead == pMainOptionRead)
-				m_SecondOptionRead = OmronCardType.None;
+				m_SecondOptionRead = OmronCardType.ctNone;
 			else
 				m_SecondOptionRead = pSecondOptionRead;
 
 			if (pLastOptionRead == pMainOptionRead || pLastOptionRead == pSecondOptionRead)
-				m_LastOptionRead = OmronCardType.None;
+				m_LastOptionRead = OmronCardType.ctNone;
 			else
 				m_LastOptionRead = pLastOptionRead;
 

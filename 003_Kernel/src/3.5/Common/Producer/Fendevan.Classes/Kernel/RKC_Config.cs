@@ -86,7 +86,7 @@ namespace Fendevan.RKCA.Kernel
 
         public ConfigProActiveKernel()
         {
-            m_BaudRates = BaudRates.br_38400;
+            m_BaudRates = BaudRates.br38400;
             m_CardType = RFIDCardTypes.MifareUltralight;
             m_Simulation = RFIDSimulation.SimulateNone;
             m_SimulationDecodedString = "04DE2B7999B20180AA480000AB06BE1A";
