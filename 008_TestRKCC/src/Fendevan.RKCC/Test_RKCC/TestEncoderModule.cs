@@ -867,6 +867,11 @@ namespace Fendevan.RKCC.Test_RKCC
 			m_OmronKernel		= Fendevan.RKCC.Kernel.InterfaceServerCardNET.CreateEncoder(m_InterfaceServerCardCfg.EncoderLibrary, m_OmronCfg);
 			if (m_OmronKernel != null)
 			{
+				//antenna settings, as InterfaceServerCardNET hands them on
+				m_OmronKernel.AntennaIsControledBy	= m_InterfaceServerCardCfg.AntennaIsControledBy;
+				m_OmronKernel.AntennaLibrary		= m_InterfaceServerCardCfg.AntennaLibrary;
+				m_OmronKernel.AntennaSettingsUsed	= m_InterfaceServerCardCfg.AntennaSettingsUsed as Fendevan.RKCA.Kernel.ConfigBaseAntenna;
+				m_OmronKernel.CreateAntenna();
 
 				//instances des evenements
 				m_OmronKernel.OnMessage				+= new Fendevan.RKCE.Kernel.MessageEvent(m_OmronKernel_OnMessage);
