@@ -9,16 +9,13 @@ using System.Threading;
 
 namespace Fendevan.Stubs
 {
-	public class DE5240Device : IDisposable
+	public class DE5240Device : SerialDevice
 	{
 		// status bits as DE5240Kernel reads them (bit 6 set keeps the byte printable)
 		const int PRINTABLE = 64, JAM = 16, BUSY = 8, FEW_CARDS = 4, CARD_AT_EXIT = 2, CARD_INSIDE = 1;
 		const string ACK = "\x06\r";
 		public const int FewCards = 30;
 
-		private PtyLink m_Link;
-		private Thread m_Thread;
-		private volatile bool m_Running;
 		private bool m_WaitingCard;		// an accept command (!E) waits for the customer's card
 
 		public int Stacker;				// cards left in the stacker
@@ -28,36 +25,10 @@ namespace Fendevan.Stubs
 		public bool Light;
 		public int TakeAfterPolls = 3;	// status polls before the customer takes a card at the exit
 		private int m_ExitPolls;
-		public bool PoweredOff;			// commands are read and left unanswered
-		public Action<string> Log;		// each command and its answer (repeats shown once)
-		private string m_LastLog;
 
-		public DE5240Device(int port, string folder, int stacker)
+		public DE5240Device(int port, string folder, int stacker) : base(port, folder)
 		{
 			Stacker = stacker;
-			m_Link = new PtyLink(port, folder);
-		}
-
-		public string LinkPath { get { return m_Link.LinkPath; } }
-
-		public void Start()
-		{
-			m_Running = true;
-			m_Thread = new Thread(Run) { IsBackground = true };
-			m_Thread.Start();
-		}
-
-		public void Stop()
-		{
-			m_Running = false;
-			if (m_Thread != null)
-				m_Thread.Join();
-			m_Link.Dispose();
-		}
-
-		public void Dispose()
-		{
-			Stop();
 		}
 
 		// The customer inserts a card: swallowed if an accept command waits, else held until the next one
@@ -89,26 +60,6 @@ namespace Fendevan.Stubs
 					+ " offered=" + CardOffered + " waiting=" + m_WaitingCard + " light=" + (Light ? "on" : "off");
 		}
 
-		private void Run()
-		{
-			while (m_Running)
-			{
-				string command = m_Link.ReadLine(200);
-				if (command != null)
-					lock (this)
-						Reply(command, PoweredOff ? null : Answer(command));
-			}
-		}
-
-		private void Reply(string command, string answer)
-		{
-			if (answer != null)
-				m_Link.Write(answer);
-			string line = "<- " + command + (answer == null ? "" : "   -> " + answer.Replace("\x06", "ACK ").Replace("\r", "\\r").Replace("\n", "\\n"));
-			if (Log != null && line != m_LastLog)
-				Log(m_LastLog = line);
-		}
-
 		private string StatusReply()
 		{
 			int status = PRINTABLE | (CardInside ? CARD_INSIDE : 0) | (CardOnExit ? CARD_AT_EXIT : 0) | (Stacker < FewCards ? FEW_CARDS : 0);
@@ -124,7 +75,7 @@ namespace Fendevan.Stubs
 		}
 
 		// The dispenser's answer to one command; null for commands without answer
-		public string Answer(string command)
+		public override string Answer(string command)
 		{
 			lock (this)
 			{

@@ -8,15 +8,12 @@ using System.Threading;
 
 namespace Fendevan.Stubs
 {
-	public class OmronDevice : IDisposable
+	public class OmronDevice : SerialDevice
 	{
 		// status bits as OmronKernel reads them
 		const int STACKER_IN_ORDER = 64, STACKER_EMPTY = 32, STACKER_LOW = 16, CARD_IN = 8, CARD_AT_EXIT = 4, CARD_READ = 2, CARD_WRITTEN = 1;
 		public const int LowLevel = 10;
 
-		private PtyLink m_Link;
-		private Thread m_Thread;
-		private volatile bool m_Running;
 
 		public int Stacker;				// blank cards left in the stacker
 		public int Captured;			// cards taken back into the encoder
@@ -24,36 +21,10 @@ namespace Fendevan.Stubs
 		public string[] AtExit;			// tracks 1-3 of the card at the front slot, null when none
 		public int Emulation;			// last emulation mode (!Q0-!Q6)
 		public bool HighDensity, Light;
-		public bool PoweredOff;			// commands are read and left unanswered
-		public Action<string> Log;		// each command and its answer (repeats shown once)
-		private string m_LastLog;
 
-		public OmronDevice(int port, string folder, int stacker)
+		public OmronDevice(int port, string folder, int stacker) : base(port, folder)
 		{
 			Stacker = stacker;
-			m_Link = new PtyLink(port, folder);
-		}
-
-		public string LinkPath { get { return m_Link.LinkPath; } }
-
-		public void Start()
-		{
-			m_Running = true;
-			m_Thread = new Thread(Run) { IsBackground = true };
-			m_Thread.Start();
-		}
-
-		public void Stop()
-		{
-			m_Running = false;
-			if (m_Thread != null)
-				m_Thread.Join();
-			m_Link.Dispose();
-		}
-
-		public void Dispose()
-		{
-			Stop();
 		}
 
 		// A customer puts a card in the front slot (for reading or cleaning)
@@ -86,24 +57,8 @@ namespace Fendevan.Stubs
 			return card == null ? "none" : "[" + string.Join("|", card) + "]";
 		}
 
-		private void Run()
-		{
-			while (m_Running)
-			{
-				string command = m_Link.ReadLine(200);
-				if (command == null)
-					continue;
-				string answer = PoweredOff ? null : Answer(command);
-				if (answer != null)
-					m_Link.Write(answer + "\r");
-				string line = "<- " + command + (answer == null ? "" : "   -> " + answer);
-				if (Log != null && line != m_LastLog)
-					Log(m_LastLog = line);
-			}
-		}
-
-		// The encoder's answer to one command: status byte then data; null for commands without answer
-		public string Answer(string command)
+		// The encoder's answer to one command: status byte, data and CR; null for commands without answer
+		public override string Answer(string command)
 		{
 			lock (this)
 			{
@@ -180,7 +135,7 @@ namespace Fendevan.Stubs
 					default:
 						return null;
 				}
-				return ((char)(Status() | flags)).ToString() + data;
+				return ((char)(Status() | flags)).ToString() + data + "\r";
 			}
 		}
 
