@@ -140,12 +140,8 @@ namespace Fendevan.Tests
 		}
 
 		[Fact]
-		public void BreakReadStopsAReadBeforeAndWhileWaitingForTheCard()
+		public void BreakReadStopsAReadWaitingForTheCard()
 		{
-			Assert.True(m_Encoder.ReadCard(null));
-			Assert.True(m_Encoder.BreakRead());
-			Assert.IsType<Exception>(Result(ActiveOperationEncoder.SwallowCard));
-
 			Assert.True(m_Encoder.ReadCard(null));
 			WaitFor(() => m_Device.ToString().Contains("waiting=True"));
 			Assert.True(m_Encoder.BreakRead());

@@ -153,6 +153,8 @@ namespace Fendevan.Tests
 				WaitLog(form, "CardIsOutEvent : Result = OK");
 
 				device.Insert(card[0], card[1], card[2]);		// the customer brings the card back
+				DateTime settle = DateTime.Now.AddSeconds(1);	// the encoder reports the eject before it is free again
+				WaitFor(() => DateTime.Now > settle, "");
 				Field<RadioButton>(form, "rbReadCard").Checked = true;
 				Field<CheckBox>(form, "chkAutoEject").Checked = false;
 				Click(form, "btnReadCard");
