@@ -79,8 +79,8 @@ namespace Fendevan.Tests
 		private static OptionWriteParams WriteOptions(bool autoEject, params string[] tracks)
 		{
 			OptionWriteParams options = new OptionWriteParams(1, autoEject);
-			// a main track in an Omron format (track 3) and the two ISO tracks the screen offers as extra tracks
-			OmronCardType[] types = { OmronCardType.iso, OmronCardType.ctCardIso1, OmronCardType.ctCardIso2 };
+			// a main track in a badge format (VingCard: emulation !Q2, track 3) and the two ISO tracks the screen offers as extra tracks
+			OmronCardType[] types = { OmronCardType.ctBadgeVingCard, OmronCardType.ctCardIso1, OmronCardType.ctCardIso2 };
 			OmrInfoWriteTrack[] write = { options.MainOptionWrite, options.SecondOptionWrite, options.LastOptionWrite };
 			for (int i = 0; i < tracks.Length; i++)
 			{
@@ -113,7 +113,7 @@ namespace Fendevan.Tests
 			Assert.Equal(4, m_Device.Stacker);
 			m_Device.Insert(card[0], card[1], card[2]);
 
-			Assert.True(m_Encoder.ReadCard(new OptionReadParams(OmronCardType.iso, OmronCardType.ctCardIso1, OmronCardType.ctCardIso2, false)));
+			Assert.True(m_Encoder.ReadCard(new OptionReadParams(OmronCardType.ctBadgeVingCard, OmronCardType.ctCardIso1, OmronCardType.ctCardIso2, false)));
 			OmrResultInfoTrack[] read = Tracks(WaitResult(ActiveOperationEncoder.ReadCard));
 			Assert.Equal(new string[] { "1234567890", "ROOM101", "987654" },
 				new string[] { read[0].Result, read[1].Result, read[2].Result });
@@ -134,7 +134,8 @@ namespace Fendevan.Tests
 			Start(5);
 			Assert.True(m_Encoder.WriteCard(WriteOptions(false, "55555")));
 			Tracks(WaitResult(ActiveOperationEncoder.WriteCard));
-			Assert.NotNull(m_Device.Inside);
+			Assert.Equal(new string[] { "", "", "55555" }, m_Device.Inside);
+			Assert.Equal(2, m_Device.Emulation);	// VingCard badges are written in emulation !Q2 on track 3
 
 			m_CustomerTakesCard = true;
 			Assert.True(m_Encoder.ForwardEject());

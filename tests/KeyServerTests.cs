@@ -103,12 +103,21 @@ namespace Fendevan.Tests
 		}
 
 		[Fact]
-		public void DuplicateCard_EndsInEndDuplicateEvent()
+		public void DuplicateCard_EndsInEndDuplicateEvent_ThenEjectsTheCard()
 		{
 			Run(null);
-			Assert.True(m_Server.DuplicateCard(Reservation("101")));
+			m_Server.CardIsOutEvent += delegate(EventArgsDataReady e) { Add("CardIsOut", e); };
+			InfoEncodeKey resa = Reservation("101");
+			resa.AutoEject = true;
+			Assert.True(m_Server.DuplicateCard(resa));
 			Assert.Equal("OK", Next("Duplicate"));
-			Assert.Equal("1010001", m_Device.Inside[1]);
+			DateTime end = DateTime.Now.AddSeconds(30);
+			while (m_Device.AtExit == null && DateTime.Now < end)
+				Thread.Sleep(50);
+			Assert.Equal("1010001", m_Device.Take()[1]);	// the customer takes the duplicate
+			lock (m_Events)
+				m_Events.RemoveAt(0);
+			Assert.Equal("OK", Next("CardIsOut"));
 		}
 
 		[Fact]
@@ -158,7 +167,7 @@ namespace Fendevan.Tests
 				Assert.IsType<ConfigISOServer>(cfg.LoyaltyCardSettings[0].ServerConfig);
 				if (file == "RKCC_Omron.xml")
 				{
-					Assert.Equal(OmronCardType.so, cfg.KeysSettings.CardType);
+					Assert.Equal(OmronCardType.ctCardIso2, cfg.KeysSettings.CardType);
 					Assert.Equal(3, Assert.IsType<ConfigOmronKernel>(cfg.EncoderSettingsUsed).Port);
 					Assert.Equal(AntennaControler.EncoderModule, cfg.AntennaIsControledBy);
 				}

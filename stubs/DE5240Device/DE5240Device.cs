@@ -164,7 +164,7 @@ namespace Fendevan.Stubs
 						lock (device)
 							device.Stacker = int.Parse(line.Substring(8));
 					if (line != "")
-						Console.WriteLine(device);
+						Console.WriteLine(device.ToString());
 				}
 			}
 		}

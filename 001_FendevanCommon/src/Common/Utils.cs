@@ -43,19 +43,7 @@ namespace Fendevan.Common
 		ctBadgeSaflok,
 		ctBadgeAtlas,
 		ctDenyFontaine,
-		ctRFID,
-		siso,
-		so,
-		oisis,
-		isos,
-		os,
-		this_is,
-		i,
-		iso,
-		osis,
-		this_is_this,
-		soso,
-		atlas
+		ctRFID
 	}
 
     [XmlType("ServerCardType")]

@@ -159,40 +159,40 @@ namespace Fendevan.RKCE.Omron
 			bool vDataReceived = false;
 			switch (pType)
 			{
-				case OmronCardType.siso:
-                case OmronCardType.so:
-                case OmronCardType.oisis:
+				case OmronCardType.ctCardIso1:
+                case OmronCardType.ctCardIso2:
+                case OmronCardType.ctLoyaltyCardSolvator:
 					m_pLogFile.Write("", "Emulation mode set to !Q0");
 					vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q0",out vDataReceived);
 
 					break;
-				case OmronCardType.isos:
+				case OmronCardType.ctCardIso3:
 					m_pLogFile.Write("", "Emulation mode set to !Q1");
 					vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q1",out vDataReceived);
 					break;
-				case OmronCardType.os:
-                case OmronCardType.this_is:
+				case OmronCardType.ctBadgeVingCard:
+                case OmronCardType.ctBadgeTesa:
 					m_pLogFile.Write("", "Emulation mode set to !Q2");
 					vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q2",out vDataReceived);
 					break;
-				case OmronCardType.i:
+				case OmronCardType.ctBadgeUnican:
 					m_pLogFile.Write("", "Emulation mode set to !Q3");
 					vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q3",out vDataReceived);
 					break;
-                case OmronCardType.iso:
-                case OmronCardType.osis:
+                case OmronCardType.ctBadgeInhova:
+                case OmronCardType.ctBadgeOnity:
                     m_pLogFile.Write("", "Emulation mode set to !Q4");
                     vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q4", out vDataReceived);
                     break;
-                case OmronCardType.this_is_this:
+                case OmronCardType.ctBadgeSaflok:
                     m_pLogFile.Write("", "Emulation mode set to !Q5");
                     vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q5", out vDataReceived);
                     break;
-                case OmronCardType.soso:
+                case OmronCardType.ctDenyFontaine:
                     m_pLogFile.Write("", "Emulation mode set to !Q6");
                     vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q6", out vDataReceived);
                     break;
-                case OmronCardType.atlas:
+                case OmronCardType.ctBadgeAtlas:
                     m_pLogFile.Write("", "No emulation send in Ilco kaba Atlas format");
                     break;
 
@@ -208,29 +208,26 @@ namespace Fendevan.RKCE.Omron
             
             switch (pType)
             {
-                case OmronCardType.siso:
                 case OmronCardType.ctCardIso1:
                     vCommand = READ_TRACK1;
                     m_pLogFile.Write("Read card CMD", "CardType = " + pType.ToString() + " Cmd = " + vCommand);
                     vDataIn = SendCommandAndGetStatus(vTimeOutCall, vCommand, out vDataReceived);
                     break;
-                case OmronCardType.so:
                 case OmronCardType.ctCardIso2:
-                case OmronCardType.oisis:
-                case OmronCardType.soso:
+                case OmronCardType.ctLoyaltyCardSolvator:
+                case OmronCardType.ctDenyFontaine:
                     vCommand = READ_TRACK2;
                     m_pLogFile.Write("Read card CMD", "CardType = " + pType.ToString() + " Cmd = " + vCommand);
                     vDataIn = SendCommandAndGetStatus(vTimeOutCall, vCommand, out vDataReceived);
                     break;
-                case OmronCardType.os:
+                case OmronCardType.ctBadgeVingCard:
+                case OmronCardType.ctBadgeUnican:
+                case OmronCardType.ctBadgeInhova:
                 case OmronCardType.ctCardIso3:
-                case OmronCardType.i:
-                case OmronCardType.iso:
-                case OmronCardType.isos:
-                case OmronCardType.osis:
-                case OmronCardType.this_is:
-                case OmronCardType.this_is_this:
-                case OmronCardType.atlas:
+                case OmronCardType.ctBadgeOnity:
+                case OmronCardType.ctBadgeTesa:
+                case OmronCardType.ctBadgeSaflok:
+                case OmronCardType.ctBadgeAtlas:
                     vCommand = READ_TRACK3;
                     m_pLogFile.Write("Read card CMD", "CardType = " + pType.ToString() + " Cmd = " + vCommand);
                     vDataIn = SendCommandAndGetStatus(vTimeOutCall, vCommand, out vDataReceived);
@@ -247,27 +244,24 @@ namespace Fendevan.RKCE.Omron
 			bool vDataReceived = false;
             switch (pType)
             {
-                case OmronCardType.siso:
                 case OmronCardType.ctCardIso1:
                     m_pLogFile.Write("", "SendWriteCardCommand !E1" + ValToEncode);
                     vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!E1" + ValToEncode, out vDataReceived);
                     break;
-                case OmronCardType.so:
                 case OmronCardType.ctCardIso2:
-                case OmronCardType.oisis:
-                case OmronCardType.soso:
+                case OmronCardType.ctLoyaltyCardSolvator:
+                case OmronCardType.ctDenyFontaine:
                     m_pLogFile.Write("", "SendWriteCardCommand !E2" + ValToEncode);
                     vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!E2" + ValToEncode, out vDataReceived);
                     break;
-                case OmronCardType.os:
+                case OmronCardType.ctBadgeVingCard:
+                case OmronCardType.ctBadgeUnican:
+                case OmronCardType.ctBadgeInhova:
                 case OmronCardType.ctCardIso3:
-                case OmronCardType.i:
-                case OmronCardType.iso:
-                case OmronCardType.isos:
-                case OmronCardType.osis:
-                case OmronCardType.this_is:
-                case OmronCardType.this_is_this:
-                    case OmronCardType.atlas:
+                case OmronCardType.ctBadgeOnity:
+                case OmronCardType.ctBadgeTesa:
+                case OmronCardType.ctBadgeSaflok:
+                    case OmronCardType.ctBadgeAtlas:
                     m_pLogFile.Write("", "SendWriteCardCommand !E3" + ValToEncode);
                     vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!E3" + ValToEncode, out vDataReceived);
                     break;
@@ -280,7 +274,7 @@ namespace Fendevan.RKCE.Omron
         {
             switch (pType)
             {
-                case OmronCardType.atlas:
+                case OmronCardType.ctBadgeAtlas:
                     if (pChWrongStatus == 'H')
                     {
                         m_pLogFile.WriteError("Encoder return an error status", "Error Status=" + pChWrongStatus);
@@ -297,25 +291,25 @@ namespace Fendevan.RKCE.Omron
                     else
                         m_pLogFile.WriteError("", "Encoder return an unknown error status ");
                     break;
-                case OmronCardType.siso:
+                case OmronCardType.ctCardIso1:
                     break;
-                case OmronCardType.so:
+                case OmronCardType.ctCardIso2:
                     break;
-                case OmronCardType.os:
+                case OmronCardType.ctBadgeVingCard:
                     break;
-                case OmronCardType.i:
+                case OmronCardType.ctBadgeUnican:
                     break;
-                case OmronCardType.iso:
+                case OmronCardType.ctBadgeInhova:
                     break;
-                case OmronCardType.isos:
+                case OmronCardType.ctCardIso3:
                     break;
-                case OmronCardType.osis:
+                case OmronCardType.ctBadgeOnity:
                     break;
-                case OmronCardType.this_is:
+                case OmronCardType.ctBadgeTesa:
                     break;
-                case OmronCardType.this_is_this:
+                case OmronCardType.ctBadgeSaflok:
                     break;
-                case OmronCardType.soso:
+                case OmronCardType.ctDenyFontaine:
                     break;
             }
         }
@@ -709,8 +703,8 @@ namespace Fendevan.RKCE.Omron
 							m_pLogFile.Write("", "Card is on exit. Making a fake read.");
                             try
                             {
-                                vTemp = this.SendEmulationCommand(this.m_CallTimeOut, OmronCardType.so);
-                                vTemp = this.SendReadCardCommand(10 * m_CallTimeOut, OmronCardType.so);
+                                vTemp = this.SendEmulationCommand(this.m_CallTimeOut, OmronCardType.ctCardIso2);
+                                vTemp = this.SendReadCardCommand(10 * m_CallTimeOut, OmronCardType.ctCardIso2);
                             }
                             catch (Exception ex)
                             {
@@ -1307,7 +1301,7 @@ namespace Fendevan.RKCE.Omron
 								iCountTry++; // not a read card loop
 								vTemp = SendEmulationCommand(m_CallTimeOut, pOption.MainOptionWrite.InfoTrack);
 								vTemp = this.SendWriteCardCommand(15 * m_CallTimeOut, pOption.MainOptionWrite.InfoTrack, pOption.MainOptionWrite.TrackToWrite);
-								if(pOption.MainOptionWrite.InfoTrack == OmronCardType.osis)
+								if(pOption.MainOptionWrite.InfoTrack == OmronCardType.ctBadgeOnity)
 									vTemp = 'I';
 								else
 									this.ProcessStatus(vTemp, true);
@@ -2414,6 +2408,7 @@ namespace Fendevan.RKCE.Omron
 				}
 				m_pLogFile.Write("", "Send Command LightsOFF(!Y)");
 				this.m_Communication.SendCommand("!Y");
+				this.Busy = false;
 
 				if(!blError)
 				{
