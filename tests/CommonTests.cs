@@ -151,5 +151,76 @@ namespace Fendevan.Tests
 			Assert.Equal(1, table.Rows.Count);
 			Assert.Equal("Smith", table.Rows[0]["fldValues"]);
 		}
+
+		#region Collection editor of the property grids
+
+		// the editor as CustomEditorCollection opens it for an array property with [TypeCollection(type)]
+		private static Fendevan.Common.Editors.EditorCollectionService Edit(Array value, Type type)
+		{
+			return new Fendevan.Common.Editors.EditorCollectionService(value, new Fendevan.Common.Editors.TypeCollectionAttribute(type), null, null);
+		}
+
+		// the grid item of the Value of a string, int or double item
+		private class ItemValue : System.Windows.Forms.GridItem
+		{
+			private object m_Value;
+			public ItemValue(object value) { m_Value = value; }
+			public override System.Windows.Forms.GridItemCollection GridItems { get { return null; } }
+			public override System.Windows.Forms.GridItemType GridItemType { get { return System.Windows.Forms.GridItemType.Property; } }
+			public override string Label { get { return "Value"; } }
+			public override System.Windows.Forms.GridItem Parent { get { return null; } }
+			public override System.ComponentModel.PropertyDescriptor PropertyDescriptor
+			{
+				get { return System.ComponentModel.TypeDescriptor.GetProperties(typeof(Fendevan.Common.Editors.StringEx))["Value"]; }
+			}
+			public override object Value { get { return m_Value; } }
+			public override bool Select() { return false; }
+		}
+
+		// the user types a value for the item shown in the editor's grid: the grid sets it, then tells the editor
+		private static void TypeValue(Fendevan.Common.Editors.EditorCollectionService editor, string value)
+		{
+			System.Windows.Forms.PropertyGrid grid = (System.Windows.Forms.PropertyGrid)editor.Controls.Find("propgrdModify", true)[0];
+			Fendevan.Common.Editors.StringEx item = (Fendevan.Common.Editors.StringEx)grid.SelectedObject;
+			string old = item.Value;
+			item.Value = value;
+			Call(editor, "propgrdModify_PropertyValueChanged", grid, new System.Windows.Forms.PropertyValueChangedEventArgs(new ItemValue(value), old));
+		}
+
+		private static void Call(object form, string handler, params object[] args)
+		{
+			form.GetType().GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(form, args);
+		}
+
+		[Fact]
+		public void CollectionEditor_GivesBackTheItemsInTheirOrder_NullEntriesIncluded()
+		{
+			string[] days = { "Mon", "Tue", "Wed", "Thu", "Fri", "Sat", "Sun" };
+			Assert.Equal(days, Edit(days, typeof(string)).FinalResult);
+			string[] notes = { "quiet room", null, "late arrival" };
+			Assert.Equal(notes, Edit(notes, typeof(string)).FinalResult);
+		}
+
+		[Fact]
+		public void CollectionEditor_OfNumbers_AddsZero_AndTakesNoText()
+		{
+			Fendevan.Common.Editors.EditorCollectionService editor = Edit(new int[] { 7 }, typeof(int));
+			Call(editor, "btnAddControl_Click", null, EventArgs.Empty);
+			Assert.Equal(new int[] { 7, 0 }, editor.FinalResult);
+			TypeValue(editor, "eight");
+			Assert.Equal(new int[] { 7, 0 }, editor.FinalResult);
+			TypeValue(editor, "8");
+			Assert.Equal(new int[] { 7, 8 }, editor.FinalResult);
+		}
+
+		[Fact]
+		public void CollectionEditor_ValueSetToNull()
+		{
+			Fendevan.Common.Editors.EditorCollectionService editor = Edit(new string[] { "101" }, typeof(string));
+			TypeValue(editor, null);
+			Assert.Equal(new string[] { null }, editor.FinalResult);
+		}
+
+		#endregion
 	}
 }

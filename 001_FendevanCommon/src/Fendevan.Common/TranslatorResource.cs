@@ -113,15 +113,18 @@ namespace Fendevan.Common
             {
                 if (p_sLocationResource == null || p_sResourceDLL == null || p_sLocationResource.Length == 0 || p_sResourceDLL.Length == 0)
                     return null;
-                AssemblyResources resources = (AssemblyResources)m_HTResourceAssemblies[p_sResourceDLL];
-
-                if (resources == null)
+                lock (m_HTResourceAssemblies)
                 {
-                    resources = new AssemblyResources(p_sResourceDLL);
-                    m_HTResourceAssemblies.Remove(p_sResourceDLL);
-                    m_HTResourceAssemblies.Add(p_sResourceDLL, resources);
+                    AssemblyResources resources = (AssemblyResources)m_HTResourceAssemblies[p_sResourceDLL];
+
+                    if (resources == null)
+                    {
+                        resources = new AssemblyResources(p_sResourceDLL);
+                        m_HTResourceAssemblies.Remove(p_sResourceDLL);
+                        m_HTResourceAssemblies.Add(p_sResourceDLL, resources);
+                    }
+                    return resources[p_sLocationResource];
                 }
-                return resources[p_sLocationResource];
             }
             catch (System.Exception e)
             {

@@ -59,12 +59,14 @@ namespace Fendevan.Common.Editors
 				return value;
 			string[] codes = TranslatorResource.GetAllInternalKeys(location.DLLResource, location.Location);
 			Array.Sort(codes);
-			ListBox list = new ListBox();
-			list.Items.AddRange(codes);
-			list.SelectedItem = value;
-			list.Click += delegate { edSvc.CloseDropDown(); };
-			edSvc.DropDownControl(list);
-			return list.SelectedItem != null ? list.SelectedItem : value;
+			using (ListBox list = new ListBox())
+			{
+				list.Items.AddRange(codes);
+				list.SelectedItem = value;
+				list.Click += delegate { edSvc.CloseDropDown(); };
+				edSvc.DropDownControl(list);
+				return list.SelectedItem != null ? list.SelectedItem : value;
+			}
 		}
 
 		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Collections;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Reflection;
@@ -18,7 +19,7 @@ namespace Fendevan.Common.Editors
         private System.Windows.Forms.PropertyGrid propgrdModify;
         private Object m_Parent;
         private Hashtable m_ValuesOld;
-        private Hashtable m_ValuesNew;
+        private OrderedDictionary m_ValuesNew;
         private Hashtable m_NewKeys;
         private Type m_ObjectType;
         private Type m_BaseObjectType;
@@ -33,7 +34,7 @@ namespace Fendevan.Common.Editors
             m_SetParent = pSetPar;
             m_ObjectType = pTypeInfo.TypeInstance;
             m_ValuesOld = new Hashtable();
-            m_ValuesNew = new Hashtable();
+            m_ValuesNew = new OrderedDictionary();
             m_NewKeys = new Hashtable();
             m_Parent = pTypeInfo.ParentObject;
             //
@@ -52,7 +53,7 @@ namespace Fendevan.Common.Editors
                     StringEx[] vData = new StringEx[vCol.Count];
                     int vIndex = 0;
                     foreach (Object vItem in vCol)
-                        vData[vIndex++] = new StringEx(vItem.ToString());
+                        vData[vIndex++] = new StringEx(vItem == null ? null : vItem.ToString());
                     pValue = vData;
                 }
             }
@@ -302,7 +303,7 @@ namespace Fendevan.Common.Editors
                 ObjectHolder vHolder = (ObjectHolder)lstControls.Items[lstControls.SelectedIndex];
                 propgrdModify.SelectedObject = vHolder.Value;
 			}
-            else propgrdModify.SelectedObject = -1;
+            else propgrdModify.SelectedObject = null;
 		}
 
         protected override bool ProcessDialogKey(Keys keyData)
@@ -370,7 +371,7 @@ namespace Fendevan.Common.Editors
                         m_NewKeys.Clear();
                     }
                 }
-                else if (m_ObjectType == typeof(StringEx)) ((StringEx)vCreatedObj).Value = vNewName;
+                else if (m_ObjectType == typeof(StringEx)) ((StringEx)vCreatedObj).Value = (m_BaseObjectType == typeof(string)) ? vNewName : "0";
                 if (m_SetParent != null)
                 {
                     if (m_SetParent.SetParent)
@@ -405,6 +406,12 @@ namespace Fendevan.Common.Editors
                     ObjectHolder vHolder = (ObjectHolder)lstControls.Items[vIndx];
                     lstControls.Items.RemoveAt(vIndx);
                     m_ValuesNew.Remove(vHolder.Name);
+                    if (m_UniqueProp.ValUnique)
+                    {
+                        PropertyDescriptor vPropUni = TypeDescriptor.GetProperties(vHolder.Value)[m_UniqueProp.PropNameUnique];
+                        if ((vPropUni != null) && (vPropUni.GetValue(vHolder.Value) != null))
+                            m_NewKeys.Remove(vPropUni.GetValue(vHolder.Value).ToString());
+                    }
                     if (lstControls.Items.Count != 0)
                     {
                         if (vIndx != 0) lstControls.SelectedIndex = vIndx - 1;
@@ -429,9 +436,23 @@ namespace Fendevan.Common.Editors
         private void propgrdModify_PropertyValueChanged(object s, PropertyValueChangedEventArgs e)
         {
             String vOldKeyValue = "";
-            String vNewKeyValue = e.ChangedItem.Value.ToString();
+            String vNewKeyValue = "";
+            if (e.ChangedItem.Value != null) vNewKeyValue = e.ChangedItem.Value.ToString();
             if (e.OldValue != null) vOldKeyValue = e.OldValue.ToString();
             Object vObj = propgrdModify.SelectedObject;
+            // the items of an int or double collection are edited as text: a text that is not a number becomes 0, as in an added item
+            if ((m_BaseObjectType != null) && (m_BaseObjectType != typeof(string)))
+            {
+                try
+                {
+                    Convert.ChangeType(vNewKeyValue, m_BaseObjectType);
+                }
+                catch
+                {
+                    vNewKeyValue = "0";
+                    ((StringEx)vObj).Value = vNewKeyValue;
+                }
+            }
             if (m_UniqueProp.ValUnique && (m_UniqueProp.PropNameUnique == e.ChangedItem.PropertyDescriptor.Name))
             {
                 m_NewKeys.Remove(vOldKeyValue);

@@ -61,6 +61,7 @@ namespace Fendevan.Common
         /// </summary>
         static string last_time = "";
         static int counter=0;
+        static object counterLock = new object();
         public enum WORKFILE
         {
             TYPE_LOG = 0,
@@ -249,7 +250,7 @@ namespace Fendevan.Common
             string Entete;
             string FichierTrace;
             int OpenMode;
-            NomFichier = PrefixeTrace;
+            Prefixe = PrefixeTrace;
             FichierTrace = NomFichier;
             if (File.Exists(FichierTrace))
             {
@@ -317,7 +318,7 @@ namespace Fendevan.Common
 		public void EcrireEnteteTrace(string PrefixeTrace)
 		{
 			int OpenMode = 0;
-			NomFichier = PrefixeTrace;
+			Prefixe = PrefixeTrace;
 			string Entete = FormaterEnteteFichier() + m_RF;
 			string FichierTrace = NomFichier;
             AppendLineToFile (ref FichierTrace, OpenMode, ref Entete);
@@ -350,7 +351,7 @@ namespace Fendevan.Common
 
         public void EcrireTrace(string PrefixeTrace, string Acteur, string Action)
         {
-            NomFichier = PrefixeTrace;
+            Prefixe = PrefixeTrace;
             Save(Acteur, Action);
         }
         public void WriteTag(string p_sMethod, string p_sMsg, string p_sPath)
@@ -475,23 +476,27 @@ namespace Fendevan.Common
             string dateFile="";
 
             string uriFile = String.Empty;
+            Stream writer = null;
             try
             {
                 XmlSerializer xmlSerializer = new XmlSerializer(objToWrite.GetType ());
-                dateFile = System.DateTime.Now.ToString(NAME_STRXML);
-                if (dateFile == last_time)
+                lock (counterLock)
                 {
-                    counter++;
-                    dateFile += System.Convert.ToString(counter);
-                }
-                else
-                {
-                    last_time = dateFile;
-                    counter = 0;
+                    dateFile = System.DateTime.Now.ToString(NAME_STRXML);
+                    if (dateFile == last_time)
+                    {
+                        counter++;
+                        dateFile += System.Convert.ToString(counter);
+                    }
+                    else
+                    {
+                        last_time = dateFile;
+                        counter = 0;
+                    }
                 }
 
                 uriFile = ADDITIONAL_STRXML + FPrefixe + TypeInOut + dateFile + EXTENSION_XML;
-                Stream writer = new FileStream (FRacineFichier + uriFile, FileMode.Create);
+                writer = new FileStream (FRacineFichier + uriFile, FileMode.Create);
                 if (writer != null)
                 {
                     XmlTextWriterNoNamespace xmlWriter = new XmlTextWriterNoNamespace(writer, new UTF8Encoding());
@@ -503,6 +508,7 @@ namespace Fendevan.Common
             catch
             {
                 uriFile = null;
+                if (writer != null) writer.Close();
             }
             return uriFile;
         }
@@ -518,22 +524,27 @@ namespace Fendevan.Common
         public string SerializeObjectXML(object objToWrite, string TypeInOut, string serializingNamespace)
         {
             string uriFile = null;
+            Stream writer = null;
             try
             {
                 XmlSerializer xmlSerializer = new XmlSerializer(objToWrite.GetType(), serializingNamespace);
-                string dateFile= System.DateTime.Now.ToString(NAME_STRXML);
-                if (dateFile == last_time)
+                string dateFile;
+                lock (counterLock)
                 {
-                    counter++;
-                    dateFile += System.Convert.ToString(counter);
-                }
-                else
-                {
-                    last_time = dateFile;
-                    counter = 0;
+                    dateFile= System.DateTime.Now.ToString(NAME_STRXML);
+                    if (dateFile == last_time)
+                    {
+                        counter++;
+                        dateFile += System.Convert.ToString(counter);
+                    }
+                    else
+                    {
+                        last_time = dateFile;
+                        counter = 0;
+                    }
                 }
                 uriFile = ADDITIONAL_STRXML + FPrefixe + TypeInOut + dateFile + EXTENSION_XML;
-                Stream writer = new FileStream(FRacineFichier + uriFile, FileMode.Create);
+                writer = new FileStream(FRacineFichier + uriFile, FileMode.Create);
                 if (writer != null)
                 {
                     XmlTextWriter xmlWriter = new XmlTextWriter(writer, new UTF8Encoding());
@@ -546,6 +557,7 @@ namespace Fendevan.Common
             catch
             {
                 uriFile = null;
+                if (writer != null) writer.Close();
             }
             return uriFile;
         }
@@ -562,7 +574,21 @@ namespace Fendevan.Common
             string uriFile = null;
             try
             {
-                string dateFile = System.DateTime.Now.ToString(NAME_STRXML);
+                string dateFile;
+                lock (counterLock)
+                {
+                    dateFile = System.DateTime.Now.ToString(NAME_STRXML);
+                    if (dateFile == last_time)
+                    {
+                        counter++;
+                        dateFile += System.Convert.ToString(counter);
+                    }
+                    else
+                    {
+                        last_time = dateFile;
+                        counter = 0;
+                    }
+                }
                 uriFile = ADDITIONAL_STRXML + FPrefixe + TypeInOut + dateFile + EXTENSION_XML;
                 Stream writer = new FileStream(FRacineFichier + uriFile, FileMode.Create);
                 if (writer != null)

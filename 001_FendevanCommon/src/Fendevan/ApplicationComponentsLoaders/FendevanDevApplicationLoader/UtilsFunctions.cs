@@ -45,7 +45,7 @@ namespace Fendevan.Common
 			object retObj =null;
 
 			if((newObjType == typeof(uint)) || (newObjType == typeof(int)) || (newObjType == typeof(double))
-				|| (newObjType == typeof(ushort)) || (newObjType == typeof(short)) || (newObjType == typeof(long)) || (newObjType == typeof(float))  || (newObjType == typeof(decimal)) || (newObjType == typeof(ulong)))
+				|| (newObjType == typeof(ushort)) || (newObjType == typeof(short)) || (newObjType == typeof(long)) || (newObjType == typeof(float))  || (newObjType == typeof(decimal)) || (newObjType == typeof(ulong)) || (newObjType == typeof(byte)))
 			{
 				retObj = Convert.ChangeType(@"0", newObjType);
 			}
@@ -53,7 +53,7 @@ namespace Fendevan.Common
 			{
 				retObj = false;
 			}
-			else if((newObjType == typeof(byte)) || (newObjType == typeof(char)))
+			else if(newObjType == typeof(char))
 			{
 				retObj = ' ';
 			}
@@ -573,7 +573,11 @@ namespace Fendevan.Common
 					//simple iteration (of course it must be mod (50000))
 				}while(!NoPropAvailable || Idxs[step] > 50000);
 			}
-			catch{}
+			catch(Exception e)
+			{
+				ErrorHolder err = new ErrorHolder();
+				err.FillWithException(e);
+			}
 		}
 
 		/// <summary>
@@ -843,7 +847,11 @@ namespace Fendevan.Common
 				}
 				tmpdt.Rows.Add(VALS);
 			}
-			catch{}
+			catch(Exception e)
+			{
+				ErrorHolder err = new ErrorHolder();
+				err.FillWithException(e);
+			}
 			return tmpdt;
 		}
 
@@ -914,7 +922,11 @@ namespace Fendevan.Common
 					//simple iteration (of course it must be mod (50000))
 				}while(!NoPropAvailable || Idxs[step] > 50000);
 			}
-			catch{}
+			catch(Exception e)
+			{
+				ErrorHolder err = new ErrorHolder();
+				err.FillWithException(e);
+			}
 			return tmpdt;
 		}
 		
@@ -933,7 +945,11 @@ namespace Fendevan.Common
 			int fcount = 0;
 			foreach(DynamicField fld in pCardPol.FieldsList) 
 			{
-				if(fld == null || fld.Item == null) continue;
+				if(fld == null || fld.Item == null)
+				{
+					ii++;
+					continue;
+				}
 				object tmpVal = null;
 				bool tmpNoPropAvailable = false;
 				if(fld.DynamicFieldType == DynamicFieldType.DICTPROPHIERARCHYFIELD || fld.DynamicFieldType == DynamicFieldType.PROPHIERARCHYFIELD)

@@ -227,18 +227,22 @@ namespace Fendevan.Common
 
         public void SerializeObject(string filename)
         {
-            TextWriter writer = new StreamWriter(filename);
-            XmlSerializer xsl = new XmlSerializer(typeof(XMLRegCardConfigTable));
-            xsl.Serialize(writer, this);
-            writer.Close();
+            using (TextWriter writer = new StreamWriter(filename))
+            {
+                XmlSerializer xsl = new XmlSerializer(typeof(XMLRegCardConfigTable));
+                xsl.Serialize(writer, this);
+                writer.Close();
+            }
         }
         public static XMLRegCardConfigTable DeSerializeObject(string filename)
         {
-            TextReader reader = new StreamReader(filename);
-            XmlSerializer xsl = new XmlSerializer(typeof(XMLRegCardConfigTable));
-            XMLRegCardConfigTable _ValRef = (XMLRegCardConfigTable)xsl.Deserialize(reader);
-            reader.Close();
-            return _ValRef;
+            using (TextReader reader = new StreamReader(filename))
+            {
+                XmlSerializer xsl = new XmlSerializer(typeof(XMLRegCardConfigTable));
+                XMLRegCardConfigTable _ValRef = (XMLRegCardConfigTable)xsl.Deserialize(reader);
+                reader.Close();
+                return _ValRef;
+            }
         }
         public void BindObjects(RegCardConfigTable pValRef)
         {
