@@ -65,14 +65,18 @@ namespace Fendevan.Tests
 
 		// Starts the program as a user does (its main window lists the plug-ins beside Test_RKCC.exe, which only a
 		// process started from that folder sees), presses the keys, closes it with its Close button (Alt+C): the choice saved
-		private static string RunMainWindow(string keys)
+		private static string RunMainWindow(string keys, string folder = ".")
 		{
-			using (Process program = Process.Start(new ProcessStartInfo("mono", "Test_RKCC.exe") { UseShellExecute = false }))
+			using (Process program = Process.Start(new ProcessStartInfo("mono", "Test_RKCC.exe") { UseShellExecute = false, WorkingDirectory = folder }))
 			{
 				Process xdotool = Process.Start("xdotool", "search --sync --onlyvisible --name \"^Test Room Key Card Modules$\" windowfocus --sync " + keys + " key alt+c");
-				Assert.True(xdotool.WaitForExit(30000) && program.WaitForExit(30000), "the main window didn't close");
+				bool closed = xdotool.WaitForExit(30000) && program.WaitForExit(30000);
+				if (!closed)
+					program.Kill();
+				Assert.True(closed, "the main window didn't close");
+				Assert.Equal(0, program.ExitCode);
 			}
-			return File.ReadAllText("Test_RKCC.xml");
+			return File.ReadAllText(Path.Combine(folder, "Test_RKCC.xml"));
 		}
 
 		[Fact]
@@ -93,6 +97,25 @@ namespace Fendevan.Tests
 			{
 				File.Delete("Test_RKCC.xml");
 				File.Delete("RKCC_Second.dll");
+			}
+		}
+
+		[Fact]
+		public void MainWindow_WithNoKeyServerPlugIn_ClosesWithItsCloseButton()
+		{
+			// the program and the libraries it needs, without the key-server plug-ins (the kernel only)
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(folder);
+			try
+			{
+				foreach (string file in Directory.GetFiles(".", "*.*"))
+					if (file.EndsWith(".dll") && (!Path.GetFileName(file).StartsWith("RKCC_") || file.EndsWith("RKCC_Kernel.dll")) || file.EndsWith("Test_RKCC.exe"))
+						File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
+				Assert.Contains("ClassInfo=\"\"", RunMainWindow("", folder));		// nothing to choose: nothing chosen
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
 			}
 		}
 

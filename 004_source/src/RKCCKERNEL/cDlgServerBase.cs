@@ -586,7 +586,7 @@ namespace Fendevan.RKCC.Kernel
                     // Restore.
                     val = valL;
                 }
-                if (!val.ToLower().EndsWith(".dll"))
+                if (val.Length != 0 && !val.ToLower().EndsWith(".dll"))
                 {
                     // bad format.
                     m_AssemblyName = val + ".dll";

@@ -215,6 +215,8 @@ namespace Fendevan.RKCC.Test_RKCC
 		private void SetupRoomKeyAccessLibrary()
 		{
 			// Setup the room key access library assembly section
+			if( m_pRoomKeyAccessLibrary == null )
+				m_pRoomKeyAccessLibrary = new RoomKeyAccessLibrary();
 			m_pRoomKeyAccessLibrary.AssemblyName = cbxAssemblyName.Text;
 			m_pRoomKeyAccessLibrary.ClassInfo	 = cbxClassInfo.Text;
 		}
@@ -266,13 +268,14 @@ namespace Fendevan.RKCC.Test_RKCC
 				{
 					string[]	sAssemblyList;
 					int			i, j;
-					sAssemblyList = new string[sAssemblyFilenames.Length - 1];
+					sAssemblyList = new string[sAssemblyFilenames.Length];
 					for( i=0, j=0; i<sAssemblyFilenames.Length; i++ )
 					{
 						// We remove the kernel
 						if( sAssemblyFilenames[i].IndexOf("RKCC_Kernel") == -1 )
 							sAssemblyList[j++] = Path.GetFileName(sAssemblyFilenames[i]);
 					}
+					Array.Resize(ref sAssemblyList, j);
 					return sAssemblyList;
 				}
 				else
@@ -332,9 +335,9 @@ namespace Fendevan.RKCC.Test_RKCC
 				string[]	pListOfClassInfo;
 				// Try to figure it out the class info
 				pListOfClassInfo = ScanObjectsLib(cbxAssemblyName.Text, "Fendevan.RKCC.Kernel.BaseServerCard");
+				cbxClassInfo.Items.Clear();
 				if( pListOfClassInfo != null  &&  pListOfClassInfo.Length > 0 )
 				{
-					cbxClassInfo.Items.Clear();
 					foreach(string sItem in pListOfClassInfo)
 						cbxClassInfo.Items.Add(sItem);
 					cbxClassInfo.SelectedIndex = 0;

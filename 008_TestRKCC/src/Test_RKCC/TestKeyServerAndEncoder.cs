@@ -655,6 +655,7 @@ namespace Fendevan.RKCC.Test_RKCC
 				}
 				else MessageBox.Show("Error : " + pError.ErrorMessage, "Invalid File Content!",MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
+			dlgOpenFile.Dispose();
 
 			if (m_InterfaceServerCardCfg!=null)
 			{
@@ -706,6 +707,7 @@ namespace Fendevan.RKCC.Test_RKCC
 				groupBox2.Enabled = true;
 				ChangeStateLeftButtons(true);
 				rbReadCard.Checked = true;
+				rb_CheckedChanged(rbReadCard, EventArgs.Empty);		// no change event when still checked from the previous run
 			}
 			else MessageBox.Show(this,"Unable to create the server key","Error");
 		}

@@ -523,6 +523,7 @@ namespace Fendevan.RKCC.Kernel
       {
          AutoResetEvent waitForEvent = new AutoResetEvent(false);
          waitForEvent.WaitOne(milisec, false);
+         waitForEvent.Close();
       }
 
       #region Public Function
@@ -740,9 +741,7 @@ namespace Fendevan.RKCC.Kernel
              case EncodingControler.KeyServerModule:
                 {
                     this.m_ActiveOperation = ActiveOperationEncoder.WriteCard;
-                    m_Encoder.GetCardFromStacker();
-
-                    return true;
+                    return m_Encoder.GetCardFromStacker();
                 }
             default:
                return true;

@@ -846,6 +846,7 @@ namespace Fendevan.RKCC.Test_RKCC
 				}
 				else MessageBox.Show("Error : " + pError.ErrorMessage, "Invalid File Content!", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
+			dlgOpenFile.Dispose();
 		}
 
 		private void btnCreateFileConfig_Click(object sender, System.EventArgs e)

@@ -659,6 +659,7 @@ namespace Fendevan.RKCC.Test_RKCC
                 }
 
 			}
+			file.Dispose();
 
 			if(m_ServerSettings != null)
 			{
@@ -747,6 +748,8 @@ namespace Fendevan.RKCC.Test_RKCC
 				catch (Exception ex)
 				{
 					MessageBox.Show(ex.Message, "Invalid parameters", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					m_Server.Dispose();
+					m_Server = null;
 					return;
 				}
 
@@ -758,6 +761,7 @@ namespace Fendevan.RKCC.Test_RKCC
 				this.m_TabControl.SelectedIndex = 1;
 				ChangeStateLeftButtons(true, m_InterfaceServerCardCfg.EncoderIsControledBy == EncodingControler.KeyServerModule);
 				this.radioButton2.Checked = true;
+				radioButton_CheckedChanged(radioButton2, EventArgs.Empty);	// no change event when still checked from the previous run
 			}
 			else
 			{
