@@ -51,7 +51,7 @@ namespace Fendevan.RKCC.Kernel
 				{
 					assemblyName = saveName ;
 				}
-				if( !assemblyName.ToLower().EndsWith( ".dll" ))
+				if( assemblyName.Length != 0 && !assemblyName.ToLower().EndsWith( ".dll" ))
 					m_AssemblyName = assemblyName +".dll" ; 
 				else
 					m_AssemblyName = assemblyName ; 

@@ -145,7 +145,7 @@ namespace Fendevan.RKCE.Kernel
 					newValue = oldDll;
 				}
 
-				if (!newValue.ToLower().EndsWith(".dll"))
+				if (newValue.Length != 0 && !newValue.ToLower().EndsWith(".dll"))
 					m_AssemblyName = newValue+".dll";
 				else
 					m_AssemblyName = newValue;
