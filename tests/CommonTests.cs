@@ -51,6 +51,25 @@ namespace Fendevan.Tests
 			EventTicket ticketBack = (EventTicket)RoundTrip(ticket, dir);
 			Assert.Equal("101", ticketBack.Body.KioskTransaction.RoomNumber);
 			Assert.Equal("paper out", ticketBack.Body.KioskTransaction.Print.Error_Message);
+
+			// element text of the root element after its namespace declarations
+			Guest guest = new Guest();
+			guest.Name = "Jones";
+			Assert.Equal("Jones", ((Guest)RoundTrip(guest, dir)).Name);
+		}
+
+		[Fact]
+		public void SettingsFileFreedAfterBadLoadAndReadWhileOpenElsewhere()
+		{
+			string file = Path.Combine(NewFolder(), "Guest.xml");
+			File.WriteAllText(file, "<Guest><Name>Jones</Name>");
+			ErrorHolder err = new ErrorHolder();
+			Assert.Null(SerializableObject.LoadObjectXML(typeof(Guest), file, ref err));
+			// the file can be corrected after a failed load
+			File.WriteAllText(file, "<Guest><Name>Jones</Name></Guest>");
+			// and loaded while another reader has it open
+			using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+				Assert.Equal("Jones", ((Guest)SerializableObject.LoadObjectXML(typeof(Guest), file, ref err)).Name);
 		}
 
 		[Fact]
@@ -93,6 +112,17 @@ namespace Fendevan.Tests
 			Assert.NotEqual(number, crypted);
 			Assert.Equal(number, new SecurityEncript("20240115").DecryptString(crypted));
 			Assert.Equal("XXXXXXXXXXXX1234", Utils.HandleCCNumber(new SecurityEncript(), eCCLogType.Partial, number));
+		}
+
+		[Fact]
+		public void CardTrackDecryptedWhateverItsLengthAndNullWhenUnreadable()
+		{
+			SecurityEncript cipher = new SecurityEncript("20240115");
+			string track = "%B4111111111111234^SMITH/JOHN MR^27121010000000000000000?";
+			string crypted = cipher.EncryptString(track);
+			Assert.Equal(track, cipher.DecryptString(crypted));
+			Assert.Null(new SecurityEncript("20240116").DecryptString(crypted));
+			Assert.Null(cipher.DecryptString("4111-1111-1111-1234"));
 		}
 
 		[Fact]

@@ -11,7 +11,7 @@
     {
       public enum COMMAND { NONE=0,SELECT,INSERT,UPDATE,DELETE };
 
-      static private OleDbDataReader m_oleDbDataReader = null;
+      private OleDbDataReader   m_oleDbDataReader = null;
       static private ErrorHolder m_Error = null;
       static public  ErrorHolder InternalErrorTracer { set { m_Error=value; } get { return m_Error; } }
       private const string m_InvalidDataSetStr ="Invalid InternalDataSet";
@@ -19,7 +19,7 @@
       private const string m_ReadOnlyTableStr  ="InternalTable ReadOnly";
 
       private OleDbConnection   m_LocalConnection = null;
-      static private DataSet    m_InternalDataSet = null;
+      private DataSet           m_InternalDataSet = new DataSet();
       private OleDbDataAdapter  m_InternalAdapter = null;
       private COMMAND           m_ActiveCommand   = COMMAND.NONE;
       private int               m_RowAffected     = 0;
@@ -27,9 +27,7 @@
 
       static WOleDbTable()
       {
-        m_oleDbDataReader = null;
         m_Error=null;
-        m_InternalDataSet = new DataSet();
       }
 
       public WOleDbTable(OleDbConnection conn,string sTableName,string sTableSelect)

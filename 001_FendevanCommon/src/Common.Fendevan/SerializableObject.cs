@@ -207,7 +207,7 @@ namespace Fendevan.Common
                     return null;
                 }
 
-                fs = new FileStream(szExt, System.IO.FileMode.Open);
+                fs = new FileStream(szExt, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 
                 if (fs != null)
                 {
@@ -220,6 +220,7 @@ namespace Fendevan.Common
             }
             catch( Exception ex)
             {
+                if (fs != null) fs.Close();
                 if (errHold != null) errHold.FillWithError(ex.Message + " / File:" + filename);
             }
 
@@ -258,13 +259,13 @@ namespace Fendevan.Common
                         return null;
                     }
 
-                    fs = new FileStream(szExt, System.IO.FileMode.Open);
+                    fs = new FileStream(szExt, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 
 
                     if (fs != null)
                     {
 
-                        myError = errHold;
+                        myError = (errHold != null) ? errHold : new ErrorHolder();
 
                         XmlTextReader textReader = new XmlTextReader(fs);
                         XmlValidatingReader Reader = new XmlValidatingReader(textReader);
@@ -290,6 +291,7 @@ namespace Fendevan.Common
                 }
                 catch( Exception ex)
                 {
+                    if (fs != null) fs.Close();
                     if (errHold != null) errHold.FillWithError(ex.Message + " / File:" + filename);
                 }
             }
@@ -325,7 +327,7 @@ namespace Fendevan.Common
 
                     if (XSDfile != "")
                     {
-                        myError = errHold;
+                        myError = (errHold != null) ? errHold : new ErrorHolder();
                         XmlValidatingReader Reader = new XmlValidatingReader(textReader);
                         Reader.Schemas.Add("", XSDfile);
                         Reader.ValidationType = ValidationType.Schema;
@@ -436,6 +438,7 @@ namespace Fendevan.Common
         {
             if (!m_IgnoreNext)
                 base.WriteEndAttribute();
+            m_IgnoreNext = false;
 
 
         }

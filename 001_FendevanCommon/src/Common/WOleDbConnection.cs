@@ -30,13 +30,11 @@ namespace Fendevan.Common
 
 				StringBuilder strBuild = new StringBuilder();
 
-				strBuild.AppendFormat( "Provider={0};Password=\"{1}\";User ID={2};Data Source={3};Mode={4}",
-					Provider,
-					Password,
-					UserID,
-					DatabaseName,
-					Mode
-					);
+				DbConnectionStringBuilder.AppendKeyValuePair(strBuild, "Provider", Provider);
+				DbConnectionStringBuilder.AppendKeyValuePair(strBuild, "Password", Password);
+				DbConnectionStringBuilder.AppendKeyValuePair(strBuild, "User ID", UserID);
+				DbConnectionStringBuilder.AppendKeyValuePair(strBuild, "Data Source", DatabaseName);
+				DbConnectionStringBuilder.AppendKeyValuePair(strBuild, "Mode", Mode);
 				oledbCnx.ConnectionString = strBuild.ToString();
 
 

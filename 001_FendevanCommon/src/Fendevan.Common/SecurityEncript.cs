@@ -38,7 +38,7 @@ namespace Fendevan.Common
 			m_Key = new byte[16];
 			m_Code = new byte[8];
 			m_aEnc = new ASCIIEncoding();
-			FillData(key);
+			CodeEncode = key;
 		}
 		#endregion
 
@@ -77,9 +77,8 @@ namespace Fendevan.Common
             {
                 // To prevent random size encoding, we precede string with is length over 5 bytes -> 0000123Test.....
                 pString = string.Format("{0,5:00000}", pString.Length) + pString;
-                byte[] rgbInput = new byte[pString.Length];
                 // Encode data
-                m_aEnc.GetBytes(pString, 0, pString.Length, rgbInput, 0);
+                byte[] rgbInput = Encoding.UTF8.GetBytes(pString);
                 // Crypt data
                 TripleDESCryptoServiceProvider DES = new TripleDESCryptoServiceProvider();
                 KeySizes[] aKeySize = DES.LegalKeySizes  ; 
@@ -97,6 +96,9 @@ namespace Fendevan.Common
                     len = encstream.Read(buffer, 0, 1024);
 					if(len!=0) outMStream.Write(buffer, 0, len);
 				}while(len>0);
+                encstream.Close();
+                trans.Dispose();
+                DES.Clear();
 				if(outMStream.Length == 0) pString = "";
 				else pString = Convert.ToBase64String(outMStream.GetBuffer(), 0, (int) outMStream.Length);
                 return pString;
@@ -113,7 +115,7 @@ namespace Fendevan.Common
 		/// Decrypte a data
 		/// </summary>
 		/// <param name="pString"></param>
-		/// <returns></returns>
+		/// <returns>the data, null when it cannot be decrypted</returns>
 		public string DecryptString(string pString)
 		{
             try
@@ -134,33 +136,34 @@ namespace Fendevan.Common
                 }
                 catch (Exception e)
                 {
-                    return "Exception: " + e.Message;
+                    new ErrorHolder().FillWithException(e);
+                    return null;
                 }
 
-                long iDebMS = 0;
-                long iSrcLen	= pString.Length;
                 try
                 {
-                    while (iSrcLen >= iDebMS)
-                    {
-                        decrStream.Write(rgbInput, 0, rgbInput.Length);
-                        iDebMS = rg.Length + Convert.ToUInt32(rgbInput.Length / DES.BlockSize * DES.BlockSize);
-                    }
-                    sReturn = m_aEnc.GetString(rg.GetBuffer(), 0, (int)rg.Length);
+                    decrStream.Write(rgbInput, 0, rgbInput.Length);
+                    decrStream.FlushFinalBlock();
+                    sReturn = Encoding.UTF8.GetString(rg.GetBuffer(), 0, (int)rg.Length);
                     string sLenStr = sReturn.Substring(0, 5);
                     int iLen = Convert.ToInt32(sLenStr);
                     sReturn = sReturn.Substring(5, iLen);
                     i = (int)rg.Length;
+                    decrStream.Close();
+                    trans.Dispose();
+                    DES.Clear();
                     return sReturn;
                 }
                 catch (Exception e)
                 {
-                    return "Exception: " + e.Message;
+                    new ErrorHolder().FillWithException(e);
+                    return null;
                 }
             }
             catch (Exception e)
             {
-                return "Exception: " + e.Message;
+                new ErrorHolder().FillWithException(e);
+                return null;
             }
 		}
 		#endregion

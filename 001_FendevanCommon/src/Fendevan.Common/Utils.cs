@@ -30,7 +30,7 @@ namespace Fendevan.Common
 		{
 			FileVersionInfo FVI = FileVersionInfo.GetVersionInfo(p_sFile);
 			string sVersion = FVI.FileVersion;
-			if(sVersion != "")
+			if(!string.IsNullOrEmpty(sVersion))
 				return sVersion;
 			return "Unknown version";
 		}
