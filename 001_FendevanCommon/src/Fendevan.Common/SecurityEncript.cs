@@ -140,9 +140,15 @@ namespace Fendevan.Common
                     return null;
                 }
 
+                long iDebMS = 0;
+                long iSrcLen	= pString.Length;
                 try
                 {
-                    decrStream.Write(rgbInput, 0, rgbInput.Length);
+                    while (iSrcLen >= iDebMS)
+                    {
+                        decrStream.Write(rgbInput, 0, rgbInput.Length);
+                        iDebMS = rg.Length + Convert.ToUInt32(rgbInput.Length / DES.BlockSize * DES.BlockSize);
+                    }
                     decrStream.FlushFinalBlock();
                     sReturn = Encoding.UTF8.GetString(rg.GetBuffer(), 0, (int)rg.Length);
                     string sLenStr = sReturn.Substring(0, 5);
