@@ -230,7 +230,13 @@ namespace Fendevan.Communication
 		public event DataArrivalEvent OnDataArrivalEvent
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			add { DataArrivalEventDelegate += value; }
+			add
+			{
+				DataArrivalEventDelegate += value;
+				// a connection accepted by a server receives from its creation: raise the chunks queued before this handler came
+				if (m_HolderReceive.Count > 0)
+					new FireDataArrivalEventDelegate(FireDataArrivalEvent).BeginInvoke(new EventArgsReceivedData(m_HolderReceive), null, null);
+			}
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 			remove { DataArrivalEventDelegate -= value; }
 		}
@@ -354,10 +360,10 @@ namespace Fendevan.Communication
 
 			m_Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 			EndPoint pendpoint = new IPEndPoint(IPAddress.Any, m_LocalPort);
-			m_Socket.Bind(pendpoint);
 
 			try
 			{
+				m_Socket.Bind(pendpoint);
 				#region Fixing IPAddress
 				IPHostEntry host = null;
 				IPAddress ipaddr = null;
@@ -487,6 +493,7 @@ namespace Fendevan.Communication
 							pSelf.m_SendQueue.Clear();
 							pSelf.m_EvtUnlockedSendQueue.Set();
 							pSelf.m_StateEngine.StopSend = false;
+							pSelf.m_EvtSendReady.Set();
 							return;
 						}
 						int offset = pSelf.m_StateEngine.Position;
@@ -531,14 +538,14 @@ namespace Fendevan.Communication
 					}
 
 					#endregion
-					pSelf.FireErrorEvent(new EventArgsException(ex, ErrorLocation.CONNECTING));
+					pSelf.FireErrorEvent(new EventArgsException(ex, ErrorLocation.SENDING));
 				}
 			}
 			catch
 			{
 				has_error = true;
 				if (pSelf != null && !pSelf.m_disposed)
-					pSelf.FireErrorEvent(new EventArgsException(new Exception("Unknown exception"), ErrorLocation.CONNECTING));
+					pSelf.FireErrorEvent(new EventArgsException(new Exception("Unknown exception"), ErrorLocation.SENDING));
 			}
 			finally
 			{
@@ -665,12 +672,13 @@ namespace Fendevan.Communication
 									return;
 								}
 								int available = pSelf.m_Socket.Available;
-								if (available > 0)
+								// readable with nothing available: the peer closed, the receive below reads its end (0 bytes)
+								if (available > 0 || pSelf.m_Socket.Poll(0, SelectMode.SelectRead))
 								{
-									pSelf.m_StateEngine.ReceiveBuffer = new byte[available];
+									pSelf.m_StateEngine.ReceiveBuffer = new byte[available > 0 ? available : default_buffer_size];
 									pSelf.m_StateEngine.Reading = true;
 									pSelf.m_Socket.BeginReceive(pSelf.m_StateEngine.ReceiveBuffer
-										, 0, available, SocketFlags.None, new AsyncCallback(AsyncReceivedComplete), pSelf);
+										, 0, pSelf.m_StateEngine.ReceiveBuffer.Length, SocketFlags.None, new AsyncCallback(AsyncReceivedComplete), pSelf);
 									break;
 								}
 							}

@@ -379,8 +379,10 @@ namespace Fendevan.Communication
                     	if (DataPart.cnBuffer == null || DataPart.szBuffer == 0)
                     		continue;
 
-                        int iTemp = Array.IndexOf<byte>(DataPart.cnBuffer, STX);
-                        if (iTemp != -1)
+                        int iTemp = Array.IndexOf<byte>(DataPart.cnBuffer, STX, 0, DataPart.szBuffer);
+                        int iEnd = Array.IndexOf<byte>(DataPart.cnBuffer, ETX, 0, DataPart.szBuffer);
+                        // a start after the end of the open frame belongs to the next frame
+                        if (iTemp != -1 && (StartStructure == -1 || iEnd == -1 || iTemp < iEnd))
                         {
                             StartByte = iTemp;
                             StartStructure = j;
@@ -391,7 +393,8 @@ namespace Fendevan.Communication
                             SizeRequired += DataPart.szBuffer;
                         }
 
-                        iTemp = Array.LastIndexOf<byte>(DataPart.cnBuffer, ETX);
+                        // the first end after the start
+                        iTemp = StartStructure == j ? Array.IndexOf<byte>(DataPart.cnBuffer, ETX, StartByte, DataPart.szBuffer - StartByte) : iEnd;
                         if (iTemp != -1)
                         {
                             if (StartStructure != -1)
@@ -448,6 +451,17 @@ namespace Fendevan.Communication
 
                             StartStructure = -1;
                             EndStructure = -1;
+
+                            // the rest of the chunk (the next frames) stays queued and is scanned again
+                            if (EndByte + 1 < DataPart.szBuffer)
+                            {
+                                byte[] Rest = new byte[DataPart.szBuffer - EndByte - 1];
+                                Array.Copy(DataPart.cnBuffer, EndByte + 1, Rest, 0, Rest.Length);
+                                DataPart.cnBuffer = Rest;
+                                DataPart.szBuffer = Rest.Length;
+                                LastHolderCompleted = j - 1;
+                                j--;
+                            }
                         }
                         else if ((Data[j].cnBuffer[0] == ACK) || (Data[j].cnBuffer[0] == NAK))
                         {
@@ -554,7 +568,7 @@ namespace Fendevan.Communication
                 {
                     // display only the first 63 caracters of DataToSend
                     int len = 63;
-                    if (packet.Length < 63) len = packet.Length;
+                    if (packet.Length < 63) len = Math.Max(packet.Length, 3);
                     byte[] tempDataToSend = new byte[len];
                     for (int i = 0; i < len - 3 ; i++)
                         tempDataToSend[i] = packet[i];

@@ -96,6 +96,19 @@ namespace Fendevan.Communication
 			return vText.ToString().IndexOf(vTag, StringComparison.Ordinal) >= 0;
 		}
 
+		/// <summary>
+		/// Bytes of pPacket up to the end of the first end tag of pStartElement after its start tag (pLength when there is none).
+		/// </summary>
+		public int MessageLength(byte[] pPacket, int pLength, string pStartElement)
+		{
+			StringBuilder vText = new StringBuilder();
+			AppendText(vText, new DataHolder(pPacket, pLength));
+			string vAll = vText.ToString();
+			int vStart = Math.Max(0, vAll.IndexOf("<" + pStartElement, StringComparison.Ordinal));
+			int vClose = vAll.IndexOf("</" + pStartElement + ">", vStart, StringComparison.Ordinal);
+			return vClose < 0 ? pLength : vClose + pStartElement.Length + 3;
+		}
+
 		// one char per byte, so that positions in the text are positions in the chunks
 		private static void AppendText(StringBuilder pText, DataHolder pData)
 		{

@@ -145,16 +145,19 @@ namespace Fendevan.Communication
 					m_Socket.Close();	
 					m_Socket	= null;
 				}
-				foreach (SocketData Connection in m_AllConnections.Values)
+				lock (m_AllConnections)
 				{
-					if (Connection != null)
+					foreach (SocketData Connection in m_AllConnections.Values)
 					{
-						Connection.Close();
-						Connection.Dispose();
-						FireClientDisconnectedEvent(new EventClientArgs(Connection.UniqueName));
+						if (Connection != null)
+						{
+							Connection.Close();
+							Connection.Dispose();
+							FireClientDisconnectedEvent(new EventClientArgs(Connection.UniqueName));
+						}
 					}
+					m_AllConnections.Clear();
 				}
-				m_AllConnections.Clear();
 			}
 			catch (Exception ex2)
 			{
@@ -263,27 +266,40 @@ namespace Fendevan.Communication
 		//---------------------------------------------------------------
 		static private void OnClientConnect(IAsyncResult asyn)
 		{
+			SocketXMLServNoAck	 pSocketServNoAck = (SocketXMLServNoAck) asyn.AsyncState;
 			try
 			{
-				SocketXMLServNoAck	 pSocketServNoAck = (SocketXMLServNoAck) asyn.AsyncState;
 				if (pSocketServNoAck==null || pSocketServNoAck.m_disposed || pSocketServNoAck.m_Socket==null)
 					return;
 				Socket		clientSocket	= pSocketServNoAck.m_Socket.EndAccept(asyn);
 				string		uniqueName		= IPAddress.Parse(((IPEndPoint)clientSocket.RemoteEndPoint).Address.ToString())+ ":" + ((IPEndPoint)clientSocket.RemoteEndPoint).Port.ToString();
-				//--------------------------------------
-				pSocketServNoAck.VerifyConnections();
-				m_AllConnections.Remove(uniqueName);
-				//--------------------------------------
-				SocketData Connection	= new SocketData(clientSocket);
-				Connection.UniqueName	= uniqueName;
-				m_AllConnections.Add(uniqueName, Connection);
+				SocketData Connection;
+				lock (m_AllConnections)
+				{
+					//--------------------------------------
+					pSocketServNoAck.VerifyConnections();
+					m_AllConnections.Remove(uniqueName);
+					//--------------------------------------
+					Connection	= new SocketData(clientSocket);
+					Connection.UniqueName	= uniqueName;
+					m_AllConnections.Add(uniqueName, Connection);
+				}
 				Connection.OnDataArrivalEvent += new DataArrivalEvent(pSocketServNoAck.Socket_OnDataArrivalEvent);
 				Connection.OnErrorEvent	+= new ErrorEvent(pSocketServNoAck.Socket_OnErrorEvent);
 				//--------------------------------------
 				pSocketServNoAck.m_Socket.BeginAccept(new AsyncCallback(OnClientConnect) , pSocketServNoAck);
 				pSocketServNoAck.FireClientConnectedEvent(new EventClientArgs(uniqueName));
 			}
-			catch{}
+			catch
+			{
+				// a client lost while being accepted: go on accepting the others
+				try
+				{
+					if (pSocketServNoAck!=null && !pSocketServNoAck.m_disposed && pSocketServNoAck.m_Socket!=null)
+						pSocketServNoAck.m_Socket.BeginAccept(new AsyncCallback(OnClientConnect) , pSocketServNoAck);
+				}
+				catch{}
+			}
 		}
 
 		private void VerifyConnections()
@@ -325,8 +341,10 @@ namespace Fendevan.Communication
 			try
 			{
 				int			szReceiveds	= 0;
+				bool		bRest;
 				do
 				{
+                    bRest = false;
                     DataHolder[] vDataHolder = e.HolderReceive.ToArray();
                     szReceiveds = vDataHolder.Length;
                     if (szReceiveds == 0) return;
@@ -367,12 +385,29 @@ namespace Fendevan.Communication
                                 Array.Copy(vDataHolder[m].cnBuffer, 0, Packet, indexPacket, vDataHolder[m].szBuffer);
                                 indexPacket = indexPacket + vDataHolder[m].szBuffer;
                             }
+                            // the next message may begin after the end tag, in the same chunk: that rest stays queued
+                            int szRest = Packet.Length - m_Parser.MessageLength(Packet, Packet.Length, StartElement);
+                            if (szRest > 0 && szRest < varDataHolder.szBuffer)
+                            {
+                                Array.Resize(ref Packet, Packet.Length - szRest);
+                                byte[] cnRest = new byte[szRest];
+                                Array.Copy(varDataHolder.cnBuffer, varDataHolder.szBuffer - szRest, cnRest, 0, szRest);
+                                varDataHolder.cnBuffer = cnRest;
+                                varDataHolder.szBuffer = szRest;
+                                bRest = true;
+                            }
                             FireDataReceivedEvent(new EventDataReceivedArgs(e.HolderReceive.UniqueName, StartElement, Packet, Packet.Length));
                             Packet = null;
 
                             iPacketLastCopy = iPacketEnd;
                             iPacketStart = -1;
                             iPacketEnd = -1;
+                            // parse the rest again from the head of the queue
+                            if (bRest)
+                            {
+                                iPacketLastCopy--;
+                                break;
+                            }
                         }
                         lastDataHolderPacket = varDataHolder;
                     }
@@ -385,7 +420,7 @@ namespace Fendevan.Communication
                         }
                     }
 				}
-				while(szReceiveds!=e.HolderReceive.Count && e.HolderReceive.Count!=0);
+				while((bRest || szReceiveds!=e.HolderReceive.Count) && e.HolderReceive.Count!=0);
 				e.HolderReceive.Busy	= false;
 			}
 			catch 
@@ -404,7 +439,8 @@ namespace Fendevan.Communication
 			{
 				SocketData Connection	= (SocketData) sender;
 				string	uniqueName			= Connection.UniqueName;
-				m_AllConnections.Remove(uniqueName);
+				lock (m_AllConnections)
+					m_AllConnections.Remove(uniqueName);
 				if (Connection.IsConnected)
 				{
 					Connection.Close();	 

@@ -112,7 +112,7 @@ namespace Fendevan.Communication
                 return;
             StatusType oldStatus = m_CallType;
             m_CallType = StatusType.None;
-            FireOnAsyncDataReady(new DataReadyEventArgs(new Exception("Abort was called"), m_CallType));
+            FireOnAsyncDataReady(new DataReadyEventArgs(new Exception("Abort was called"), oldStatus));
         }
         //---------------------------------------------------------------
         public void ConfigParameters(int p_iTimeout, Fendevan.Common.Logs pTracesCfg, object myParam)
@@ -211,7 +211,7 @@ namespace Fendevan.Communication
                 if (p_sData != null)
                 {
                     int szAfficheSend = 63;
-                    if (p_sData.Length < 63) szAfficheSend = p_sData.Length;
+                    if (p_sData.Length < 63) szAfficheSend = Math.Max(p_sData.Length, 3);
                     byte[] cnAfficheSend = new byte[szAfficheSend];
                     for (int i = 0; i < szAfficheSend - 3; i++)
                         cnAfficheSend[i] = p_sData[i];
@@ -221,8 +221,8 @@ namespace Fendevan.Communication
                     m_Log.Write("SEND", encoding.GetString(cnAfficheSend));
                 }
                 
-                m_socket.Send(DataToSend);
                 m_CallType = StatusType.WaitingData;
+                m_socket.Send(DataToSend);
             }
             
             return true;
@@ -263,7 +263,7 @@ namespace Fendevan.Communication
                 m_socket.CancelSend();
                 m_socket.CancelReceive();
                 //--------------------------------------
-                FireOnAsyncDataReady(new DataReadyEventArgs(new Exception("TimeOut."), m_CallType));
+                FireOnAsyncDataReady(new DataReadyEventArgs(new Exception("TimeOut."), oldStatus));
             }
             else
             {
@@ -294,7 +294,7 @@ namespace Fendevan.Communication
             if (DataToSend != null)
             {
                 int szAfficheSend = 63;
-                if (DataToSend.Length < 63) szAfficheSend = DataToSend.Length;
+                if (DataToSend.Length < 63) szAfficheSend = Math.Max(DataToSend.Length, 3);
                 byte[] cnAfficheSend = new byte[szAfficheSend];
                 for (int i = 0; i < szAfficheSend - 3; i++)
                     cnAfficheSend[i] = DataToSend[i];
@@ -327,8 +327,10 @@ namespace Fendevan.Communication
             try
             {
                 int szReceiveds = 0;
+                bool bRest;
                 do
                 {
+                    bRest = false;
                     DataHolder[] vDataHolder = e.HolderReceive.ToArray();
                     szReceiveds = vDataHolder.Length;
                     if (szReceiveds == 0) return;
@@ -369,10 +371,27 @@ namespace Fendevan.Communication
                                 Array.Copy(vDataHolder[m].cnBuffer, 0, Packet, indexPacket, vDataHolder[m].szBuffer);
                                 indexPacket = indexPacket + vDataHolder[m].szBuffer;
                             }
+                            // the next message may begin after the end tag, in the same chunk: that rest stays queued
+                            int szRest = Packet.Length - m_Parser.MessageLength(Packet, Packet.Length, StartElement);
+                            if (szRest > 0 && szRest < varDataHolder.szBuffer)
+                            {
+                                Array.Resize(ref Packet, Packet.Length - szRest);
+                                byte[] cnRest = new byte[szRest];
+                                Array.Copy(varDataHolder.cnBuffer, varDataHolder.szBuffer - szRest, cnRest, 0, szRest);
+                                varDataHolder.cnBuffer = cnRest;
+                                varDataHolder.szBuffer = szRest;
+                                bRest = true;
+                            }
                             ProcessPacket(ref Packet, ref StartElement);
                             iPacketLastCopy = iPacketEnd;
                             iPacketStart = -1;
                             iPacketEnd = -1;
+                            // parse the rest again from the head of the queue
+                            if (bRest)
+                            {
+                                iPacketLastCopy--;
+                                break;
+                            }
                         }
                         lastDataHolderPacket = varDataHolder;
                     }
@@ -385,7 +404,7 @@ namespace Fendevan.Communication
                         }
                     }
                 }
-                while (szReceiveds != e.HolderReceive.Count && e.HolderReceive.Count != 0);
+                while ((bRest || szReceiveds != e.HolderReceive.Count) && e.HolderReceive.Count != 0);
                 e.HolderReceive.Busy = false;
             }
             catch
@@ -420,7 +439,7 @@ namespace Fendevan.Communication
                         if (packet != null)
                         {
                             int szAfficheSend = 63;
-                            if (packet.Length < 63) szAfficheSend = packet.Length;
+                            if (packet.Length < 63) szAfficheSend = Math.Max(packet.Length, 3);
                             byte[] cnAfficheSend = new byte[szAfficheSend];
                             for (int i = 0; i < szAfficheSend - 3; i++)
                                 cnAfficheSend[i] = packet[i];
