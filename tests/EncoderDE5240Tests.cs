@@ -150,6 +150,17 @@ namespace Fendevan.Tests
 		}
 
 		[Fact]
+		public void ACallRefusedWhileASwallowWaitsIsReportedUnderItsOwnOperation()
+		{
+			Assert.True(m_Encoder.SwallowCard());
+			WaitFor(() => m_Device.ToString().Contains("waiting=True"));
+			Assert.False(m_Encoder.GetVersion());
+			Assert.IsType<Exception>(Result(ActiveOperationEncoder.GetVersion));
+			Assert.True(m_Encoder.BreakRead());
+			Assert.Equal("BreakRead on SwallowCard", ((Exception)Result(ActiveOperationEncoder.SwallowCard)).Message);
+		}
+
+		[Fact]
 		public void UnstackEjectSequenceRunsUntilStopped()
 		{
 			Assert.True(m_Encoder.StartUnstackEjectSequence());
@@ -181,6 +192,16 @@ namespace Fendevan.Tests
 			OmrResultInfoTrack[] read = (OmrResultInfoTrack[])Result(ActiveOperationEncoder.ReadCard);
 			Assert.Equal(OmronCardType.ctRFID, read[0].InfoTrack);
 			Assert.Equal("ROOM0412", read[0].Result);
+		}
+
+		[Fact]
+		public void SwallowWithTheLineGoneFailsAndFreesTheKernel()
+		{
+			m_Device.Dispose();	// the dispenser's line is gone: neither the swallow nor the closing of the shutter goes out
+			Assert.True(m_Encoder.SwallowCard());
+			Assert.IsAssignableFrom<IOException>(Result(ActiveOperationEncoder.SwallowCard));
+			Assert.True(m_Encoder.SwallowCard());
+			Assert.IsAssignableFrom<IOException>(Result(ActiveOperationEncoder.SwallowCard));
 		}
 
 		[Fact]

@@ -146,6 +146,34 @@ namespace Fendevan.Tests
 		}
 
 		[Fact]
+		public void AnOperationRefusedWhileAReadRunsLeavesTheReadItsOwnResult()
+		{
+			Start(5);
+			Assert.True(m_Encoder.ReadCard(new OptionReadParams(OmronCardType.ctBadgeVingCard, false)));
+			Assert.False(m_Encoder.GetVersion());	// the read waits for a card
+			Assert.IsType<Exception>(WaitResult(ActiveOperationEncoder.GetVersion).Content);
+			m_Device.Insert("", "", "ROOM101");
+			Assert.Equal("ROOM101", Tracks(WaitResult(ActiveOperationEncoder.ReadCard))[0].Result);
+		}
+
+		[Fact]
+		public void ForwardEjectAskedOnTheWriteResultRunsAsAForwardEject()
+		{
+			Start(5);
+			m_CustomerTakesCard = true;
+			m_Encoder.OnResultData += delegate(object sender, EventArgsResultData e)
+			{
+				if (e.Operation == ActiveOperationEncoder.WriteCard)
+					m_Encoder.ForwardEject();	// as the key-server kernel's auto-eject does
+			};
+			Assert.True(m_Encoder.WriteCard(WriteOptions(false, "55555")));
+			Tracks(WaitResult(ActiveOperationEncoder.WriteCard));
+			Assert.Equal("OK", WaitResult(ActiveOperationEncoder.ForwardEject).Content);
+			Assert.Null(m_Device.Inside);
+			Assert.Null(m_Device.AtExit);
+		}
+
+		[Fact]
 		public void WriteCardWithAnEmptyStackerFails()
 		{
 			Start(0);

@@ -376,7 +376,7 @@ namespace Fendevan.RKCE.Kernel
         }
         protected virtual bool ReadDataWithAntenna(object options)
         {
-            return Antenna.ReadData(null);
+            return Antenna.ReadData(options);
         }
         protected virtual bool WriteDataWithAntenna(string textToWrite)
         {

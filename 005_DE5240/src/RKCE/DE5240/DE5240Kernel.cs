@@ -614,13 +614,13 @@ namespace Fendevan.RKCE.DE5240
 
             return cardIsNoLongerPresent;
         }
-        private bool CheckBusy()
+        private bool CheckBusy(ActiveOperationEncoder operation)
         {
             if (this.Busy)
             {
                 //CatalogCode: TSM485. Reason for warning
                 m_pLogFile.WriteError("", "Interface is busy, there is another call running.");
-                base.FireResultDataEvent(new EventArgsResultData(new Exception("Interface is busy, there is another call running."), this.m_ActiveOperation));
+                base.FireResultDataEvent(new EventArgsResultData(new Exception("Interface is busy, there is another call running."), operation));
                 return true;
             }
             return false;            
@@ -877,7 +877,14 @@ namespace Fendevan.RKCE.DE5240
                 m_pLogFile.WriteException("", ex);
                 //CatalogCode: TSM520. Reason for warning
                 m_pLogFile.WriteWarning("", "Sending CloseShutter command");
-                SendCloseShutterCommand();
+                try
+                {
+                    SendCloseShutterCommand();
+                }
+                catch (Exception inExc)
+                {
+                    m_pLogFile.WriteException("", inExc);
+                }
                 this.Busy = false;
                 base.FireResultDataEvent(new EventArgsResultData(ex, ActiveOperationEncoder.SwallowCard));
             }
@@ -1416,7 +1423,7 @@ namespace Fendevan.RKCE.DE5240
             //CatalogCode: TSM563. Reason for writing
             m_pLogFile.WriteStart("GetVersion");
 
-            bool commandExecuted = !CheckBusy();
+            bool commandExecuted = !CheckBusy(ActiveOperationEncoder.GetVersion);
             if (commandExecuted)
             {
                 try
@@ -1453,7 +1460,7 @@ namespace Fendevan.RKCE.DE5240
             //CatalogCode: TSM571. Reason for writing
             m_pLogFile.WriteStart("LightON");
 
-            bool commandExecuted = !CheckBusy();
+            bool commandExecuted = !CheckBusy(ActiveOperationEncoder.LightON);
             if (commandExecuted)
             {
                 try
@@ -1490,7 +1497,7 @@ namespace Fendevan.RKCE.DE5240
             //CatalogCode: TSM567. Reason for warning
             m_pLogFile.WriteStart("LightOFF");
 
-            bool commandExecuted = !CheckBusy();
+            bool commandExecuted = !CheckBusy(ActiveOperationEncoder.LightOFF);
             if (commandExecuted)
             {
                 try
@@ -1530,7 +1537,7 @@ namespace Fendevan.RKCE.DE5240
                 //CatalogCode: TSM578. Reason for writing
                 m_pLogFile.WriteStart("IsCardInside");
 
-                bool commandExecuted = !CheckBusy();
+                bool commandExecuted = !CheckBusy(ActiveOperationEncoder.None);
                 if (commandExecuted)
                 {
                     try
@@ -1565,7 +1572,7 @@ namespace Fendevan.RKCE.DE5240
                 //CatalogCode: TSM5831. Reason for writing
                 m_pLogFile.WriteStart("IsCardInsideOrOnExit");
 
-                bool commandExecuted = !CheckBusy();
+                bool commandExecuted = !CheckBusy(ActiveOperationEncoder.None);
                 if (commandExecuted)
                 {
                     try
@@ -1598,7 +1605,7 @@ namespace Fendevan.RKCE.DE5240
             //CatalogCode: TSM623. Reason for writing
             m_pLogFile.WriteStart("ForwardEject");
 
-            bool commandExecuted = !CheckBusy();
+            bool commandExecuted = !CheckBusy(ActiveOperationEncoder.ForwardEject);
             if (commandExecuted)
             {
                 this.Busy = true;
@@ -1630,7 +1637,7 @@ namespace Fendevan.RKCE.DE5240
             //CatalogCode: TSM583. Reason for warning
             m_pLogFile.WriteStart("BackwardEject");
 
-            bool commandExecuted = !CheckBusy();
+            bool commandExecuted = !CheckBusy(ActiveOperationEncoder.BackwardEject);
             if (commandExecuted)
             {
                 this.Busy = true;
@@ -1690,7 +1697,7 @@ namespace Fendevan.RKCE.DE5240
             //CatalogCode: TSM586. Reason for warning
             m_pLogFile.WriteStart("SwallowCard");
 
-            bool commandExecuted = !CheckBusy();
+            bool commandExecuted = !CheckBusy(ActiveOperationEncoder.SwallowCard);
             if (commandExecuted)
             {
                 this.Busy = true;
@@ -1714,7 +1721,7 @@ namespace Fendevan.RKCE.DE5240
             //CatalogCode: TSM588. Reason for writing
             m_pLogFile.WriteStart("GetCardFromStacker");
 
-            bool commandExecuted = !CheckBusy();
+            bool commandExecuted = !CheckBusy(ActiveOperationEncoder.GetCardFromStacker);
             if (commandExecuted)
             {
                 this.Busy = true;
@@ -1734,7 +1741,7 @@ namespace Fendevan.RKCE.DE5240
             //CatalogCode: TSM590. Reason for writing
             m_pLogFile.WriteStart("StartUnstackEjectSequence");
 
-            bool commandExecuted = !CheckBusy();
+            bool commandExecuted = !CheckBusy(ActiveOperationEncoder.UnstackEjectSequence);
             if (commandExecuted)
             {
                 this.Busy = true;
@@ -1760,7 +1767,7 @@ namespace Fendevan.RKCE.DE5240
             //CatalogCode: TSM594. Reason for writing
             m_pLogFile.WriteStart("ReadCard");
 
-            bool commandExecuted = !CheckBusy();
+            bool commandExecuted = !CheckBusy(ActiveOperationEncoder.ReadCard);
             if (commandExecuted)
             {
                 this.Busy = true;
@@ -1783,7 +1790,7 @@ namespace Fendevan.RKCE.DE5240
             //CatalogCode: TSM596. Reason for writing
             m_pLogFile.WriteStart("WriteCard");
 
-            bool commandExecuted = !CheckBusy();
+            bool commandExecuted = !CheckBusy(ActiveOperationEncoder.WriteCard);
             OptionWriteParams writeOptions;
 
             if (commandExecuted)
@@ -1830,7 +1837,7 @@ namespace Fendevan.RKCE.DE5240
             //CatalogCode: TSM599. Reason for writing
             m_pLogFile.WriteStart("DuplicateCard");
 
-            bool commandExecuted = !CheckBusy();
+            bool commandExecuted = !CheckBusy(ActiveOperationEncoder.DuplicateCard);
             OptionDuplicateParams duplicateOptions;
 
             if (commandExecuted)
@@ -1889,29 +1896,29 @@ namespace Fendevan.RKCE.DE5240
         #region Timer methods to manage TimeOut
 
         // Delegates
-        private delegate void TimerFunctionDelegate(int functionTimeOut, bool addToLogFile);
-        private delegate void TimerCurrentCallDelegate(int callTimeOut, bool addToLogFile);
+        private delegate void TimerFunctionDelegate(int functionTimeOut, bool addToLogFile, AutoResetEvent evtTimer);
+        private delegate void TimerCurrentCallDelegate(int callTimeOut, bool addToLogFile, AutoResetEvent evtTimer);
 
         // Function Timer management
         private void BeginTimerFunction(int functionTimeOut, bool addToLogFile)
         {
             this.m_FunctionTimeout = false;
 
-            m_EvtTimer.Set(); // wake up any previous timer
-            m_EvtTimer.Reset(); // now let everybody go back into sleep
+            m_EvtTimer.Set(); // wake up any previous timer, even one not waiting yet
+            m_EvtTimer = new AutoResetEvent(false); // the new timer waits on an event of its own
 
             TimerFunctionDelegate startTimeOut = new TimerFunctionDelegate(this.TimerFunction);
-            IAsyncResult ar = startTimeOut.BeginInvoke(functionTimeOut, addToLogFile, null, null);
+            IAsyncResult ar = startTimeOut.BeginInvoke(functionTimeOut, addToLogFile, m_EvtTimer, null, null);
         }
         private void EndTimerFunction(bool addToLogFile)
         {
             m_EvtTimer.Set(); // wake up the waiting timer
         }
-        private void TimerFunction(int functionTimeOut, bool addToLogFile) // asynchron method
+        private void TimerFunction(int functionTimeOut, bool addToLogFile, AutoResetEvent evtTimer) // asynchron method
         {
             try
             {
-                bool eventReceived = m_EvtTimer.WaitOne(functionTimeOut, true);
+                bool eventReceived = evtTimer.WaitOne(functionTimeOut, true);
 
                 if (!eventReceived)
                 {
@@ -1931,21 +1938,21 @@ namespace Fendevan.RKCE.DE5240
         {
             this.m_CurrentCallTimeout = false;
 
-            m_EventTimerCurrentCall.Set(); // wake up any previous timer
-            m_EventTimerCurrentCall.Reset(); // now let everybody go back into sleep
+            m_EventTimerCurrentCall.Set(); // wake up any previous timer, even one not waiting yet
+            m_EventTimerCurrentCall = new AutoResetEvent(false); // the new timer waits on an event of its own
 
             TimerCurrentCallDelegate startTimeOut = new TimerCurrentCallDelegate(this.TimerCurrentCall);
-            IAsyncResult ar = startTimeOut.BeginInvoke(callTimeOut, addToLogFile, null, null);
+            IAsyncResult ar = startTimeOut.BeginInvoke(callTimeOut, addToLogFile, m_EventTimerCurrentCall, null, null);
         }
         private void EndTimerCurrentCall(bool addToLogFile)
         {
             m_EventTimerCurrentCall.Set(); // wake up the waiting timer
         }
-        private void TimerCurrentCall(int callTimeOut, bool addToLogFile) // asynchron method
+        private void TimerCurrentCall(int callTimeOut, bool addToLogFile, AutoResetEvent evtTimer) // asynchron method
         {
             try
             {
-                bool eventReceived = m_EventTimerCurrentCall.WaitOne(callTimeOut, true);
+                bool eventReceived = evtTimer.WaitOne(callTimeOut, true);
 
                 if (!eventReceived)
                 {

@@ -22,6 +22,7 @@ namespace Fendevan.RKCE.Omron
 		private string m_DataReceived;
 		private bool m_disposed;
 		private bool m_Busy;
+		private object m_BusyLock = new object();
 		private bool m_WasTimeOutFunction;
 		private bool m_HighDensity;
 		private char m_OldStatus;
@@ -77,8 +78,8 @@ namespace Fendevan.RKCE.Omron
 
 		private bool Busy
 		{
-			get {lock(this) return m_Busy;}
-			set {lock(this) m_Busy = value;}
+			get {lock(m_BusyLock) return m_Busy;}
+			set {lock(m_BusyLock) m_Busy = value;}
 		}
 
 		private bool WasTimeOutFunction
@@ -149,7 +150,7 @@ namespace Fendevan.RKCE.Omron
 			//exit if card is ejected, timeout operation or eventtimer signaled
 			while(IsCardIn(vTemp) && !m_EvtTimerSignaled && !WasTimeOutFunction);			
 			
-			return true;
+			return !IsCardIn(vTemp) && !IsCardOnExit(vTemp);
 		}
 
         
@@ -535,14 +536,14 @@ namespace Fendevan.RKCE.Omron
 			}
 		}
 
-		private bool CheckBusy()
+		private bool CheckBusy(ActiveOperationEncoder _ActiveOperation)
 		{
 			if(Busy)
 			{
 				m_pLogFile.WriteError("", "Interface is busy, there is another call running.");
 				base.FireResultDataEvent(new EventArgsResultData(
 					new Exception("Interface is busy, there is another call running."),
-					this.m_ActiveOperation));
+					_ActiveOperation));
 				return true;
 			}
 			return false;
@@ -848,8 +849,6 @@ namespace Fendevan.RKCE.Omron
 			}
 			finally
 			{
-				m_ActiveOperation = ActiveOperationEncoder.None;
-				Busy = false;
 				m_pLogFile.WriteStop("InternalBackwardEject");
 			}
 		}
@@ -1234,6 +1233,7 @@ namespace Fendevan.RKCE.Omron
 			m_pLogFile.WriteStart("AsyncWriteCard");
 			int iMaxCountTry = 3;
 			bool vDataReceived = false;
+			EventArgsResultData finalmsg = null;
 			try
 			{
 				OmrResultInfoTrack[] arResInfos = new OmrResultInfoTrack[]
@@ -1274,10 +1274,10 @@ namespace Fendevan.RKCE.Omron
 						this.m_pLogFile.Write("", "Send Command SetLowDensity(!B)");
 						vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!B", out vDataReceived);
 					}
-					int iCountTry = 0;
 					int i=0;
 					for(;i<pOption.CountWrite;i++)
 					{
+						int iCountTry = 0; // each card has its own tries
 						if(!ItHasCards(vTemp))
 						{
 							ProcessStatus(vTemp, true);
@@ -1471,18 +1471,17 @@ namespace Fendevan.RKCE.Omron
 				}
 				m_pLogFile.Write("", "Send Command LightsOFF(!Y)");
 				this.m_Communication.SendCommand("!Y");
-				this.Busy = false;
 
 				if(!blError)
 				{
 					m_ActiveOperation = ActiveOperationEncoder.WriteCard;
-					this.FireResultDataEvent(new EventArgsResultData(arResInfos, this.m_ActiveOperation));
+					finalmsg = new EventArgsResultData(arResInfos, this.m_ActiveOperation);
 				}
 				else
 				{
 					this.FireMessageEvent(new EventArgsMessage(GetTranslatedText("UNABLE_TO_WRITE")));
 					this.TestTimeOutWait(3000);
-					this.FireResultDataEvent(new EventArgsResultData(new Exception("[EC_OMRXX]- write key card process failed / unable to write key card"), this.m_ActiveOperation));
+					finalmsg = new EventArgsResultData(new Exception("[EC_OMRXX]- write key card process failed / unable to write key card"), this.m_ActiveOperation);
 					vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
 					if(IsCardOnExit(vTemp))
 					{
@@ -1490,7 +1489,6 @@ namespace Fendevan.RKCE.Omron
 						vTemp=this.SendCommandAndGetStatus(3*m_CallTimeOut, "!XR", out vDataReceived);
 					}
 				}
-				this.FireMessageEvent(new EventArgsMessage(""));
 				
 			}
 			catch(Exception err)
@@ -1504,6 +1502,12 @@ namespace Fendevan.RKCE.Omron
 				this.m_ActiveOperation = ActiveOperationEncoder.None;
 				this.Busy = false;
 				this.m_pLogFile.WriteStop("AsyncWriteCard");
+				// the result comes once the encoder is free, as its handler may start the next operation (auto-eject)
+				if(finalmsg != null)
+				{
+					this.FireResultDataEvent(finalmsg);
+					this.FireMessageEvent(new EventArgsMessage(""));
+				}
 			}
 		}
 
@@ -1528,7 +1532,7 @@ namespace Fendevan.RKCE.Omron
 				m_pLogFile.WriteStart("IsCardInside");
 				try
 				{
-					if((blBusy = CheckBusy()))
+					if((blBusy = CheckBusy(ActiveOperationEncoder.None)))
 						return false;
 
 					Busy = true;
@@ -1583,7 +1587,7 @@ namespace Fendevan.RKCE.Omron
                 m_pLogFile.WriteStart("IsCardInsideOrOnExit");
                 try
                 {
-                    if ((blBusy = CheckBusy()))
+                    if ((blBusy = CheckBusy(ActiveOperationEncoder.None)))
                         return true;
 
                     Busy = true;
@@ -1622,15 +1626,15 @@ namespace Fendevan.RKCE.Omron
 			bool blBusy = false;
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.LightON;
 			bool vDataReceived = false;
 
 			try
 			{
-				if((blBusy = CheckBusy()))
+				if((blBusy = CheckBusy(ActiveOperationEncoder.LightON)))
 					return false;
 
 				Busy = true;
+				m_ActiveOperation = ActiveOperationEncoder.LightON;
 				SimulateStdOperation(m_ActiveOperation, ref blBlah, ref blReturn);
 				if(blBlah)
 					return blReturn;
@@ -1670,15 +1674,15 @@ namespace Fendevan.RKCE.Omron
 			bool blBusy = false;
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.LightOFF;
 			bool vDataReceived = false;
 
 			try
 			{
-				if((blBusy = CheckBusy()))
+				if((blBusy = CheckBusy(ActiveOperationEncoder.LightOFF)))
 					return false;
 
 				Busy = true;
+				m_ActiveOperation = ActiveOperationEncoder.LightOFF;
 				SimulateStdOperation(m_ActiveOperation, ref blBlah, ref blReturn);
 				if(blBlah)
 					return blReturn;
@@ -1726,14 +1730,14 @@ namespace Fendevan.RKCE.Omron
 			}
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.ForwardEject;
 
 			try
 			{
-				if(CheckBusy())
+				if(CheckBusy(ActiveOperationEncoder.ForwardEject))
 					return false;
 
 				Busy = true;
+				m_ActiveOperation = ActiveOperationEncoder.ForwardEject;
 				SimulateStdOperation(this.m_ActiveOperation, ref blBlah, ref blReturn);
 				if(blBlah)
 				{
@@ -1769,15 +1773,15 @@ namespace Fendevan.RKCE.Omron
 		{
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.ForwardEjectTotal;
 			m_pLogFile.WriteStart("ForwardEjectTotal");
 
 			try
 			{
-				if(CheckBusy())
+				if(CheckBusy(ActiveOperationEncoder.ForwardEjectTotal))
 					return false;
 
 				Busy = true;
+				m_ActiveOperation = ActiveOperationEncoder.ForwardEjectTotal;
 				SimulateStdOperation(this.m_ActiveOperation, ref blBlah, ref blReturn);
 				if(blBlah)
 				{
@@ -1813,15 +1817,15 @@ namespace Fendevan.RKCE.Omron
 		{
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.BackwardEject;
 			m_pLogFile.WriteStart("BackwardEject");
 
 			try
 			{
-				if(CheckBusy())
+				if(CheckBusy(ActiveOperationEncoder.BackwardEject))
 					return false;
 
 				Busy = true;
+				m_ActiveOperation = ActiveOperationEncoder.BackwardEject;
 				SimulateStdOperation(this.m_ActiveOperation, ref blBlah, ref blReturn);
 				if(blBlah)
 				{
@@ -1856,15 +1860,15 @@ namespace Fendevan.RKCE.Omron
 		{
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.ClearOmron;
 			m_pLogFile.WriteStart("ClearOmron");
 
 			try
 			{
-				if(CheckBusy())
+				if(CheckBusy(ActiveOperationEncoder.ClearOmron))
 					return false;
 
 				Busy = true;
+				m_ActiveOperation = ActiveOperationEncoder.ClearOmron;
 
 				SimulateStdOperation(this.m_ActiveOperation, ref blBlah, ref blReturn);
 				if(blBlah)
@@ -1903,16 +1907,16 @@ namespace Fendevan.RKCE.Omron
 			bool blBusy = false;
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.GetVersion;
 			m_pLogFile.WriteStart("GetVersion");
 			bool vDataReceived = false;
 
 			try
 			{
-				if((blBusy = CheckBusy()))
+				if((blBusy = CheckBusy(ActiveOperationEncoder.GetVersion)))
 					return false;
 
 				Busy = true;
+				m_ActiveOperation = ActiveOperationEncoder.GetVersion;
 
 				SimulateStdOperation(this.m_ActiveOperation, ref blBlah, ref blReturn);
 				if(blBlah)
@@ -1975,7 +1979,6 @@ namespace Fendevan.RKCE.Omron
 			OptionReadParams pOption = options as OptionReadParams;
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.ReadCard;
 			m_pLogFile.WriteStart("ReadCard");
 
 			try
@@ -2008,6 +2011,7 @@ namespace Fendevan.RKCE.Omron
 							{
 								ProcessStatus(vTemp,true);
 								m_pLogFile.WriteError("", "Unable to remove the card");
+								blSuccess=false;
 							}
 						}
 					}
@@ -2025,14 +2029,14 @@ namespace Fendevan.RKCE.Omron
 					if(!blSuccess)
 					{
 						m_pLogFile.WriteError("", "Card not ejected. Read operation aborded.");
-						base.FireResultDataEvent(new EventArgsResultData(new Exception("Card stuck inside encoder."), this.m_ActiveOperation));
+						base.FireResultDataEvent(new EventArgsResultData(new Exception("Card stuck inside encoder."), ActiveOperationEncoder.ReadCard));
 						this.Busy = false;
 						return false;
 					}
 				}
 					
 
-				if(CheckBusy())
+				if(CheckBusy(ActiveOperationEncoder.ReadCard))
 					return false;
 
 				Busy = true;
@@ -2099,15 +2103,15 @@ namespace Fendevan.RKCE.Omron
 			OptionWriteParams pOption = options as OptionWriteParams;
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.WriteCard;
 			m_pLogFile.WriteStart("WriteCard");
 
 			try
 			{
-				if(CheckBusy())
+				if(CheckBusy(ActiveOperationEncoder.WriteCard))
 					return false;
 
 				Busy = true;
+				m_ActiveOperation = ActiveOperationEncoder.WriteCard;
 
 				if(m_Config.OmronInSimulation)
 				{
@@ -2174,6 +2178,7 @@ namespace Fendevan.RKCE.Omron
 
             int iMaxCountTry = 3; // maximum retries allowed
 			bool vDataReceived = false;
+			EventArgsResultData finalmsg = null;
 			try
 			{
 				OmrResultInfoTrack[] arResInfos = new OmrResultInfoTrack[] 
@@ -2215,10 +2220,10 @@ namespace Fendevan.RKCE.Omron
 						vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!B", out vDataReceived);
 					}
 					
-					int iCountTry = 0;
 					int i=0;
 					for(;i<pOption.CountWrite;i++)
 					{
+						int iCountTry = 0; // each card has its own tries
 						if(!this.ItHasCards(vTemp))
 						{
 							ProcessStatus(vTemp, true);
@@ -2408,18 +2413,17 @@ namespace Fendevan.RKCE.Omron
 				}
 				m_pLogFile.Write("", "Send Command LightsOFF(!Y)");
 				this.m_Communication.SendCommand("!Y");
-				this.Busy = false;
 
 				if(!blError)
 				{
 					m_ActiveOperation = ActiveOperationEncoder.DuplicateCard;
-					this.FireResultDataEvent(new EventArgsResultData(arResInfos, this.m_ActiveOperation));
+					finalmsg = new EventArgsResultData(arResInfos, this.m_ActiveOperation);
 				}
 				else
 				{
 					this.FireMessageEvent(new EventArgsMessage(GetTranslatedText("UNABLE_TO_WRITE")));
 					this.TestTimeOutWait(3000);
-					this.FireResultDataEvent(new EventArgsResultData(new Exception("[EC_OMRXX]- duplicate key card process failed / unable to write key card"), this.m_ActiveOperation));
+					finalmsg = new EventArgsResultData(new Exception("[EC_OMRXX]- duplicate key card process failed / unable to write key card"), this.m_ActiveOperation);
 					vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
 					if(IsCardOnExit(vTemp))
 					{
@@ -2427,7 +2431,6 @@ namespace Fendevan.RKCE.Omron
 						vTemp=this.SendCommandAndGetStatus(3*m_CallTimeOut, "!XR", out vDataReceived);
 					}
 				}
-				this.FireMessageEvent(new EventArgsMessage(""));
 			}
 			catch(Exception err)
 			{
@@ -2440,6 +2443,12 @@ namespace Fendevan.RKCE.Omron
 				this.m_ActiveOperation = ActiveOperationEncoder.None;
 				this.Busy = false;
 				this.m_pLogFile.WriteStop("AsyncDuplicateCard");
+				// the result comes once the encoder is free, as its handler may start the next operation (auto-eject)
+				if(finalmsg != null)
+				{
+					this.FireResultDataEvent(finalmsg);
+					this.FireMessageEvent(new EventArgsMessage(""));
+				}
 			}
 		}
 
@@ -2448,15 +2457,15 @@ namespace Fendevan.RKCE.Omron
 			OptionDuplicateParams pOption = options as OptionDuplicateParams;
 			bool blBlah = false;
 			bool blReturn = false;
-			m_ActiveOperation = ActiveOperationEncoder.DuplicateCard;
 			m_pLogFile.WriteStart("DuplicateCard");
 
 			try
 			{
-				if(CheckBusy())
+				if(CheckBusy(ActiveOperationEncoder.DuplicateCard))
 					return false;
 
 				Busy = true;
+				m_ActiveOperation = ActiveOperationEncoder.DuplicateCard;
 
 				if(m_Config.OmronInSimulation)
 				{
