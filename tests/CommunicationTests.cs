@@ -50,6 +50,30 @@ namespace Fendevan.Tests
 			return t;
 		}
 
+		// the messages an XML server raises (element=packet;) for the parts a peer writes, one at a time
+		private static string ServerPackets(params string[] parts)
+		{
+			int port = FreePort();
+			using (SocketXMLServNoAck server = new SocketXMLServNoAck(port))
+			{
+				string packets = "";
+				server.ConfigParameters(new ServerSettings { ListenPort = port });
+				server.OnDataReceivedEvent += (s, e) => { lock (server) packets += e.StartElement + "=" + Encoding.UTF8.GetString(e.Packet, 0, e.Length) + ";"; };
+				server.Start();
+				using (TcpClient peer = new TcpClient("127.0.0.1", port))
+				{
+					foreach (string part in parts)
+					{
+						byte[] b = Encoding.UTF8.GetBytes(part);
+						peer.GetStream().Write(b, 0, b.Length);
+						Thread.Sleep(200);
+					}
+					Thread.Sleep(300);
+				}
+				lock (server) return packets;
+			}
+		}
+
 		// a peer that, for each round, reads until the text received holds the round's request (its first string), then writes the others
 		private static void Rounds(TcpListener listener, params string[][] rounds)
 		{
@@ -116,25 +140,7 @@ namespace Fendevan.Tests
 		[Fact]
 		public void XmlServerJoinsAMessageSplitAcrossChunksAndSkipsUnknownElements()
 		{
-			int port = FreePort();
-			using (SocketXMLServNoAck server = new SocketXMLServNoAck(port))
-			{
-				string packets = "";
-				server.ConfigParameters(new ServerSettings { ListenPort = port });
-				server.OnDataReceivedEvent += (s, e) => { lock (server) packets += e.StartElement + "=" + Encoding.UTF8.GetString(e.Packet, 0, e.Length) + ";"; };
-				server.Start();
-				using (TcpClient peer = new TcpClient("127.0.0.1", port))
-				{
-					foreach (string part in new string[] { "<Unknown>1</Unknown>", "<Release", "Room><Room>3</Room></Rele", "aseRoom>" })
-					{
-						byte[] b = Encoding.UTF8.GetBytes(part);
-						peer.GetStream().Write(b, 0, b.Length);
-						Thread.Sleep(200);
-					}
-					Thread.Sleep(300);
-				}
-				Assert.Equal("ReleaseRoom=<ReleaseRoom><Room>3</Room></ReleaseRoom>;", packets);
-			}
+			Assert.Equal("ReleaseRoom=<ReleaseRoom><Room>3</Room></ReleaseRoom>;", ServerPackets("<Unknown>1</Unknown>", "<Release", "Room><Room>3</Room></Rele", "aseRoom>"));
 		}
 
 		[Fact]
@@ -188,25 +194,8 @@ namespace Fendevan.Tests
 		[Fact]
 		public void XmlServerSeparatesMessagesThatShareAChunk()
 		{
-			int port = FreePort();
-			using (SocketXMLServNoAck server = new SocketXMLServNoAck(port))
-			{
-				string packets = "";
-				server.ConfigParameters(new ServerSettings { ListenPort = port });
-				server.OnDataReceivedEvent += (s, e) => { lock (server) packets += e.StartElement + "=" + Encoding.UTF8.GetString(e.Packet, 0, e.Length) + ";"; };
-				server.Start();
-				using (TcpClient peer = new TcpClient("127.0.0.1", port))
-				{
-					foreach (string part in new string[] { "<ReleaseRoom><Room>3</Room>", "</ReleaseRoom><PostCharge><Room>4", "</Room></PostCharge><AssignRoom>5</AssignRoom>" })
-					{
-						byte[] b = Encoding.UTF8.GetBytes(part);
-						peer.GetStream().Write(b, 0, b.Length);
-						Thread.Sleep(200);
-					}
-					Thread.Sleep(300);
-				}
-				Assert.Equal("ReleaseRoom=<ReleaseRoom><Room>3</Room></ReleaseRoom>;PostCharge=<PostCharge><Room>4</Room></PostCharge>;AssignRoom=<AssignRoom>5</AssignRoom>;", packets);
-			}
+			Assert.Equal("ReleaseRoom=<ReleaseRoom><Room>3</Room></ReleaseRoom>;PostCharge=<PostCharge><Room>4</Room></PostCharge>;AssignRoom=<AssignRoom>5</AssignRoom>;",
+				ServerPackets("<ReleaseRoom><Room>3</Room>", "</ReleaseRoom><PostCharge><Room>4", "</Room></PostCharge><AssignRoom>5</AssignRoom>"));
 		}
 
 		[Fact]

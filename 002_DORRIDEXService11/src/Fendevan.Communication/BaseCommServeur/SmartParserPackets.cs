@@ -97,16 +97,25 @@ namespace Fendevan.Communication
 		}
 
 		/// <summary>
-		/// Bytes of pPacket up to the end of the first end tag of pStartElement after its start tag (pLength when there is none).
+		/// Cuts pPacket at the end of the first end tag of pStartElement after its start tag; what follows it
+		/// (the start of the next message, all in pLast, the packet's last chunk) stays in pLast. True when there was such a rest.
 		/// </summary>
-		public int MessageLength(byte[] pPacket, int pLength, string pStartElement)
+		public bool KeepRestAfterMessage(ref byte[] pPacket, DataHolder pLast, string pStartElement)
 		{
 			StringBuilder vText = new StringBuilder();
-			AppendText(vText, new DataHolder(pPacket, pLength));
+			AppendText(vText, new DataHolder(pPacket, pPacket.Length));
 			string vAll = vText.ToString();
 			int vStart = Math.Max(0, vAll.IndexOf("<" + pStartElement, StringComparison.Ordinal));
 			int vClose = vAll.IndexOf("</" + pStartElement + ">", vStart, StringComparison.Ordinal);
-			return vClose < 0 ? pLength : vClose + pStartElement.Length + 3;
+			int vRest = vClose < 0 ? 0 : pPacket.Length - (vClose + pStartElement.Length + 3);
+			if (vRest <= 0 || vRest >= pLast.szBuffer)
+				return false;
+			Array.Resize(ref pPacket, pPacket.Length - vRest);
+			byte[] cnRest = new byte[vRest];
+			Array.Copy(pLast.cnBuffer, pLast.szBuffer - vRest, cnRest, 0, vRest);
+			pLast.cnBuffer = cnRest;
+			pLast.szBuffer = vRest;
+			return true;
 		}
 
 		// one char per byte, so that positions in the text are positions in the chunks

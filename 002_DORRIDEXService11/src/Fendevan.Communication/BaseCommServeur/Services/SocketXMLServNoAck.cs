@@ -386,16 +386,7 @@ namespace Fendevan.Communication
                                 indexPacket = indexPacket + vDataHolder[m].szBuffer;
                             }
                             // the next message may begin after the end tag, in the same chunk: that rest stays queued
-                            int szRest = Packet.Length - m_Parser.MessageLength(Packet, Packet.Length, StartElement);
-                            if (szRest > 0 && szRest < varDataHolder.szBuffer)
-                            {
-                                Array.Resize(ref Packet, Packet.Length - szRest);
-                                byte[] cnRest = new byte[szRest];
-                                Array.Copy(varDataHolder.cnBuffer, varDataHolder.szBuffer - szRest, cnRest, 0, szRest);
-                                varDataHolder.cnBuffer = cnRest;
-                                varDataHolder.szBuffer = szRest;
-                                bRest = true;
-                            }
+                            bRest = m_Parser.KeepRestAfterMessage(ref Packet, varDataHolder, StartElement);
                             FireDataReceivedEvent(new EventDataReceivedArgs(e.HolderReceive.UniqueName, StartElement, Packet, Packet.Length));
                             Packet = null;
 
