@@ -2,12 +2,12 @@
 # Starts Test_RKCC from its output folder, the serial-device stand-ins (stubs/) linked there first:
 # the Omron encoder on COM3 and the DE5240 dispenser on COM4, as the shipped configurations name them.
 # A stand-in takes its console commands from a pipe beside the program, e.g.
-#   echo insert > 008_TestRKCC/bin/Debug/DE5240.cmd
+#   echo insert > Test_RKCC/bin/Debug/DE5240.cmd
 set -e
 cd "$(dirname "$0")"
 dotnet build RoomKeyCard.slnx
 make -C stubs/PtyShim
-cd 008_TestRKCC/bin/Debug
+cd Test_RKCC/bin/Debug
 export LANG=en_US.UTF-8
 rm -f Omron.cmd DE5240.cmd
 mkfifo Omron.cmd DE5240.cmd
