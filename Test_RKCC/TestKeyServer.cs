@@ -773,8 +773,7 @@ namespace Fendevan.RKCC.Test_RKCC
 		{
 			if (e.Item is Exception)
 			{
-				Exception r = (Exception)e.Item;
-				AddLineToLog("Exception: " + r.Message);
+				AddLineToLog("Exception: " + ((Exception)e.Item).Message);
 			}
 			else if (e.Item is string)
 			{
