@@ -1042,7 +1042,7 @@ namespace Fendevan.RKCC.Test_RKCC
 			{
 				if ( pType.GetProperty(pNameMethod) != null )
 				{
-					object ret= pType.InvokeMember(pNameMethod, BindingFlags.GetProperty | BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly, null, m_OmronKernel, null);;
+					object ret= pType.InvokeMember(pNameMethod, BindingFlags.GetProperty | BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly, null, m_OmronKernel, null);
 					if (ret == null)
 						AddLineToLog(pNameMethod + " = null");
 					else
