@@ -1402,14 +1402,14 @@ namespace Fendevan.RKCE.DE5240
             }
         }
 
-        private static string BitArrayToString(BitArray m_StatusReceived)
+        private static string BitArrayToString(BitArray status)
         {
             string bitString = string.Empty;
 
-            if (m_StatusReceived != null)
+            if (status != null)
             {
-                for (int i = 0; i < m_StatusReceived.Length; i++)
-                    bitString += m_StatusReceived[i] ? "1" : "0";
+                for (int i = 0; i < status.Length; i++)
+                    bitString += status[i] ? "1" : "0";
             }
 
             return bitString;
