@@ -652,8 +652,7 @@ namespace Fendevan.RKCE.DE5240
                 // Check if another card is inside the encoder or on exit and try to capture it (ignore encoder result)
                 //CatalogCode: TSM500. Reason for writing
                 m_pLogFile.Write("", "Checking to see no other card is still inside the encoder or on exit");
-                bool removeOrCaptureCard = RemoveOrCaptureCard(15);
-                if (!removeOrCaptureCard)
+                if (!RemoveOrCaptureCard(15))
                 {
                     errorText = "Another card is still inside the encoder or on exit!";
                 }
@@ -756,8 +755,7 @@ namespace Fendevan.RKCE.DE5240
                 {
                     //CatalogCode: TSM508. Reason for writing
                     m_pLogFile.Write("", "Checking to see no other card is still inside the encoder or on exit");
-                    bool removeOrCaptureCard = RemoveOrCaptureCard(15);
-                    if (!removeOrCaptureCard)
+                    if (!RemoveOrCaptureCard(15))
                     {
                         errorText = "Another card is still inside the encoder or on exit!";
                     }
@@ -1168,8 +1166,7 @@ namespace Fendevan.RKCE.DE5240
 
                 //CatalogCode: TSM546. Reason for writing
                 m_pLogFile.Write("", "Checking to see no other card is still inside the encoder or on exit");
-                bool removeOrCaptureCard = RemoveOrCaptureCard(15);
-                if (removeOrCaptureCard)
+                if (RemoveOrCaptureCard(15))
                 {
                     base.FireMessageEvent(new EventArgsMessage(GetTranslatedText("PRESS_STOP_TO_END_TEST_SEQUENCE")));
 
