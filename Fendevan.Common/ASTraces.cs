@@ -226,13 +226,13 @@ namespace Fendevan.Common
 
         private string FormaterLigneEx(ref string CodeErreur, ref string CodeAction, ref string Commentaire)
         {
-            return FormaterEnTeteLigne() + ' ' + CodeErreur.PadRight(10) + ' ' + 
+            return FormaterEnTeteLigne() + ' ' + CodeErreur.PadRight(MAXCODEERREUR) + ' ' + 
                 FormatColFct(CodeAction) + ' ' + Commentaire + m_RF;
         }
 
         public string FormaterVersionCreateur()
         {
-            return FormaterEnTeteLigne() + ' ' + new string(' ',10) + ' ' + 
+            return FormaterEnTeteLigne() + ' ' + new string(' ',MAXCODEERREUR) + ' ' + 
                 FormatColFct(FTxtVersionCreateur + ':') + ' ' + FVersionCreateur + m_RF +
                 ' ' + FormatColFct(FTxtCreateurFichier + ':') + ' ' + FCreateurFichier + m_RF;
         }
@@ -240,7 +240,7 @@ namespace Fendevan.Common
         private string FormaterEnteteFichierEx()
         {
             string FEntete = "";
-            FEntete = FormaterEnTeteLigne() + ' ' + new string(' ',10);
+            FEntete = FormaterEnTeteLigne() + ' ' + new string(' ',MAXCODEERREUR);
             return FEntete + " " + FormatColFct("TRACK CREATION INF. :") + " <" + FOrigineFichier + "> {" + FCreateurFichier + "} [" 
                 + FVersionCreateur + "]" + m_RF + FEntete + " " + FormatColFct("") + " " + m_RF;
         }
