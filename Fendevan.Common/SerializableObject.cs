@@ -62,7 +62,7 @@ namespace Fendevan.Common
             XmlSerializer serializer = null;
 
             string szFinalFileName = null;
-            string szX = null;
+            string szBakFileName = null;
 
             Stream stream = null;
             
@@ -76,11 +76,11 @@ namespace Fendevan.Common
                 if (File.Exists(szFinalFileName))
                 {
                     
-                    szX = Path.ChangeExtension(szFinalFileName, ".bak");
+                    szBakFileName = Path.ChangeExtension(szFinalFileName, ".bak");
                     
                     try
                     {
-                        File.Delete(szX);
+                        File.Delete(szBakFileName);
                     }
                     catch (Exception exdel)
                     {
@@ -90,7 +90,7 @@ namespace Fendevan.Common
                     //-----
                     try
                     {
-                        File.Move(szFinalFileName, szX);
+                        File.Move(szFinalFileName, szBakFileName);
                     }
                     catch (Exception exmove)
                     {
