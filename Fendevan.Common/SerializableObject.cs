@@ -193,21 +193,19 @@ namespace Fendevan.Common
             XmlSerializer serializer = null;
             System.IO.Stream fs = null;
             object o = null;
-            string szExt;
 
             try
             {
                 serializer = new XmlSerializer ( objType);
-                szExt = filename;
 
-                if ( ! System.IO.File.Exists(szExt) )
+                if ( ! System.IO.File.Exists(filename) )
                 {
                     if (errHold != null)
                         errHold.FillWithError("File '" + filename + "' cannot be found.");
                     return null;
                 }
 
-                fs = new FileStream(szExt, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                fs = new FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 
                 if (fs != null)
                 {
@@ -245,21 +243,19 @@ namespace Fendevan.Common
             {
                 XmlSerializer serializer = null;
                 System.IO.Stream fs = null;
-                string szExt;
 
                 try
                 {
                     serializer = new XmlSerializer ( objType);
-                    szExt = filename;
 
-                    if ( ! System.IO.File.Exists(szExt) )
+                    if ( ! System.IO.File.Exists(filename) )
                     {
                         if (errHold != null)
                             errHold.FillWithError("File '" + filename + "' cannot be found.");
                         return null;
                     }
 
-                    fs = new FileStream(szExt, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                    fs = new FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 
 
                     if (fs != null)
