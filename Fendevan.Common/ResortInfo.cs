@@ -203,8 +203,7 @@ namespace Fendevan.Common
 		{
 			get
 			{
-				ResortInfo rinfo = new ResortInfo();
-                return rinfo;
+                return new ResortInfo();
 			}
         }
 	}
