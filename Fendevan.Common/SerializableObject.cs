@@ -62,7 +62,7 @@ namespace Fendevan.Common
             XmlSerializer serializer = null;
 
             string szFinalFileName = null;
-            string szX = null;
+            string szBakFileName = null;
 
             Stream stream = null;
             
@@ -76,11 +76,11 @@ namespace Fendevan.Common
                 if (File.Exists(szFinalFileName))
                 {
                     
-                    szX = Path.ChangeExtension(szFinalFileName, ".bak");
+                    szBakFileName = Path.ChangeExtension(szFinalFileName, ".bak");
                     
                     try
                     {
-                        File.Delete(szX);
+                        File.Delete(szBakFileName);
                     }
                     catch (Exception exdel)
                     {
@@ -90,7 +90,7 @@ namespace Fendevan.Common
                     //-----
                     try
                     {
-                        File.Move(szFinalFileName, szX);
+                        File.Move(szFinalFileName, szBakFileName);
                     }
                     catch (Exception exmove)
                     {
@@ -193,21 +193,19 @@ namespace Fendevan.Common
             XmlSerializer serializer = null;
             System.IO.Stream fs = null;
             object o = null;
-            string szExt;
 
             try
             {
                 serializer = new XmlSerializer ( objType);
-                szExt = filename;
 
-                if ( ! System.IO.File.Exists(szExt) )
+                if ( ! System.IO.File.Exists(filename) )
                 {
                     if (errHold != null)
                         errHold.FillWithError("File '" + filename + "' cannot be found.");
                     return null;
                 }
 
-                fs = new FileStream(szExt, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                fs = new FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 
                 if (fs != null)
                 {
@@ -245,21 +243,19 @@ namespace Fendevan.Common
             {
                 XmlSerializer serializer = null;
                 System.IO.Stream fs = null;
-                string szExt;
 
                 try
                 {
                     serializer = new XmlSerializer ( objType);
-                    szExt = filename;
 
-                    if ( ! System.IO.File.Exists(szExt) )
+                    if ( ! System.IO.File.Exists(filename) )
                     {
                         if (errHold != null)
                             errHold.FillWithError("File '" + filename + "' cannot be found.");
                         return null;
                     }
 
-                    fs = new FileStream(szExt, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                    fs = new FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 
 
                     if (fs != null)
