@@ -337,7 +337,7 @@ namespace Fendevan.RKCE.Kernel
         }
         public virtual bool CreateAntenna()
         {
-            Assembly        _Antenna;
+            Assembly        antennaAssembly;
 
             if (AntennaIsControledBy == AntennaControler.EncoderModule)
             {
@@ -353,9 +353,9 @@ namespace Fendevan.RKCE.Kernel
             }
             try
             {
-                _Antenna = Assembly.LoadFrom(AntennaLibrary.AssemblyName);
+                antennaAssembly = Assembly.LoadFrom(AntennaLibrary.AssemblyName);
 
-                m_Antenna = (BaseAntenna)_Antenna.CreateInstance(
+                m_Antenna = (BaseAntenna)antennaAssembly.CreateInstance(
                     AntennaLibrary.ClassInfo,
                     true,
                     BindingFlags.CreateInstance,
