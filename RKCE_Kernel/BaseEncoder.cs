@@ -396,7 +396,7 @@ namespace Fendevan.RKCE.Kernel
                 {
                     m_pLogFile.WriteException(string.Empty, (Exception)antennaResult.Content);
 
-                    data = (Exception)antennaResult.Content;
+                    data = antennaResult.Content;
                 }
                 else if (antennaResult.Content is string)
                 {
