@@ -337,7 +337,7 @@ namespace Fendevan.RKCE.Kernel
         }
         public virtual bool CreateAntenna()
         {
-            Assembly        _Antenna;
+            Assembly        antennaAssembly;
 
             if (AntennaIsControledBy == AntennaControler.EncoderModule)
             {
@@ -353,9 +353,9 @@ namespace Fendevan.RKCE.Kernel
             }
             try
             {
-                _Antenna = Assembly.LoadFrom(AntennaLibrary.AssemblyName);
+                antennaAssembly = Assembly.LoadFrom(AntennaLibrary.AssemblyName);
 
-                m_Antenna = (BaseAntenna)_Antenna.CreateInstance(
+                m_Antenna = (BaseAntenna)antennaAssembly.CreateInstance(
                     AntennaLibrary.ClassInfo,
                     true,
                     BindingFlags.CreateInstance,
@@ -396,7 +396,7 @@ namespace Fendevan.RKCE.Kernel
                 {
                     m_pLogFile.WriteException(string.Empty, (Exception)antennaResult.Content);
 
-                    data = (Exception)antennaResult.Content;
+                    data = antennaResult.Content;
                 }
                 else if (antennaResult.Content is string)
                 {
