@@ -1525,7 +1525,7 @@ namespace Fendevan.RKCE.Omron
 					}
 				}
 				bool blBusy = false;
-				bool blBlah = false;
+				bool blDoReturn = false;
 				bool blReturn = false;
 				bool vDataReceived = false;
 
@@ -1541,8 +1541,8 @@ namespace Fendevan.RKCE.Omron
 						m_pLogFile.Write("", "Simulation is active");
 						return false;
 					}
-					OpenCommunication(m_ActiveOperation, ref blBlah, ref blReturn);
-					if(blBlah)
+					OpenCommunication(m_ActiveOperation, ref blDoReturn, ref blReturn);
+					if(blDoReturn)
 						return blReturn;
 
 					char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
@@ -1580,7 +1580,7 @@ namespace Fendevan.RKCE.Omron
                     }
                 }
                 bool blBusy = false;
-                bool blBlah = false;
+                bool blDoReturn = false;
                 bool blReturn = false;
                 bool vDataReceived = false;
 
@@ -1596,8 +1596,8 @@ namespace Fendevan.RKCE.Omron
                         m_pLogFile.Write("", "Simulation is active");
                         return false;
                     }
-                    OpenCommunication(m_ActiveOperation, ref blBlah, ref blReturn);
-                    if (blBlah)
+                    OpenCommunication(m_ActiveOperation, ref blDoReturn, ref blReturn);
+                    if (blDoReturn)
                         return blReturn;
 
                     char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
@@ -1624,7 +1624,7 @@ namespace Fendevan.RKCE.Omron
 		public override bool LightON()
 		{
 			bool blBusy = false;
-			bool blBlah = false;
+			bool blDoReturn = false;
 			bool blReturn = false;
 			bool vDataReceived = false;
 
@@ -1635,12 +1635,12 @@ namespace Fendevan.RKCE.Omron
 
 				Busy = true;
 				m_ActiveOperation = ActiveOperationEncoder.LightON;
-				SimulateStdOperation(m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				SimulateStdOperation(m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 					return blReturn;
 
-				OpenCommunication(m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				OpenCommunication(m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 					return blReturn;
 
 				
@@ -1672,7 +1672,7 @@ namespace Fendevan.RKCE.Omron
 		public override bool LightOFF()
 		{
 			bool blBusy = false;
-			bool blBlah = false;
+			bool blDoReturn = false;
 			bool blReturn = false;
 			bool vDataReceived = false;
 
@@ -1683,12 +1683,12 @@ namespace Fendevan.RKCE.Omron
 
 				Busy = true;
 				m_ActiveOperation = ActiveOperationEncoder.LightOFF;
-				SimulateStdOperation(m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				SimulateStdOperation(m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 					return blReturn;
 
-				OpenCommunication(m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				OpenCommunication(m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 					return blReturn;
 
 				m_pLogFile.Write("", "Send Command LightsOFF(!Z)");
@@ -1728,7 +1728,7 @@ namespace Fendevan.RKCE.Omron
 					this.TestTimeOutWait(500);
 				}
 			}
-			bool blBlah = false;
+			bool blDoReturn = false;
 			bool blReturn = false;
 
 			try
@@ -1738,15 +1738,15 @@ namespace Fendevan.RKCE.Omron
 
 				Busy = true;
 				m_ActiveOperation = ActiveOperationEncoder.ForwardEject;
-				SimulateStdOperation(this.m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				SimulateStdOperation(this.m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 				{
 					Busy = false;
 					return blReturn;
 				}
 
-				OpenCommunication(this.m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				OpenCommunication(this.m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 				{
 					Busy = false;
 					return blReturn;
@@ -1771,7 +1771,7 @@ namespace Fendevan.RKCE.Omron
 
 		public override bool ForwardEjectTotal()
 		{
-			bool blBlah = false;
+			bool blDoReturn = false;
 			bool blReturn = false;
 			m_pLogFile.WriteStart("ForwardEjectTotal");
 
@@ -1782,15 +1782,15 @@ namespace Fendevan.RKCE.Omron
 
 				Busy = true;
 				m_ActiveOperation = ActiveOperationEncoder.ForwardEjectTotal;
-				SimulateStdOperation(this.m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				SimulateStdOperation(this.m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 				{
 					Busy = false;
 					return blReturn;
 				}
 
-				OpenCommunication(this.m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				OpenCommunication(this.m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 				{
 					Busy = false;
 					return blReturn;
@@ -1815,7 +1815,7 @@ namespace Fendevan.RKCE.Omron
 
 		public override bool BackwardEject()
 		{
-			bool blBlah = false;
+			bool blDoReturn = false;
 			bool blReturn = false;
 			m_pLogFile.WriteStart("BackwardEject");
 
@@ -1826,15 +1826,15 @@ namespace Fendevan.RKCE.Omron
 
 				Busy = true;
 				m_ActiveOperation = ActiveOperationEncoder.BackwardEject;
-				SimulateStdOperation(this.m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				SimulateStdOperation(this.m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 				{
 					Busy = false;
 					return blReturn;
 				}
 
-				OpenCommunication(this.m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				OpenCommunication(this.m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 				{
 					Busy = false;
 					return blReturn;
@@ -1858,7 +1858,7 @@ namespace Fendevan.RKCE.Omron
 
 		public override bool ClearEncoder()
 		{
-			bool blBlah = false;
+			bool blDoReturn = false;
 			bool blReturn = false;
 			m_pLogFile.WriteStart("ClearOmron");
 
@@ -1870,15 +1870,15 @@ namespace Fendevan.RKCE.Omron
 				Busy = true;
 				m_ActiveOperation = ActiveOperationEncoder.ClearOmron;
 
-				SimulateStdOperation(this.m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				SimulateStdOperation(this.m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 				{
 					Busy = false;
 					return blReturn;
 				}
 
-				OpenCommunication(this.m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				OpenCommunication(this.m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 				{
 					Busy = false;
 					return blReturn;
@@ -1905,7 +1905,7 @@ namespace Fendevan.RKCE.Omron
 		public override bool GetVersion()
 		{
 			bool blBusy = false;
-			bool blBlah = false;
+			bool blDoReturn = false;
 			bool blReturn = false;
 			m_pLogFile.WriteStart("GetVersion");
 			bool vDataReceived = false;
@@ -1918,12 +1918,12 @@ namespace Fendevan.RKCE.Omron
 				Busy = true;
 				m_ActiveOperation = ActiveOperationEncoder.GetVersion;
 
-				SimulateStdOperation(this.m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				SimulateStdOperation(this.m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 					return blReturn;
 
-				OpenCommunication(this.m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				OpenCommunication(this.m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 					return blReturn;
 
 				char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!V", out vDataReceived);
@@ -1977,7 +1977,7 @@ namespace Fendevan.RKCE.Omron
 		public override bool ReadCard(object options)
 		{
 			OptionReadParams pOption = options as OptionReadParams;
-			bool blBlah = false;
+			bool blDoReturn = false;
 			bool blReturn = false;
 			m_pLogFile.WriteStart("ReadCard");
 
@@ -2074,8 +2074,8 @@ namespace Fendevan.RKCE.Omron
 
 
 				
-				OpenCommunication(m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				OpenCommunication(m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 				{
 					Busy = false;
 					return blReturn;
@@ -2101,7 +2101,7 @@ namespace Fendevan.RKCE.Omron
 		public override bool WriteCard(object options)
 		{
 			OptionWriteParams pOption = options as OptionWriteParams;
-			bool blBlah = false;
+			bool blDoReturn = false;
 			bool blReturn = false;
 			m_pLogFile.WriteStart("WriteCard");
 
@@ -2146,8 +2146,8 @@ namespace Fendevan.RKCE.Omron
 					return false;
 				}
 
-				OpenCommunication(m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				OpenCommunication(m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 				{
 					Busy = false;
 					return blReturn;
@@ -2455,7 +2455,7 @@ namespace Fendevan.RKCE.Omron
 		public override bool DuplicateCard(object options)
 		{
 			OptionDuplicateParams pOption = options as OptionDuplicateParams;
-			bool blBlah = false;
+			bool blDoReturn = false;
 			bool blReturn = false;
 			m_pLogFile.WriteStart("DuplicateCard");
 
@@ -2504,8 +2504,8 @@ namespace Fendevan.RKCE.Omron
 					return false;
 				}
 
-				OpenCommunication(m_ActiveOperation, ref blBlah, ref blReturn);
-				if(blBlah)
+				OpenCommunication(m_ActiveOperation, ref blDoReturn, ref blReturn);
+				if(blDoReturn)
 				{
 					Busy = false;
 					return blReturn;
