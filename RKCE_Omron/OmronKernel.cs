@@ -119,10 +119,10 @@ namespace Fendevan.RKCE.Omron
 			m_pLogFile.Write("ForwardEject CMD", "!XA");
 			char vTemp = '0';
 			char vTempOld = '0';
-			bool vDataReceived = false;
+			bool vCommandSent = false;
 			do
 			{
-				vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!XA", out vDataReceived);
+				vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!XA", out vCommandSent);
 				if(IsCardOnExit(vTemp) && !IsCardIn(vTemp))
 				{
 					if(vTempOld != vTemp)
@@ -138,7 +138,7 @@ namespace Fendevan.RKCE.Omron
 
 					do
 					{
-						vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+						vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 						if(!IsCardOnExit(vTemp)) 
 						{
 							return true;
@@ -157,41 +157,41 @@ namespace Fendevan.RKCE.Omron
 		private char SendEmulationCommand(int vTimeOutCall, OmronCardType pType)
 		{
 			char vDataIn='0';
-			bool vDataReceived = false;
+			bool vCommandSent = false;
 			switch (pType)
 			{
 				case OmronCardType.ctCardIso1:
                 case OmronCardType.ctCardIso2:
                 case OmronCardType.ctLoyaltyCardSolvator:
 					m_pLogFile.Write("", "Emulation mode set to !Q0");
-					vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q0",out vDataReceived);
+					vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q0",out vCommandSent);
 
 					break;
 				case OmronCardType.ctCardIso3:
 					m_pLogFile.Write("", "Emulation mode set to !Q1");
-					vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q1",out vDataReceived);
+					vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q1",out vCommandSent);
 					break;
 				case OmronCardType.ctBadgeVingCard:
                 case OmronCardType.ctBadgeTesa:
 					m_pLogFile.Write("", "Emulation mode set to !Q2");
-					vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q2",out vDataReceived);
+					vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q2",out vCommandSent);
 					break;
 				case OmronCardType.ctBadgeUnican:
 					m_pLogFile.Write("", "Emulation mode set to !Q3");
-					vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q3",out vDataReceived);
+					vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q3",out vCommandSent);
 					break;
                 case OmronCardType.ctBadgeInhova:
                 case OmronCardType.ctBadgeOnity:
                     m_pLogFile.Write("", "Emulation mode set to !Q4");
-                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q4", out vDataReceived);
+                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q4", out vCommandSent);
                     break;
                 case OmronCardType.ctBadgeSaflok:
                     m_pLogFile.Write("", "Emulation mode set to !Q5");
-                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q5", out vDataReceived);
+                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q5", out vCommandSent);
                     break;
                 case OmronCardType.ctDenyFontaine:
                     m_pLogFile.Write("", "Emulation mode set to !Q6");
-                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q6", out vDataReceived);
+                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!Q6", out vCommandSent);
                     break;
                 case OmronCardType.ctBadgeAtlas:
                     m_pLogFile.Write("", "No emulation send in Ilco kaba Atlas format");
@@ -205,21 +205,21 @@ namespace Fendevan.RKCE.Omron
 		{
 			char vDataIn = '0';
 			string vCommand = "";
-			bool vDataReceived = false;
+			bool vCommandSent = false;
             
             switch (pType)
             {
                 case OmronCardType.ctCardIso1:
                     vCommand = READ_TRACK1;
                     m_pLogFile.Write("Read card CMD", "CardType = " + pType.ToString() + " Cmd = " + vCommand);
-                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, vCommand, out vDataReceived);
+                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, vCommand, out vCommandSent);
                     break;
                 case OmronCardType.ctCardIso2:
                 case OmronCardType.ctLoyaltyCardSolvator:
                 case OmronCardType.ctDenyFontaine:
                     vCommand = READ_TRACK2;
                     m_pLogFile.Write("Read card CMD", "CardType = " + pType.ToString() + " Cmd = " + vCommand);
-                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, vCommand, out vDataReceived);
+                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, vCommand, out vCommandSent);
                     break;
                 case OmronCardType.ctBadgeVingCard:
                 case OmronCardType.ctBadgeUnican:
@@ -231,7 +231,7 @@ namespace Fendevan.RKCE.Omron
                 case OmronCardType.ctBadgeAtlas:
                     vCommand = READ_TRACK3;
                     m_pLogFile.Write("Read card CMD", "CardType = " + pType.ToString() + " Cmd = " + vCommand);
-                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, vCommand, out vDataReceived);
+                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, vCommand, out vCommandSent);
                     break;
             }
 
@@ -242,18 +242,18 @@ namespace Fendevan.RKCE.Omron
 		private char SendWriteCardCommand(int vTimeOutCall, OmronCardType pType, string ValToEncode)
 		{
 			char vDataIn='0';
-			bool vDataReceived = false;
+			bool vCommandSent = false;
             switch (pType)
             {
                 case OmronCardType.ctCardIso1:
                     m_pLogFile.Write("", "SendWriteCardCommand !E1" + ValToEncode);
-                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!E1" + ValToEncode, out vDataReceived);
+                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!E1" + ValToEncode, out vCommandSent);
                     break;
                 case OmronCardType.ctCardIso2:
                 case OmronCardType.ctLoyaltyCardSolvator:
                 case OmronCardType.ctDenyFontaine:
                     m_pLogFile.Write("", "SendWriteCardCommand !E2" + ValToEncode);
-                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!E2" + ValToEncode, out vDataReceived);
+                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!E2" + ValToEncode, out vCommandSent);
                     break;
                 case OmronCardType.ctBadgeVingCard:
                 case OmronCardType.ctBadgeUnican:
@@ -264,7 +264,7 @@ namespace Fendevan.RKCE.Omron
                 case OmronCardType.ctBadgeSaflok:
                     case OmronCardType.ctBadgeAtlas:
                     m_pLogFile.Write("", "SendWriteCardCommand !E3" + ValToEncode);
-                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!E3" + ValToEncode, out vDataReceived);
+                    vDataIn = SendCommandAndGetStatus(vTimeOutCall, "!E3" + ValToEncode, out vCommandSent);
                     break;
             }
 			m_pLogFile.Write("", "Returned value = " +vDataIn);
@@ -685,7 +685,7 @@ namespace Fendevan.RKCE.Omron
 		private void AsyncForwardEjectTotal()
 		{
 			m_pLogFile.WriteStart("AsyncForwardEjectTotal");
-			bool vDataReceived = false;
+			bool vCommandSent = false;
 			try
 			{
 				char vTemp;
@@ -694,7 +694,7 @@ namespace Fendevan.RKCE.Omron
 					this.FireMessageEvent(new EventArgsMessage(""));
 					m_pLogFile.Write("", "Send Command LightsON(!Z)");
 					this.m_Communication.SendCommand("!Z");
-					vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+					vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 					if(IsCardIn(vTemp) || IsCardOnExit(vTemp))
 					{
 						m_pLogFile.Write("", "Card is inside");
@@ -711,13 +711,13 @@ namespace Fendevan.RKCE.Omron
                             {
                                 m_pLogFile.WriteException("AsyncForwardEjectTotal", ex);
                             }
-                            vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+                            vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 						}
 						if(IsCardIn(vTemp))
 						{
 							m_pLogFile.Write("", "Send Command TotalEject(!XT)");
 							m_pLogFile.Write("Forward TotalEject CMD", "!XT");
-							vTemp = this.SendCommandAndGetStatus(2*m_CallTimeOut, "!XT", out vDataReceived);
+							vTemp = this.SendCommandAndGetStatus(2*m_CallTimeOut, "!XT", out vCommandSent);
 						}
 						if(!IsCardIn(vTemp)&&!IsCardOnExit(vTemp)) // if card not in any more the encoder
 						{
@@ -761,19 +761,19 @@ namespace Fendevan.RKCE.Omron
 		private void AsyncBackwardEject()
 		{
 			m_pLogFile.WriteStart("AsyncBackwardEject");
-			bool vDataReceived = false;
+			bool vCommandSent = false;
 			try
 			{
 				this.FireMessageEvent(new EventArgsMessage(""));
 				m_pLogFile.Write("", "Send Command LightsON(!Z)");
 				this.m_Communication.SendCommand("!Z");
-				char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+				char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 				if(IsCardIn(vTemp) || IsCardOnExit(vTemp))
 				{
 					m_pLogFile.Write("", "Card is inside");
 					this.FireMessageEvent(new EventArgsMessage(GetTranslatedText("WAIT")));
 					m_pLogFile.Write("BackwardEject CMD", "!XR");
-					vTemp=this.SendCommandAndGetStatus(3*m_CallTimeOut, "!XR", out vDataReceived);
+					vTemp=this.SendCommandAndGetStatus(3*m_CallTimeOut, "!XR", out vCommandSent);
 					if(!IsCardIn(vTemp)&&!IsCardOnExit(vTemp)) // if card not in any more the encoder
 					{
 						m_pLogFile.Write("", "Card was removed");
@@ -814,18 +814,18 @@ namespace Fendevan.RKCE.Omron
 		private void InternalBackwardEject()
 		{
 			m_pLogFile.WriteStart("InternalBackwardEject");
-			bool vDataReceived = false;
+			bool vCommandSent = false;
 			try
 			{
 				m_pLogFile.Write("", "Send Command LightsON(!Z)");
 				this.m_Communication.SendCommand("!Z");
-				char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+				char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 				if(IsCardIn(vTemp) || IsCardOnExit(vTemp))
 				{
 					m_pLogFile.Write("", "Card is inside");
 					this.FireMessageEvent(new EventArgsMessage(GetTranslatedText("WAIT")));
 					m_pLogFile.Write("BackwardEject CMD", "!XR");
-					vTemp=this.SendCommandAndGetStatus(3*m_CallTimeOut, "!XR", out vDataReceived);
+					vTemp=this.SendCommandAndGetStatus(3*m_CallTimeOut, "!XR", out vCommandSent);
 					if(!IsCardIn(vTemp)&&!IsCardOnExit(vTemp)) // if card not in any more the encoder
 					{
 						m_pLogFile.Write("", "Card was removed");
@@ -858,7 +858,7 @@ namespace Fendevan.RKCE.Omron
 		private void AsyncClearOmron()
 		{
 			m_pLogFile.WriteStart("AsyncClearOmron");
-			bool vDataReceived = false;
+			bool vCommandSent = false;
 			try
 			{
 				bool blSuccefullCleaning =false;
@@ -868,22 +868,22 @@ namespace Fendevan.RKCE.Omron
 				this.BeginTimerWatchCall(this.m_FunctionTimeOut);
 				m_pLogFile.Write("", "Send Command LightsON(!Z)");
 				this.m_Communication.SendCommand("!Z");
-				vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+				vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 				if(IsCardIn(vTemp))
 				{
 					m_pLogFile.Write("", "Card is inside");
 					m_pLogFile.Write("ForwardEject CMD", "!XT");
-					vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!XT", out vDataReceived);
+					vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!XT", out vCommandSent);
 				}
 				do
 				{
-					vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+					vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 					if (IsCardOnExit(vTemp))
 					{
 						blSuccefullCleaning=true;
 						this.FireMessageEvent(new EventArgsMessage(GetTranslatedText("WAIT")));
 						m_pLogFile.Write("", "Send Command Clean(!N)");
-						vTemp = this.SendCommandAndGetStatus(10*m_CallTimeOut, "!N", out vDataReceived);
+						vTemp = this.SendCommandAndGetStatus(10*m_CallTimeOut, "!N", out vCommandSent);
 						if(!IsCardIn(vTemp))
 						{
 							m_pLogFile.Write("", "Command Clean OK");
@@ -894,7 +894,7 @@ namespace Fendevan.RKCE.Omron
 						{
 							
 							m_pLogFile.Write("", "Send Command FrontEject(!XA)");
-							vTemp = this.SendCommandAndGetStatus(2*m_CallTimeOut, "!XA", out vDataReceived);
+							vTemp = this.SendCommandAndGetStatus(2*m_CallTimeOut, "!XA", out vCommandSent);
 							if(IsCardIn(vTemp))
 								FireResultDataEvent(new EventArgsResultData(new Exception("Unable to eject the card"), this.m_ActiveOperation));
 						}
@@ -947,7 +947,7 @@ namespace Fendevan.RKCE.Omron
 		private void AsyncForwardEject()
 		{
 			m_pLogFile.WriteStart("AsyncForwardEject");
-			bool vDataReceived = false;
+			bool vCommandSent = false;
 			try
 			{
                 m_pLogFile.Write("", "Start timer...");
@@ -956,7 +956,7 @@ namespace Fendevan.RKCE.Omron
 
 				m_pLogFile.Write("", "Send Command LightsON(!Z)");
 				this.m_Communication.SendCommand("!Z");
-				char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+				char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 				if(IsCardIn(vTemp) || IsCardOnExit(vTemp))
 				{
 					this.FireMessageEvent(new EventArgsMessage(GetTranslatedText("WAIT")));
@@ -1010,7 +1010,7 @@ namespace Fendevan.RKCE.Omron
 		{
 			m_pLogFile.WriteStart("AsyncReadCard");
 			EventArgsResultData finalmsg=null;
-			bool vDataReceived = false;
+			bool vCommandSent = false;
 			try
 			{
 				int iCountTry=0;
@@ -1029,12 +1029,12 @@ namespace Fendevan.RKCE.Omron
  
 				FireMessageEvent(new EventArgsMessage(GetTranslatedText("WAIT")));
 				m_pLogFile.Write("", "Send Command CancelOldRead(!C)");
-				SendCommandAndGetStatus(m_CallTimeOut, CANCEL_COMMAND, out vDataReceived);
+				SendCommandAndGetStatus(m_CallTimeOut, CANCEL_COMMAND, out vCommandSent);
 				m_pLogFile.Write("", "Send Command LightsON(!Z)");
 				m_Communication.SendCommand("!Z");
 				do // infinite+read loop until event timer signaled or timeout occurd or card is in ready state to read
 				{
-					vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+					vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 					ProcessStatus(vTemp);
 
 					if(IsCardIn(vTemp) || IsCardOnExit(vTemp))  // if in or on exit state
@@ -1061,12 +1061,12 @@ namespace Fendevan.RKCE.Omron
 								this.ProcessStatus(vTemp, true);
 								arResInfos[0].FailOnProcess = true;
 								m_pLogFile.Write("", "Send Command CancelOldRead(!C)");
-								SendCommandAndGetStatus(m_CallTimeOut, CANCEL_COMMAND, out vDataReceived);
+								SendCommandAndGetStatus(m_CallTimeOut, CANCEL_COMMAND, out vCommandSent);
 							}
 							else
 							{
 								arResInfos[0].FailOnProcess = false;
-								vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+								vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 							}
 						}
 				
@@ -1089,12 +1089,12 @@ namespace Fendevan.RKCE.Omron
 									this.ProcessStatus(vTemp, true);
 									arResInfos[1].FailOnProcess = true;
 									m_pLogFile.Write("", "Send Command CancelOldRead(!C)");
-									SendCommandAndGetStatus(m_CallTimeOut, CANCEL_COMMAND, out vDataReceived);
+									SendCommandAndGetStatus(m_CallTimeOut, CANCEL_COMMAND, out vCommandSent);
 								}
 								else
 								{
 									arResInfos[1].FailOnProcess = false;
-									vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+									vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 								}
 							}
 						}
@@ -1118,12 +1118,12 @@ namespace Fendevan.RKCE.Omron
 									this.ProcessStatus(vTemp, true);
 									arResInfos[2].FailOnProcess = true;
 									m_pLogFile.Write("", "Send Command CancelOldRead(!C)");
-									SendCommandAndGetStatus(m_CallTimeOut, CANCEL_COMMAND, out vDataReceived);
+									SendCommandAndGetStatus(m_CallTimeOut, CANCEL_COMMAND, out vCommandSent);
 								}
 								else
 								{
 									arResInfos[2].FailOnProcess = false;
-									vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+									vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 								}
 							}
 						}
@@ -1162,7 +1162,7 @@ namespace Fendevan.RKCE.Omron
 								finalmsg = new EventArgsResultData(new Exception("Unable to read your card!"), this.m_ActiveOperation);
 							}
 							m_EvtTimer.Set();
-							SendCommandAndGetStatus(m_CallTimeOut, CANCEL_COMMAND, out vDataReceived);
+							SendCommandAndGetStatus(m_CallTimeOut, CANCEL_COMMAND, out vCommandSent);
 							if(pOption.AutoEject)
 								this.InternalForwardEject();
 						}
@@ -1232,7 +1232,7 @@ namespace Fendevan.RKCE.Omron
 		{
 			m_pLogFile.WriteStart("AsyncWriteCard");
 			int iMaxCountTry = 3;
-			bool vDataReceived = false;
+			bool vCommandSent = false;
 			EventArgsResultData finalmsg = null;
 			try
 			{
@@ -1252,7 +1252,7 @@ namespace Fendevan.RKCE.Omron
 				m_pLogFile.Write("", "Send Command LightsON(!Z)");
 				this.m_Communication.SendCommand("!Z");
 				m_pLogFile.Write("", "Send Command (!S)");
-				vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S",out vDataReceived);
+				vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S",out vCommandSent);
 				ProcessStatus(vTemp, false);
 				
 				bool blError=false;
@@ -1262,17 +1262,17 @@ namespace Fendevan.RKCE.Omron
 					{
 						m_pLogFile.Write("", "Card is inside");
 						m_pLogFile.Write("BackwardEject CMD", "!XR");
-						vTemp = SendCommandAndGetStatus(3 * m_CallTimeOut, "!XR", out vDataReceived);
+						vTemp = SendCommandAndGetStatus(3 * m_CallTimeOut, "!XR", out vCommandSent);
 					}
 					if(m_HighDensity)
 					{
 						this.m_pLogFile.Write("", "Send Command SetHighDensity(!H)");
-						vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!H", out vDataReceived);
+						vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!H", out vCommandSent);
 					}
 					else
 					{
 						this.m_pLogFile.Write("", "Send Command SetLowDensity(!B)");
-						vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!B", out vDataReceived);
+						vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!B", out vCommandSent);
 					}
 					int i=0;
 					for(;i<pOption.CountWrite;i++)
@@ -1336,7 +1336,7 @@ namespace Fendevan.RKCE.Omron
 										
 										// Get the final response of the keycard read becoming due to command sent 'SendWriteCardCommand'
 										// It permits to put 0 to the next bit (Have been written).
-										vTemp=this.SendCommandAndGetStatus(this.m_CallTimeOut, "!S",out vDataReceived);
+										vTemp=this.SendCommandAndGetStatus(this.m_CallTimeOut, "!S",out vCommandSent);
 											
 										arResInfos[0].Result = "OK";
 										blError=false;
@@ -1378,7 +1378,7 @@ namespace Fendevan.RKCE.Omron
 								else
 								{
 									this.m_pLogFile.WriteHIGHLIGHT("", "Write card result = SUCCEEDED. Track = " + pOption.SecondOptionWrite.InfoTrack);
-									vTemp=this.SendCommandAndGetStatus(m_CallTimeOut, "!S",out vDataReceived);
+									vTemp=this.SendCommandAndGetStatus(m_CallTimeOut, "!S",out vCommandSent);
 									arResInfos[1].Result = "OK";
 								}
 							}
@@ -1411,7 +1411,7 @@ namespace Fendevan.RKCE.Omron
 								else
 								{
 									this.m_pLogFile.WriteHIGHLIGHT("", "Write card result = SUCCEEDED. Track = " + pOption.LastOptionWrite.InfoTrack);
-									vTemp=this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+									vTemp=this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 									arResInfos[2].Result = "OK";
 								}
 							}
@@ -1425,7 +1425,7 @@ namespace Fendevan.RKCE.Omron
 						}
 
 						//If the card is placed in exit channel, we put it in storage
-						vTemp=this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+						vTemp=this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 						if(IsCardIn(vTemp) && !blError)
 						{
 							if(pOption.AutoEject || i!=pOption.CountWrite-1)
@@ -1439,11 +1439,11 @@ namespace Fendevan.RKCE.Omron
 							this.FireMessageEvent(new EventArgsMessage(GetTranslatedText("UNABLE_TO_WRITE")));
 							this.TestTimeOutWait(3000);
 							this.FireResultDataEvent(new EventArgsResultData(new Exception("[EC_OMRXX]- write key card process failed / unable to write key card"), this.m_ActiveOperation));
-							vTemp = SendCommandAndGetStatus(this.m_CallTimeOut, "!S", out vDataReceived);
+							vTemp = SendCommandAndGetStatus(this.m_CallTimeOut, "!S", out vCommandSent);
 							if(this.IsCardOnExit(vTemp) || vTemp == '0')
 							{
 								m_pLogFile.Write("BackwardEject CMD", "!XR");
-								vTemp=this.SendCommandAndGetStatus(3*m_CallTimeOut, "!XR", out vDataReceived);
+								vTemp=this.SendCommandAndGetStatus(3*m_CallTimeOut, "!XR", out vCommandSent);
 							}
 							this.FireMessageEvent(new EventArgsMessage(""));
 							return;
@@ -1482,11 +1482,11 @@ namespace Fendevan.RKCE.Omron
 					this.FireMessageEvent(new EventArgsMessage(GetTranslatedText("UNABLE_TO_WRITE")));
 					this.TestTimeOutWait(3000);
 					finalmsg = new EventArgsResultData(new Exception("[EC_OMRXX]- write key card process failed / unable to write key card"), this.m_ActiveOperation);
-					vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+					vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 					if(IsCardOnExit(vTemp))
 					{
 						this.m_pLogFile.Write("BackwardEject CMD", "!XR");
-						vTemp=this.SendCommandAndGetStatus(3*m_CallTimeOut, "!XR", out vDataReceived);
+						vTemp=this.SendCommandAndGetStatus(3*m_CallTimeOut, "!XR", out vCommandSent);
 					}
 				}
 				
@@ -1527,7 +1527,7 @@ namespace Fendevan.RKCE.Omron
 				bool blBusy = false;
 				bool blDoReturn = false;
 				bool blReturn = false;
-				bool vDataReceived = false;
+				bool vCommandSent = false;
 
 				m_pLogFile.WriteStart("IsCardInside");
 				try
@@ -1545,7 +1545,7 @@ namespace Fendevan.RKCE.Omron
 					if(blDoReturn)
 						return blReturn;
 
-					char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+					char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 					return IsCardIn(vTemp);
 				}
 				catch(Exception err)
@@ -1582,7 +1582,7 @@ namespace Fendevan.RKCE.Omron
                 bool blBusy = false;
                 bool blDoReturn = false;
                 bool blReturn = false;
-                bool vDataReceived = false;
+                bool vCommandSent = false;
 
                 m_pLogFile.WriteStart("IsCardInsideOrOnExit");
                 try
@@ -1600,7 +1600,7 @@ namespace Fendevan.RKCE.Omron
                     if (blDoReturn)
                         return blReturn;
 
-                    char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+                    char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
                     return IsCardIn(vTemp) || IsCardOnExit(vTemp);
                 }
                 catch (Exception err)
@@ -1626,7 +1626,7 @@ namespace Fendevan.RKCE.Omron
 			bool blBusy = false;
 			bool blDoReturn = false;
 			bool blReturn = false;
-			bool vDataReceived = false;
+			bool vCommandSent = false;
 
 			try
 			{
@@ -1645,13 +1645,13 @@ namespace Fendevan.RKCE.Omron
 
 				
 				m_pLogFile.Write("", "Send Command LightsON(!Z)");
-				vDataReceived = this.m_Communication.SendCommand("!Z");
-				if(!vDataReceived)
+				vCommandSent = this.m_Communication.SendCommand("!Z");
+				if(!vCommandSent)
 					FireResultDataEvent(new EventArgsResultData(new Exception("Unable to send data"), this.m_ActiveOperation));
 				else
 					FireResultDataEvent(new EventArgsResultData("OK", this.m_ActiveOperation));
 				
-				return vDataReceived;
+				return vCommandSent;
 			}
 			catch(Exception err)
 			{
@@ -1674,7 +1674,7 @@ namespace Fendevan.RKCE.Omron
 			bool blBusy = false;
 			bool blDoReturn = false;
 			bool blReturn = false;
-			bool vDataReceived = false;
+			bool vCommandSent = false;
 
 			try
 			{
@@ -1692,13 +1692,13 @@ namespace Fendevan.RKCE.Omron
 					return blReturn;
 
 				m_pLogFile.Write("", "Send Command LightsOFF(!Z)");
-				vDataReceived = this.m_Communication.SendCommand("!Y");
-				if(!vDataReceived)
+				vCommandSent = this.m_Communication.SendCommand("!Y");
+				if(!vCommandSent)
 					FireResultDataEvent(new EventArgsResultData(new Exception("Unable to send data"), this.m_ActiveOperation));
 				else
 					FireResultDataEvent(new EventArgsResultData("OK", this.m_ActiveOperation));
 
-				return vDataReceived;
+				return vCommandSent;
 			}
 			catch(Exception err)
 			{
@@ -1908,7 +1908,7 @@ namespace Fendevan.RKCE.Omron
 			bool blDoReturn = false;
 			bool blReturn = false;
 			m_pLogFile.WriteStart("GetVersion");
-			bool vDataReceived = false;
+			bool vCommandSent = false;
 
 			try
 			{
@@ -1926,7 +1926,7 @@ namespace Fendevan.RKCE.Omron
 				if(blDoReturn)
 					return blReturn;
 
-				char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!V", out vDataReceived);
+				char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!V", out vCommandSent);
 				FireResultDataEvent(new EventArgsResultData(m_DataReceived, this.m_ActiveOperation));
 				return true;
 			}
@@ -2177,7 +2177,7 @@ namespace Fendevan.RKCE.Omron
 			m_pLogFile.WriteStart("AsyncDuplicateCard");
 
             int iMaxCountTry = 3; // maximum retries allowed
-			bool vDataReceived = false;
+			bool vCommandSent = false;
 			EventArgsResultData finalmsg = null;
 			try
 			{
@@ -2197,7 +2197,7 @@ namespace Fendevan.RKCE.Omron
 				m_pLogFile.Write("", "Send Command LightsON(!Z)");
 				this.m_Communication.SendCommand("!Z");
 				m_pLogFile.Write("", "Send Command (!S)");
-				vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+				vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 				this.ProcessStatus(vTemp, false);
 
 				bool blError=false;
@@ -2207,17 +2207,17 @@ namespace Fendevan.RKCE.Omron
 					{
 						this.m_pLogFile.Write("", "Card is inside");
 						this.m_pLogFile.Write("BackwardEject CMD", "!XR");
-						vTemp = this.SendCommandAndGetStatus(3 * m_CallTimeOut, "!XR", out vDataReceived);
+						vTemp = this.SendCommandAndGetStatus(3 * m_CallTimeOut, "!XR", out vCommandSent);
 					}
 					if(m_HighDensity)
 					{
 						this.m_pLogFile.Write("", "Send Command SetHighDensity(!H)");
-						vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!H", out vDataReceived);
+						vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!H", out vCommandSent);
 					}
 					else
 					{
 						this.m_pLogFile.Write("", "Send Command SetLowDensity(!B)");
-						vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!B", out vDataReceived);
+						vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!B", out vCommandSent);
 					}
 					
 					int i=0;
@@ -2279,7 +2279,7 @@ namespace Fendevan.RKCE.Omron
 										
 										// Get the final response of the keycard read becoming due to command sent 'SendWriteCardCommand'
 										// It permits to put 0 to the next bit (Have been written).
-										vTemp=this.SendCommandAndGetStatus(this.m_CallTimeOut, "!S",out vDataReceived);
+										vTemp=this.SendCommandAndGetStatus(this.m_CallTimeOut, "!S",out vCommandSent);
 
 										// Set the final response like this card have finish is job.
 										arResInfos[0].Result = "OK";
@@ -2321,7 +2321,7 @@ namespace Fendevan.RKCE.Omron
 								else
 								{
 									this.m_pLogFile.WriteHIGHLIGHT("", "Write card result = SUCCEEDED. Track = " + pOption.SecondOptionWrite.InfoTrack);
-									vTemp=this.SendCommandAndGetStatus(m_CallTimeOut, "!S",out vDataReceived);
+									vTemp=this.SendCommandAndGetStatus(m_CallTimeOut, "!S",out vCommandSent);
 									arResInfos[1].Result = "OK";
 								}
 							}
@@ -2354,7 +2354,7 @@ namespace Fendevan.RKCE.Omron
 								else
 								{
 									this.m_pLogFile.WriteHIGHLIGHT("", "Write card result = SUCCEEDED. Track = " + pOption.LastOptionWrite.InfoTrack);
-									vTemp=this.SendCommandAndGetStatus(m_CallTimeOut, "!S",out vDataReceived);
+									vTemp=this.SendCommandAndGetStatus(m_CallTimeOut, "!S",out vCommandSent);
 									arResInfos[2].Result = "OK";
 								}
 							}
@@ -2368,7 +2368,7 @@ namespace Fendevan.RKCE.Omron
 						}
 
 						//If the card is placed in exit channel, we put it in storage
-						vTemp=this.SendCommandAndGetStatus(m_CallTimeOut, "!S",out vDataReceived);
+						vTemp=this.SendCommandAndGetStatus(m_CallTimeOut, "!S",out vCommandSent);
 						if(IsCardIn(vTemp) && !blError)
 						{
 							if(pOption.AutoEject || i!=pOption.CountWrite-1)
@@ -2382,11 +2382,11 @@ namespace Fendevan.RKCE.Omron
 							this.FireMessageEvent(new EventArgsMessage(GetTranslatedText("UNABLE_TO_WRITE")));
 							this.TestTimeOutWait(3000);
 							this.FireResultDataEvent(new EventArgsResultData(new Exception("Unable to process the request!"),this.m_ActiveOperation));
-                            vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+                            vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 							if(IsCardOnExit(vTemp) || vTemp == '0') // comment:ceci est facultatif -- permits to unschurk the keycard
 							{
 								m_pLogFile.Write("BackwardEject CMD", "!XR");
-                                vTemp = this.SendCommandAndGetStatus(3 * m_CallTimeOut, "!XR", out vDataReceived);
+                                vTemp = this.SendCommandAndGetStatus(3 * m_CallTimeOut, "!XR", out vCommandSent);
 							}
 							break; // break for loop
 						}
@@ -2424,11 +2424,11 @@ namespace Fendevan.RKCE.Omron
 					this.FireMessageEvent(new EventArgsMessage(GetTranslatedText("UNABLE_TO_WRITE")));
 					this.TestTimeOutWait(3000);
 					finalmsg = new EventArgsResultData(new Exception("[EC_OMRXX]- duplicate key card process failed / unable to write key card"), this.m_ActiveOperation);
-					vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vDataReceived);
+					vTemp = SendCommandAndGetStatus(m_CallTimeOut, "!S", out vCommandSent);
 					if(IsCardOnExit(vTemp))
 					{
 						this.m_pLogFile.Write("BackwardEject CMD", "!XR");
-						vTemp=this.SendCommandAndGetStatus(3*m_CallTimeOut, "!XR", out vDataReceived);
+						vTemp=this.SendCommandAndGetStatus(3*m_CallTimeOut, "!XR", out vCommandSent);
 					}
 				}
 			}
