@@ -600,7 +600,7 @@ namespace Fendevan.RKCE.Omron
 			m_pLogFile.Write("Close Communication", (m_Communication != null && m_Communication.IsOpen) ? "NOT OK" : "OK", Color.FromArgb(255, 255, 150));
 		}
 
-        private delegate void TimerWatchDelegate(int vTemp);
+        private delegate void TimerWatchDelegate(int vTimeOut);
 
 		private void BeginTimerWatchCall(int _FunctionTimeOut)
 		{
@@ -657,11 +657,11 @@ namespace Fendevan.RKCE.Omron
 		}
 
 
-		private void TimerWatch(int vTemp)
+		private void TimerWatch(int vTimeOut)
 		{
 			try
 			{
-				if(!m_EvtTimer.WaitOne(vTemp, true))
+				if(!m_EvtTimer.WaitOne(vTimeOut, true))
 				{
 					WasTimeOutFunction = true;
 					m_pLogFile.WriteError("", "TIMEOUT");
