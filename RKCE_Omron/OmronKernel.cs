@@ -51,7 +51,7 @@ namespace Fendevan.RKCE.Omron
 			m_pLogFile = new ASTraces();
 			m_pLogFile.VersionCreateur = "1.1.0";
 			m_pLogFile.Path = pConfig.PathTrace;
-			m_pLogFile.TypeLogFile = (ASTraces.WORKFILE)((int)ASTraces.WORKFILE.TYPE_LOG);
+			m_pLogFile.TypeLogFile = ASTraces.WORKFILE.TYPE_LOG;
             m_pLogFile.Prefixe = "OMR";
             m_pLogFile.OrigineFichier = "Fendevan.Devices.EncoderOMR.dll";
             m_pLogFile.CreateurFichier = "Omron Encoder Kernel";
@@ -606,7 +606,7 @@ namespace Fendevan.RKCE.Omron
 		{
 				m_EvtTimerSignaled = WasTimeOutFunction = false;
 				TimerWatchDelegate tmpdelegue = new TimerWatchDelegate(TimerWatch);
-				IAsyncResult AR1 = tmpdelegue.BeginInvoke(_FunctionTimeOut, null, null);
+				tmpdelegue.BeginInvoke(_FunctionTimeOut, null, null);
 		}
 
 		private void EndTimerWatchCall()
@@ -1798,7 +1798,7 @@ namespace Fendevan.RKCE.Omron
 
 				AsyncForwardEjectTotalDelegate tmpDelegate = new AsyncForwardEjectTotalDelegate(this.AsyncForwardEjectTotal);
 				m_pLogFile.Write("", "Call ForwardEjectTotal Async...");
-				System.IAsyncResult tmpIAsync = tmpDelegate.BeginInvoke(null, null);
+				tmpDelegate.BeginInvoke(null, null);
 				return true;
 			}
 			catch(Exception err)
@@ -1841,7 +1841,7 @@ namespace Fendevan.RKCE.Omron
 				}
 				AsyncBackwardEjectDelegate tmpDelegate = new AsyncBackwardEjectDelegate(this.AsyncBackwardEject);
 				m_pLogFile.Write("", "Call BackwardEject Async...");
-				System.IAsyncResult tmpIAsync = tmpDelegate.BeginInvoke(null, null);
+				tmpDelegate.BeginInvoke(null, null);
 				return true;
 			}
 			catch(Exception err)
@@ -1886,7 +1886,7 @@ namespace Fendevan.RKCE.Omron
 
 				AsyncClearOmronDelegate tmpDelegate = new AsyncClearOmronDelegate(this.AsyncClearOmron);
 				m_pLogFile.Write("", "Call ClearOmron Async...");
-				System.IAsyncResult tmpIAsync = tmpDelegate.BeginInvoke(null, null);
+				tmpDelegate.BeginInvoke(null, null);
 				return true;
 			}
 			catch(Exception err)
@@ -1926,7 +1926,7 @@ namespace Fendevan.RKCE.Omron
 				if(blDoReturn)
 					return blReturn;
 
-				char vTemp = this.SendCommandAndGetStatus(m_CallTimeOut, "!V", out vCommandSent);
+				this.SendCommandAndGetStatus(m_CallTimeOut, "!V", out vCommandSent);
 				FireResultDataEvent(new EventArgsResultData(m_DataReceived, this.m_ActiveOperation));
 				return true;
 			}
@@ -2083,7 +2083,7 @@ namespace Fendevan.RKCE.Omron
 				
 				AsyncReadCardDelegate tmpDelegate = new AsyncReadCardDelegate(this.AsyncReadCard);
 				m_pLogFile.Write("", "Call ReadCard Async...");
-				System.IAsyncResult tmpIAsync = tmpDelegate.BeginInvoke(pOption, null, null);
+				tmpDelegate.BeginInvoke(pOption, null, null);
 				return true;
 			}
 			catch(Exception err)
@@ -2155,7 +2155,7 @@ namespace Fendevan.RKCE.Omron
 
 				AsyncWriteCardDelegate tmpDelegate = new AsyncWriteCardDelegate(this.AsyncWriteCard);
 				m_pLogFile.Write("", "Call WriteCard Async...");
-				System.IAsyncResult tmpIAsync = tmpDelegate.BeginInvoke(pOption, null, null);
+				tmpDelegate.BeginInvoke(pOption, null, null);
 				return true;
 			}
 			catch(Exception err)
@@ -2513,7 +2513,7 @@ namespace Fendevan.RKCE.Omron
 
 				AsyncDuplicateCardDelegate tmpDelegate = new AsyncDuplicateCardDelegate(this.AsyncDuplicateCard);
 				m_pLogFile.Write("", "Call DuplicateCard Async...");
-				System.IAsyncResult tmpIAsync = tmpDelegate.BeginInvoke(pOption, null, null);
+				tmpDelegate.BeginInvoke(pOption, null, null);
 				return true;
 			}
 			catch(Exception err)
