@@ -9,7 +9,7 @@ using Xunit;
 namespace Fendevan.Tests
 {
 	/// <summary>
-	/// Jobs of Fendevan.Common (part 001)
+	/// Fendevan.Common (part 001)
 	/// </summary>
 	public class CommonTests
 	{

@@ -10,7 +10,7 @@ using Xunit;
 namespace Fendevan.Tests
 {
 	/// <summary>
-	/// Jobs of Fendevan.Communication (part 002), each against a peer on 127.0.0.1
+	/// Fendevan.Communication (part 002): each client and server against a peer on 127.0.0.1
 	/// </summary>
 	public class CommunicationTests
 	{

@@ -11,7 +11,7 @@ using Xunit;
 namespace Fendevan.Tests
 {
 	/// <summary>
-	/// Job 2b: the DE5240 card dispenser kernel (part 005, over 006 and 003), created as the program creates it
+	/// The DE5240 card dispenser kernel (part 005, over 006 and 003), created as the program creates it
 	/// (InterfaceServerCardNET.CreateEncoder with RKCE_DE5240.dll), against the dispenser stand-in on COM52
 	/// </summary>
 	public class EncoderDE5240Tests : IDisposable

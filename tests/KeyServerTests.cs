@@ -11,7 +11,7 @@ using Xunit;
 namespace Fendevan.Tests
 {
 	/// <summary>
-	/// Jobs 4 and 5: InterfaceServerCardNET (part 004) built as Test Key Server &amp; Encoder builds it, from the
+	/// InterfaceServerCardNET (part 004) built as Test Key Server &amp; Encoder builds it, from the
 	/// shipped RKCC_Omron.xml, with the key-server stand-in plug-in (RKCC_Simulation.dll, chosen in the main window)
 	/// and the Omron encoder stand-in on the configuration's port COM3
 	/// </summary>

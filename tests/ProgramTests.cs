@@ -13,7 +13,7 @@ using Xunit;
 namespace Fendevan.Tests
 {
 	/// <summary>
-	/// Jobs 1, 3 and 4: the program's windows (part 008) under Xvfb, with the key-server stand-in plug-in
+	/// The program's windows (part 008) under Xvfb, with the key-server stand-in plug-in
 	/// (RKCC_Simulation.dll) beside the program and, for Test Key Server &amp; Encoder, the Omron encoder stand-in
 	/// on the port of the shipped RKCC_Omron.xml (COM3). The screens are driven by clicking their buttons.
 	/// </summary>
