@@ -600,9 +600,7 @@ namespace Fendevan.RKCC.Kernel
          {
             this.m_Log.WriteStart("IsCardInside CMD");
 
-            bool res = m_Encoder.IsCardInside;
-
-            return res;
+            return m_Encoder.IsCardInside;
          }
       }
 
@@ -615,9 +613,7 @@ namespace Fendevan.RKCC.Kernel
          {
             this.m_Log.WriteStart("IsCardInsideOrOnExit CMD");
 
-            bool res = m_Encoder.IsCardInsideOrOnExit;
-
-            return res;
+            return m_Encoder.IsCardInsideOrOnExit;
          }
       }
 
@@ -670,15 +666,13 @@ namespace Fendevan.RKCC.Kernel
                }
 
                OptionReadParams options = GetOmronReadOptions(settings, m_AutoEject);
-               bool res = m_Encoder.ReadCard(options);
-               return res;
+               return m_Encoder.ReadCard(options);
             }
 
             case EncodingControler.KeyServerModule:
             {
                this.m_ActiveOperation = ActiveOperationEncoder.SwallowCard;
-               bool res = m_Encoder.SwallowCard();
-               return res;
+               return m_Encoder.SwallowCard();
             }
 
             default:
