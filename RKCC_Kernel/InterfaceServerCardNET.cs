@@ -197,9 +197,9 @@ namespace Fendevan.RKCC.Kernel
 
          try
          {
-            Assembly encDLL = Assembly.LoadFrom(ConfigRKAL.AssemblyName);
+            Assembly serverDLL = Assembly.LoadFrom(ConfigRKAL.AssemblyName);
 
-            server = (IBaseServerCard)encDLL.CreateInstance(ConfigRKAL.ClassInfo, true,
+            server = (IBaseServerCard)serverDLL.CreateInstance(ConfigRKAL.ClassInfo, true,
                BindingFlags.Instance | BindingFlags.Public | BindingFlags.CreateInstance,
                null, new Object[] { pConfig.IsSimulated }, null, null);
          }
