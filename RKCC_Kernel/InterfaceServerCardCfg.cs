@@ -15,7 +15,7 @@ namespace Fendevan.RKCC.Kernel
 		private EncodingControler		m_EncoderIsControledBy;
 		private EncoderAccessLibrary	m_EncoderLibrary;
 		private TypeOfEncoder			m_EncoderType;
-		private object					m_OmronSettings;
+		private object					m_EncoderSettings;
 		private Fendevan.RKCE.Kernel.AntennaControler		m_AntennaIsControledBy;
 		private Fendevan.RKCE.Kernel.AntennaAccessLibrary	m_AntennaLibrary;
 		private Fendevan.RKCE.Kernel.TypeOfAntenna		m_AntennaType;
@@ -28,7 +28,7 @@ namespace Fendevan.RKCC.Kernel
 			m_LoyaltySettings			= new ServerSettingsLoyalty[0];
 			m_EncoderIsControledBy		= EncodingControler.EncoderModule;
 			m_EncoderLibrary			= new EncoderAccessLibrary();
-			m_OmronSettings				= new ConfigOmronKernel() ;
+			m_EncoderSettings			= new ConfigOmronKernel() ;
 			m_AntennaIsControledBy		= Fendevan.RKCE.Kernel.AntennaControler.EncoderModule;
 			m_AntennaLibrary			= new Fendevan.RKCE.Kernel.AntennaAccessLibrary();
 			m_AntennaSettings			= new Fendevan.RKCA.Kernel.ConfigProActiveKernel() ;
@@ -92,37 +92,37 @@ namespace Fendevan.RKCC.Kernel
 					{
 						case TypeOfEncoder.encOmron :
 						{
-							if ( ! ( m_OmronSettings is ConfigOmronKernel) ) 
-							{ m_OmronSettings = new ConfigOmronKernel();
+							if ( ! ( m_EncoderSettings is ConfigOmronKernel) ) 
+							{ m_EncoderSettings = new ConfigOmronKernel();
 							}
 							break;
 						}
 						case TypeOfEncoder.encNewEncoder :
 						{
-							if ( ! ( m_OmronSettings is ConfigNewEncoder) ) 
-							{ m_OmronSettings = new ConfigNewEncoder();
+							if ( ! ( m_EncoderSettings is ConfigNewEncoder) ) 
+							{ m_EncoderSettings = new ConfigNewEncoder();
 							}
 							break;
 						}
 						case TypeOfEncoder.encDigitalConcept :
 						{
-							if ( ! ( m_OmronSettings is ConfigDigitalConcept) ) 
-							{ m_OmronSettings = new ConfigDigitalConcept();
+							if ( ! ( m_EncoderSettings is ConfigDigitalConcept) ) 
+							{ m_EncoderSettings = new ConfigDigitalConcept();
 							}
 							break;
 						}
 						case TypeOfEncoder.encDE5240 :
 						{
-							if ( ! ( m_OmronSettings is ConfigDE5240Kernel) ) 
-							{ m_OmronSettings = new ConfigDE5240Kernel();
+							if ( ! ( m_EncoderSettings is ConfigDE5240Kernel) ) 
+							{ m_EncoderSettings = new ConfigDE5240Kernel();
 							}
 							break;
 						}
 
 						default:
 						{
-							if ( ! ( m_OmronSettings is ConfigOmronKernel) ) 
-							{ m_OmronSettings = new ConfigOmronKernel();
+							if ( ! ( m_EncoderSettings is ConfigOmronKernel) ) 
+							{ m_EncoderSettings = new ConfigOmronKernel();
 							}
 							break;
 						}
@@ -141,8 +141,8 @@ namespace Fendevan.RKCC.Kernel
 		[System.ComponentModel.Description("Gets or sets the encoder settings")]
 		public object EncoderSettingsUsed
 		{
-			get{return m_OmronSettings;}
-			set{m_OmronSettings = value; }
+			get{return m_EncoderSettings;}
+			set{m_EncoderSettings = value; }
 		}
 
 		
