@@ -125,7 +125,7 @@ namespace Fendevan.RKCC.Kernel
         {
             get
             {
-                return (bool)m_IsDebug;
+                return m_IsDebug;
             }
             set
             {
@@ -146,7 +146,7 @@ namespace Fendevan.RKCC.Kernel
             set
             {
                 // base 32bits        
-                this.IsDebug = (value != (uint)0);
+                this.IsDebug = (value != 0);
             }
         }
         /// <summary>
@@ -336,7 +336,7 @@ namespace Fendevan.RKCC.Kernel
         {
             get
             {
-                return (bool)m_IsDebug;
+                return m_IsDebug;
             }
             set
             {
@@ -353,7 +353,7 @@ namespace Fendevan.RKCC.Kernel
             get { return (uint)(IsDebug ? 1 : 0); }
             set
             {
-                this.IsDebug = (value != (uint)0);
+                this.IsDebug = (value != 0);
             }
         }
         /// <summary>
@@ -2120,7 +2120,7 @@ namespace Fendevan.RKCC.Kernel
             }
             set
             {
-                if (value.ToString().Length <= 9)
+                if (value.Length <= 9)
                 {
                     m_CommonAreas = value;
                 }
