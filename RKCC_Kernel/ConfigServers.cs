@@ -575,7 +575,7 @@ namespace Fendevan.RKCC.Kernel
             set
             {
                 string val = value;
-                string valL = m_AssemblyName;
+                string saveName = m_AssemblyName;
                 try
                 {
                     // Clean path if file with path.
@@ -584,7 +584,7 @@ namespace Fendevan.RKCC.Kernel
                 catch
                 {
                     // Restore.
-                    val = valL;
+                    val = saveName;
                 }
                 if (val.Length != 0 && !val.ToLower().EndsWith(".dll"))
                 {
