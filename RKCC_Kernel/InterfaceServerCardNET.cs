@@ -197,9 +197,9 @@ namespace Fendevan.RKCC.Kernel
 
          try
          {
-            Assembly encDLL = Assembly.LoadFrom(ConfigRKAL.AssemblyName);
+            Assembly serverDLL = Assembly.LoadFrom(ConfigRKAL.AssemblyName);
 
-            server = (IBaseServerCard)encDLL.CreateInstance(ConfigRKAL.ClassInfo, true,
+            server = (IBaseServerCard)serverDLL.CreateInstance(ConfigRKAL.ClassInfo, true,
                BindingFlags.Instance | BindingFlags.Public | BindingFlags.CreateInstance,
                null, new Object[] { pConfig.IsSimulated }, null, null);
          }
@@ -600,9 +600,7 @@ namespace Fendevan.RKCC.Kernel
          {
             this.m_Log.WriteStart("IsCardInside CMD");
 
-            bool res = m_Encoder.IsCardInside;
-
-            return res;
+            return m_Encoder.IsCardInside;
          }
       }
 
@@ -615,9 +613,7 @@ namespace Fendevan.RKCC.Kernel
          {
             this.m_Log.WriteStart("IsCardInsideOrOnExit CMD");
 
-            bool res = m_Encoder.IsCardInsideOrOnExit;
-
-            return res;
+            return m_Encoder.IsCardInsideOrOnExit;
          }
       }
 
@@ -670,15 +666,13 @@ namespace Fendevan.RKCC.Kernel
                }
 
                OptionReadParams options = GetOmronReadOptions(settings, m_AutoEject);
-               bool res = m_Encoder.ReadCard(options);
-               return res;
+               return m_Encoder.ReadCard(options);
             }
 
             case EncodingControler.KeyServerModule:
             {
                this.m_ActiveOperation = ActiveOperationEncoder.SwallowCard;
-               bool res = m_Encoder.SwallowCard();
-               return res;
+               return m_Encoder.SwallowCard();
             }
 
             default:
