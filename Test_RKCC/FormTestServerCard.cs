@@ -31,7 +31,7 @@ namespace Fendevan.RKCC.Test_RKCC
 		private System.Windows.Forms.Label label2;
 		private System.Windows.Forms.ComboBox cbxClassInfo;
 		private System.Windows.Forms.GroupBox groupBox2;
-		private System.Windows.Forms.Button btnTestOmronModule;
+		private System.Windows.Forms.Button btnTestEncoderModule;
 		private System.Windows.Forms.Button btnTestKeyServerModule;
 		private System.Windows.Forms.Button btnTestServerCardModule;
 		private System.Windows.Forms.Button btnClose;
@@ -82,7 +82,7 @@ namespace Fendevan.RKCC.Test_RKCC
 			this.groupBox2 = new System.Windows.Forms.GroupBox();
 			this.btnTestServerCardModule = new System.Windows.Forms.Button();
 			this.btnTestKeyServerModule = new System.Windows.Forms.Button();
-			this.btnTestOmronModule = new System.Windows.Forms.Button();
+			this.btnTestEncoderModule = new System.Windows.Forms.Button();
 			this.btnClose = new System.Windows.Forms.Button();
 			this.groupBox1.SuspendLayout();
 			this.groupBox2.SuspendLayout();
@@ -141,7 +141,7 @@ namespace Fendevan.RKCC.Test_RKCC
 			// 
 			this.groupBox2.Controls.Add(this.btnTestServerCardModule);
 			this.groupBox2.Controls.Add(this.btnTestKeyServerModule);
-			this.groupBox2.Controls.Add(this.btnTestOmronModule);
+			this.groupBox2.Controls.Add(this.btnTestEncoderModule);
 			this.groupBox2.Location = new System.Drawing.Point(16, 128);
 			this.groupBox2.Name = "groupBox2";
 			this.groupBox2.Size = new System.Drawing.Size(416, 248);
@@ -167,14 +167,14 @@ namespace Fendevan.RKCC.Test_RKCC
 			this.btnTestKeyServerModule.Text = "Test Key Server Communication";
 			this.btnTestKeyServerModule.Click += new System.EventHandler(this.btnTestKeyServerModule_Click);
 			// 
-			// btnTestOmronModule
+			// btnTestEncoderModule
 			// 
-			this.btnTestOmronModule.Location = new System.Drawing.Point(104, 40);
-			this.btnTestOmronModule.Name = "btnTestOmronModule";
-			this.btnTestOmronModule.Size = new System.Drawing.Size(192, 48);
-			this.btnTestOmronModule.TabIndex = 1;
-			this.btnTestOmronModule.Text = "Test Encoder Module";
-			this.btnTestOmronModule.Click += new System.EventHandler(this.btnTestOmronModule_Click);
+			this.btnTestEncoderModule.Location = new System.Drawing.Point(104, 40);
+			this.btnTestEncoderModule.Name = "btnTestEncoderModule";
+			this.btnTestEncoderModule.Size = new System.Drawing.Size(192, 48);
+			this.btnTestEncoderModule.TabIndex = 1;
+			this.btnTestEncoderModule.Text = "Test Encoder Module";
+			this.btnTestEncoderModule.Click += new System.EventHandler(this.btnTestEncoderModule_Click);
 			// 
 			// btnClose
 			// 
@@ -221,11 +221,11 @@ namespace Fendevan.RKCC.Test_RKCC
 			m_pRoomKeyAccessLibrary.ClassInfo	 = cbxClassInfo.Text;
 		}
 
-		private void btnTestOmronModule_Click(object sender, System.EventArgs e)
+		private void btnTestEncoderModule_Click(object sender, System.EventArgs e)
 		{
-			TestEncoderModule	pFormTestOmronModule;
-			pFormTestOmronModule = new TestEncoderModule();
-			pFormTestOmronModule.ShowDialog(this);
+			TestEncoderModule	pFormTestEncoderModule;
+			pFormTestEncoderModule = new TestEncoderModule();
+			pFormTestEncoderModule.ShowDialog(this);
 		}
 
 		private void btnTestServerCardModule_Click(object sender, System.EventArgs e)

@@ -12,9 +12,9 @@ namespace Fendevan.RKCC.Test_RKCC
 {
 	public partial class TestEncoderModule : System.Windows.Forms.Form
 	{
-		private Fendevan.RKCE.Kernel.ConfigBaseEncoder	m_OmronCfg;
+		private Fendevan.RKCE.Kernel.ConfigBaseEncoder	m_EncoderCfg;
 		private Fendevan.RKCC.Kernel.InterfaceServerCardCfg m_InterfaceServerCardCfg;
-		private Fendevan.RKCE.Kernel.BaseEncoder	m_OmronKernel;
+		private Fendevan.RKCE.Kernel.BaseEncoder	m_Encoder;
 		private System.Windows.Forms.TabControl m_TabControl;
 		private System.Windows.Forms.TabPage tbpSettings;
 		private System.Windows.Forms.PropertyGrid m_PropGrd;
@@ -82,7 +82,7 @@ namespace Fendevan.RKCC.Test_RKCC
 			//
 			InitializeComponent();
 
-			m_OmronCfg = null;
+			m_EncoderCfg = null;
 
 			Type pType =typeof(Fendevan.Common.OmronCardType);
 			FieldInfo[] pTabInfo = pType.GetFields();
@@ -113,8 +113,8 @@ namespace Fendevan.RKCC.Test_RKCC
 		/// </summary>
 		protected override void Dispose( bool disposing )
 		{
-			if (m_OmronKernel	!= null)	m_OmronKernel.Dispose();
-			m_OmronKernel = null;
+			if (m_Encoder	!= null)	m_Encoder.Dispose();
+			m_Encoder = null;
 
 			if( disposing )
 			{
@@ -805,7 +805,7 @@ namespace Fendevan.RKCC.Test_RKCC
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Test Encoder Module";
-            this.Closing += new System.ComponentModel.CancelEventHandler(this.FormTestOmronModule_Closing);
+            this.Closing += new System.ComponentModel.CancelEventHandler(this.FormTestEncoderModule_Closing);
             this.m_TabControl.ResumeLayout(false);
             this.tbpSettings.ResumeLayout(false);
             this.tbpTest.ResumeLayout(false);
@@ -834,8 +834,8 @@ namespace Fendevan.RKCC.Test_RKCC
 				m_InterfaceServerCardCfg = (InterfaceServerCardCfg)SerializableObject.LoadObjectXML(typeof(InterfaceServerCardCfg), dlgOpenFile.FileName, ref pError);
 				if (m_InterfaceServerCardCfg != null)
 				{
-					m_OmronCfg = (ConfigBaseEncoder)m_InterfaceServerCardCfg.EncoderSettingsUsed;
-					m_PropGrd.SelectedObject = m_OmronCfg;
+					m_EncoderCfg = (ConfigBaseEncoder)m_InterfaceServerCardCfg.EncoderSettingsUsed;
+					m_PropGrd.SelectedObject = m_EncoderCfg;
 
 					lblEncoderTypeValue.Text = m_InterfaceServerCardCfg.EncoderType.ToString();
 					lblEncoderControledByValue.Text = m_InterfaceServerCardCfg.EncoderIsControledBy.ToString();
@@ -851,12 +851,12 @@ namespace Fendevan.RKCC.Test_RKCC
 
 		private void btnCreateFileConfig_Click(object sender, System.EventArgs e)
 		{
-			m_OmronCfg			= new Fendevan.RKCE.Kernel.ConfigOmronKernel();
-			m_PropGrd.SelectedObject=m_OmronCfg;
-			if (m_OmronCfg != null)
+			m_EncoderCfg			= new Fendevan.RKCE.Kernel.ConfigOmronKernel();
+			m_PropGrd.SelectedObject=m_EncoderCfg;
+			if (m_EncoderCfg != null)
 			{
 				// valeurs par defaut
-				m_OmronCfg.PathTrace = @"C:\Fendevan\logfiles\";
+				m_EncoderCfg.PathTrace = @"C:\Fendevan\logfiles\";
 				btnLoadFileConfig.Visible				= false;
 				btnCreateFileConfig.Visible				= false;
 				btnRunModule.Visible					= true;
@@ -865,19 +865,19 @@ namespace Fendevan.RKCC.Test_RKCC
 
 		private void btnRunModule_Click(object sender, System.EventArgs e)
 		{
-			m_OmronKernel		= Fendevan.RKCC.Kernel.InterfaceServerCardNET.CreateEncoder(m_InterfaceServerCardCfg.EncoderLibrary, m_OmronCfg);
-			if (m_OmronKernel != null)
+			m_Encoder		= Fendevan.RKCC.Kernel.InterfaceServerCardNET.CreateEncoder(m_InterfaceServerCardCfg.EncoderLibrary, m_EncoderCfg);
+			if (m_Encoder != null)
 			{
 				//antenna settings, as InterfaceServerCardNET hands them on
-				m_OmronKernel.AntennaIsControledBy	= m_InterfaceServerCardCfg.AntennaIsControledBy;
-				m_OmronKernel.AntennaLibrary		= m_InterfaceServerCardCfg.AntennaLibrary;
-				m_OmronKernel.AntennaSettingsUsed	= m_InterfaceServerCardCfg.AntennaSettingsUsed as Fendevan.RKCA.Kernel.ConfigBaseAntenna;
-				m_OmronKernel.CreateAntenna();
+				m_Encoder.AntennaIsControledBy	= m_InterfaceServerCardCfg.AntennaIsControledBy;
+				m_Encoder.AntennaLibrary		= m_InterfaceServerCardCfg.AntennaLibrary;
+				m_Encoder.AntennaSettingsUsed	= m_InterfaceServerCardCfg.AntennaSettingsUsed as Fendevan.RKCA.Kernel.ConfigBaseAntenna;
+				m_Encoder.CreateAntenna();
 
 				//instances des evenements
-				m_OmronKernel.OnMessage				+= new Fendevan.RKCE.Kernel.MessageEvent(m_OmronKernel_OnMessage);
-				m_OmronKernel.OnResultData			+= new Fendevan.RKCE.Kernel.ResultDataEvent(m_OmronKernel_OnResultData);
-			    m_OmronKernel.OnCardInPosition		+= new Fendevan.RKCE.Kernel.CardIsInPositionEvent(m_OmronKernel_OnCardInPosition);
+				m_Encoder.OnMessage				+= new Fendevan.RKCE.Kernel.MessageEvent(m_Encoder_OnMessage);
+				m_Encoder.OnResultData			+= new Fendevan.RKCE.Kernel.ResultDataEvent(m_Encoder_OnResultData);
+			    m_Encoder.OnCardInPosition		+= new Fendevan.RKCE.Kernel.CardIsInPositionEvent(m_Encoder_OnCardInPosition);
 
 				btnRunModule.Visible					= false;
 				btnReconfiguration.Visible				= true;
@@ -899,10 +899,10 @@ namespace Fendevan.RKCC.Test_RKCC
 		{
 			ChangeStateControlsOnTestTab(false);
 
-			if (m_OmronKernel	!= null)	m_OmronKernel.Dispose();
-			m_OmronKernel		= null;
-			m_OmronCfg			= null;
-			m_PropGrd.SelectedObject=m_OmronCfg;
+			if (m_Encoder	!= null)	m_Encoder.Dispose();
+			m_Encoder		= null;
+			m_EncoderCfg			= null;
+			m_PropGrd.SelectedObject=m_EncoderCfg;
 			m_InterfaceServerCardCfg=null;
 
 			btnLoadFileConfig.Visible				= true;
@@ -919,12 +919,12 @@ namespace Fendevan.RKCC.Test_RKCC
 
 		}
 
-		private void m_OmronKernel_OnMessage(object sender, Fendevan.RKCE.Kernel.EventArgsMessage e)
+		private void m_Encoder_OnMessage(object sender, Fendevan.RKCE.Kernel.EventArgsMessage e)
 		{
 			SetMessageText(e.Message);
 		}
 
-		private void m_OmronKernel_OnResultData(object sender, Fendevan.RKCE.Kernel.EventArgsResultData e)
+		private void m_Encoder_OnResultData(object sender, Fendevan.RKCE.Kernel.EventArgsResultData e)
 		{
 			if (e.Content is Exception)
 			{	
@@ -946,7 +946,7 @@ namespace Fendevan.RKCC.Test_RKCC
 			
 		}
 
-		private void m_OmronKernel_OnCardInPosition(System.EventArgs e)
+		private void m_Encoder_OnCardInPosition(System.EventArgs e)
 		{
 			AddLineToLog("Card is in position.");
 		}
@@ -1021,10 +1021,10 @@ namespace Fendevan.RKCC.Test_RKCC
             btnWriteCard.Enabled = btnDuplicateCard.Enabled = true;
         }
 
-        private void FormTestOmronModule_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        private void FormTestEncoderModule_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            if (m_OmronKernel != null) m_OmronKernel.Dispose();
-            m_OmronKernel = null;
+            if (m_Encoder != null) m_Encoder.Dispose();
+            m_Encoder = null;
         }
 
 		private void CallMethod(string pNameMethod)
@@ -1042,7 +1042,7 @@ namespace Fendevan.RKCC.Test_RKCC
 			{
 				if ( pType.GetProperty(pNameMethod) != null )
 				{
-					object ret= pType.InvokeMember(pNameMethod, BindingFlags.GetProperty | BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly, null, m_OmronKernel, null);
+					object ret= pType.InvokeMember(pNameMethod, BindingFlags.GetProperty | BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly, null, m_Encoder, null);
 					if (ret == null)
 						AddLineToLog(pNameMethod + " = null");
 					else
@@ -1091,7 +1091,7 @@ namespace Fendevan.RKCC.Test_RKCC
 
 					}
 
-					pType.InvokeMember(pNameMethod, BindingFlags.InvokeMethod | BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly, null, m_OmronKernel, args);
+					pType.InvokeMember(pNameMethod, BindingFlags.InvokeMethod | BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly, null, m_Encoder, args);
 					
 				}
 			}
