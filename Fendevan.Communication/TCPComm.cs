@@ -50,8 +50,8 @@ namespace Fendevan.Communication
 						Array.Copy(value, 0, m_Data, 1, value.Length);
 						m_Data[0] = STX;
 						m_Data[m_Data.Length - 3] = ETX;
-						m_Data[m_Data.Length - 2] = 13;
-						m_Data[m_Data.Length - 1] = 10;
+						m_Data[m_Data.Length - 2] = CR;
+						m_Data[m_Data.Length - 1] = LF;
 					}
 				}
 			}
