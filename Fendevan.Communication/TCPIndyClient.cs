@@ -92,7 +92,7 @@ namespace Fendevan.Communication
                     WriteData(cnx.IOHandler, p_sData);
 
                     cnx.IOHandler.ReadTimeout = m_iTimeout;
-                    cnx.IOHandler.MaxLineLength = 2147483647;
+                    cnx.IOHandler.MaxLineLength = int.MaxValue;
 
                     sReadData = cnx.IOHandler.ReadLn();
 
@@ -170,10 +170,10 @@ namespace Fendevan.Communication
         public bool RemoveSTXAndETX(ref string message)
         {
             char STX = '\x02';
-            char EOF = '\x03';
+            char ETX = '\x03';
 
             int start_index = message.IndexOf(STX, 0);
-            int end_index = message.IndexOf(EOF, 0);
+            int end_index = message.IndexOf(ETX, 0);
 
             if ((start_index != -1) && (end_index != -1))
             {
@@ -186,13 +186,13 @@ namespace Fendevan.Communication
         {
             Int32 dataSize = ByteArrayToEncode.Length;
 
-            byte[] m_tabByte;
-            m_tabByte = new byte[(dataSize + 2)];
-            m_tabByte[0] = 2;
-            ByteArrayToEncode.CopyTo(m_tabByte, 1);
-            m_tabByte[m_tabByte.Length - 1] = 3;
+            byte[] tabByte;
+            tabByte = new byte[(dataSize + 2)];
+            tabByte[0] = 2;
+            ByteArrayToEncode.CopyTo(tabByte, 1);
+            tabByte[tabByte.Length - 1] = 3;
 
-            stream.Write(m_tabByte);
+            stream.Write(tabByte);
         }
 
         public string ReadData(IOStream stream)
@@ -211,13 +211,13 @@ namespace Fendevan.Communication
             Int32 start, endByte;
             Int32 nak = -1;
 
-            int iFlag = 0;
+            int iTries = 0;
 
             do
             {
                 // Sleeps for 1 second...
                 System.Threading.Thread.Sleep(1000);
-                iFlag++;
+                iTries++;
 
                 stream.CheckForDataOnSource(1000);
 
@@ -225,7 +225,7 @@ namespace Fendevan.Communication
                 endByte = stream.InputBuffer.IndexOf(End, 0);
 
                 nak = stream.InputBuffer.IndexOf(NAK, 0);
-            } while (((start == -1) || (endByte == -1)) && iFlag < 30 && nak == -1);
+            } while (((start == -1) || (endByte == -1)) && iTries < 30 && nak == -1);
 
             if ((start >= 0) && (endByte >= 0))
             {
