@@ -159,9 +159,9 @@ namespace Fendevan.Communication
 					m_AllConnections.Clear();
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				Console.WriteLine(ex2.Message);
+				Console.WriteLine(ex.Message);
 			}
 			finally
 			{
@@ -175,8 +175,7 @@ namespace Fendevan.Communication
 			this.Close();
 			m_Socket	= new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 			IPEndPoint	ipEnd			= new IPEndPoint(IPAddress.Any, this.m_ListenPort);
-			EndPoint	remoteEnd		= ipEnd;
-			m_Socket.Bind(remoteEnd);
+			m_Socket.Bind(ipEnd);
 			try
 			{
 				m_IPendpoint		= new IPEndPoint(IPAddress.Any, this.m_ListenPort);
@@ -326,9 +325,9 @@ namespace Fendevan.Communication
                     FireClientDisconnectedEvent(new EventClientArgs(uniqueName));
                 }
 			}
-			catch(Exception ex2)
+			catch(Exception ex)
 			{
-				Console.WriteLine(ex2.Message);
+				Console.WriteLine(ex.Message);
 			}
 		}
 
